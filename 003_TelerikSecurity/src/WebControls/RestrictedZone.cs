@@ -1,0 +1,4 @@
+namespace Telerik.Security.WebControls {
+    public class RestrictedZone {
+    }
+}
