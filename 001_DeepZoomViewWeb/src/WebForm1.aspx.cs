@@ -26,8 +26,8 @@ namespace DeepZoomView.Web {
         }
 
         protected void Button1_Click(object sender, EventArgs e) {
-            string inputImagesBaseFolderPath = @"E:\Images\";
-            string outputImagesBaseFolderPath = @"C:\Documents and Settings\Administrator\Desktop\DeepZoomGen\DZ.Web\ClientBin\GeneratedImages";
+            string inputImagesBaseFolderPath = System.Configuration.ConfigurationManager.AppSettings["InputImagesFolder"] ?? @"E:\Images\";
+            string outputImagesBaseFolderPath = System.Configuration.ConfigurationManager.AppSettings["OutputImagesFolder"] ?? @"C:\Documents and Settings\Administrator\Desktop\DeepZoomGen\DZ.Web\ClientBin\GeneratedImages";
             List<string> filepath = GetImagesInDirectory(inputImagesBaseFolderPath);
             List<string> output = new List<string>();
             foreach (string p in filepath) {

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace Tests
+{
+    // Talks to the running site (scripts/start.sh) as a browser does: keeps cookies, posts forms back.
+    public class Browser
+    {
+        public static readonly string Site = (Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080").TrimEnd('/');
+
+        public static string RepoRoot
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "CyleLio.slnx"))) dir = Path.GetDirectoryName(dir);
+                return dir;
+            }
+        }
+
+        readonly HttpClient client;
+        public string Url { get; private set; }
+        public string Html { get; private set; }
+
+        public Browser()
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(5) };
+        }
+
+        public string Get(string path)
+        {
+            return Send(new HttpRequestMessage(HttpMethod.Get, Site + path));
+        }
+
+        // Posts the page's form back with its hidden fields, the given fields overriding.
+        public string PostBack(params string[] nameValues)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
+            {
+                string name = Attr(m.Value, "name");
+                if (name != null) fields[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
+            }
+            for (int i = 0; i < nameValues.Length; i += 2) fields[nameValues[i]] = nameValues[i + 1];
+            return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = new FormUrlEncodedContent(fields) });
+        }
+
+        string Send(HttpRequestMessage request)
+        {
+            HttpResponseMessage response = client.SendAsync(request).Result;
+            Url = response.RequestMessage.RequestUri.ToString();
+            Html = response.Content.ReadAsStringAsync().Result;
+            if ((int)response.StatusCode >= 500) throw new Exception("Server error at " + Url + ":\n" + Html);
+            return Html;
+        }
+
+        static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? m.Groups[1].Value : null;
+        }
+    }
+}
