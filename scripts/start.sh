@@ -1,12 +1,13 @@
 #!/bin/bash
 # Builds and serves the three web roots as one site on 127.0.0.1:8080 (fastcgi-mono-server4 behind nginx),
-# with the servers they need. `scripts/start.sh stop` stops it all again.
+# with the servers they need (databases created anew). `scripts/start.sh stop` stops it all again.
+# PORT/FCGI_PORT choose other ports; SITE_ONLY=1 leaves the servers alone; BUILD names what to build.
 set -e
 cd "$(dirname "$0")/.."
 ROOT=$(pwd)
-RUN=$ROOT/run
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
+RUN=$ROOT/run/site-$PORT
 [ -f scripts/db.sh ] && . scripts/db.sh
 
 stop() {
@@ -14,6 +15,7 @@ stop() {
   pkill -f "fastcgi-mono-server4.exe.*tcp:127.0.0.1:$FCGI_PORT" 2>/dev/null || true
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -s stop 2>/dev/null || true
   rm -f "$RUN/fastcgi.pid"
+  [ -n "$SITE_ONLY" ] && return 0
   [ -f stubs/ldap/slapd.sh ] && bash stubs/ldap/slapd.sh stop || true
   type db_stop >/dev/null 2>&1 && db_stop || true
 }
@@ -23,10 +25,13 @@ if [ "$1" = "stop" ]; then stop; echo "stopped"; exit 0; fi
 bash scripts/install.sh
 dotnet build ${BUILD:-CyleLio.slnx} -v q -nologo -clp:ErrorsOnly
 mkdir -p "$RUN" /tmp/DeepZoomView/Images
+if [ -n "$WITH_TEST_PAGES" ]; then mkdir -p 002_CyleLio/src/test && cp tests/CyleLio.Tests/site/* 002_CyleLio/src/test/; else rm -rf 002_CyleLio/src/test; fi
 stop >/dev/null 2>&1 || true
 
-if type db_start >/dev/null 2>&1; then db_start; db_create; fi
-[ -f stubs/ldap/slapd.sh ] && bash stubs/ldap/slapd.sh start
+if [ -z "$SITE_ONLY" ]; then
+  if type db_start >/dev/null 2>&1; then db_start; db_create; fi
+  [ -f stubs/ldap/slapd.sh ] && bash stubs/ldap/slapd.sh start
+fi
 
 APPS=""
 for app in /:002_CyleLio/src /DeepZoomView:001_DeepZoomViewWeb/src /security:003_TelerikSecurity/example; do

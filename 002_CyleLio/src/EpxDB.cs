@@ -10,8 +10,9 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
-public class EpxDB
+public partial class EpxDB
 {
+    [Serializable]
     public class getData
     {
         public DataSet retData;

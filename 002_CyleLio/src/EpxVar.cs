@@ -11,6 +11,23 @@ using System.Web.Caching;
 
 public class EpxVar
 {
+    public const string USERS_TABLE = "Users";
+    public const string ADMINS_TABLE = "Admins";
+    public const string USERNAME_FIELD = "UserName";
+    public const string PASSWORD_FIELD = "Password";
+    public const string USR_PREF1_FIELD = "pref1";
+    public const string USR_PREF2_FIELD = "pref2";
+    public const string USR_PREF3_FIELD = "pref3";
+    public const string ADMIN_UNAME = "admin";
+    public const string PUBLIC_UNAME = "guest";
+    public const string USER_SESSION_VAR = "username";
+    public const string CSS_CLASS = "class";
+    public const string ASHOW_CLASS = "ashow";
+    public const string AHIDE_CLASS = "ahide";
+    public const string LOGIN_BUTTON = "LoginButton";
+    public const string LOGIN_HBUTTON = "btnlogin";
+    public const string LOGIN_TEXT = "Login";
+    public const string LOGOUT_TEXT = "Logout";
 
     public bool IsUrlAvailable(string url)
     {

@@ -45,7 +45,7 @@ namespace CyleLio
             if(!IsPostBack)
             {
                 XmlDocument doc = OpenSettingsFile();
-                XmlNode node = doc.SelectSingleNode("/Settings");
+                XmlNode node = doc.SelectSingleNode("/configuration/appSettings");
                 string att = string.Format("//add[@key='{0}']", "Company");
                 XmlElement nb = (XmlElement)node.SelectSingleNode(att);
 		reg_code.Text = nb.GetAttribute("value");
@@ -163,7 +163,7 @@ namespace CyleLio
         protected void Button1_Click(object sender, EventArgs e)
         {
 	    XmlDocument doc = OpenSettingsFile();
-	    XmlNode node = doc.SelectSingleNode("/Settings");
+	    XmlNode node = doc.SelectSingleNode("/configuration/appSettings");
 	    string att = "Company";
 	    XmlElement nb = (XmlElement)node.SelectSingleNode(string.Format("//add[@key='{0}']", att));
 	    string storedCode = nb.GetAttribute("value");

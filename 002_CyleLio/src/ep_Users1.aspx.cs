@@ -10,6 +10,7 @@ using Microsoft.Win32;
 
 
 using AjaxPro;
+using CyleLio.uc;
 
 
 namespace CyleLio

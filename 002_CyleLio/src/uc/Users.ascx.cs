@@ -10,10 +10,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.Configuration;
 using System.Security.Cryptography;
-using DeepZoomTools;
-using CyleLio.Calls;
 using Telerik.Web.UI;
-using CyleLio.Helper;
 using CyleLio;
 
 namespace CyleLio.uc

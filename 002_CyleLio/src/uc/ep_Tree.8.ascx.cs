@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using Telerik.Web.UI;
-using EPX_LIB;
 using FirebirdSql.Data.FirebirdClient;
 
 namespace CyleLio.uc

@@ -1,9 +1,6 @@
 using System;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using TORVORIO.Parameter;
-using TORVORIO.Help;
-using TORVORIO.Class;
 using Telerik.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web;
@@ -47,6 +44,7 @@ namespace CyleLio.uc
         protected System.Web.UI.WebControls.Button Tree_Refresh;
         protected System.Web.UI.WebControls.Button Tree_Folder;
         protected System.Web.UI.WebControls.Button Tree_Delete;
+        protected System.Web.UI.WebControls.HiddenField hfSearchChanged;
 
         protected void Page_Load(object sender, EventArgs e)
         {

@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using BelterelWebAPI;
 
 namespace CyleLio.uc
 {

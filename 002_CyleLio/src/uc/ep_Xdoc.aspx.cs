@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using ep_BiblioLibrary;
 using AjaxPro;
 
 namespace CyleLio.uc
@@ -98,6 +97,10 @@ namespace CyleLio.uc
         public ep_Xdoc()
         {
             InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
         }
     }
 }

@@ -547,7 +547,7 @@ namespace Telerik.Security.ActiveDirectory
             {
                 // Opens the web configuration of the application root ("~/") to look up the named
                 // connection string.
-                Configuration cfg = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~/");
+                System.Configuration.Configuration cfg = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~/");
                 ConnectionStringsSection connSection = (ConnectionStringsSection)cfg.GetSection("connectionStrings");
                 if (connSection.ConnectionStrings.Count > 0)
                 {

@@ -13,6 +13,7 @@ using Telerik.Framework;
 using Telerik.Cms.Web.UI;
 
 namespace Telerik.Security.WebControls {
+    using ISecured = Telerik.Security.Permissions.ISecured;
     [ToolboxData("<{0}:PermissionSet runat=server></{0}:PermissionSet>")]
     public class PermissionSet : CompositeControl {
 

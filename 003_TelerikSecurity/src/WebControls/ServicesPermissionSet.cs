@@ -13,6 +13,7 @@ using telerikSecurity = Telerik.Security;
 using Telerik.Cms.Web.UI;
 
 namespace Telerik.Security.WebControls {
+    using ISecured = Telerik.Security.Permissions.ISecured;
     public class ServicesPermissionSet : CompositeControl {
 
         private Container container;

@@ -1,0 +1,10 @@
+<%@ Page Language="C#" EnableSessionState="True" %>
+<%-- Test-only page (copied into the site at 002_CyleLio/src/test/ by scripts/test.sh): sets the session values
+     that the larger program would set (gaps-002.md 4.6): every query-string pair becomes Session[key] = value. --%>
+<script runat="server">
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        foreach (string key in Request.QueryString.AllKeys) Session[key] = Request.QueryString[key];
+        Response.Write("ok " + Session.SessionID);
+    }
+</script>
