@@ -2,7 +2,7 @@
 # Installs what the program needs (as root, idempotent, non-interactive) and restores the NuGet packages.
 set -e
 cd "$(dirname "$0")/.."
-PKGS="mono-complete mono-fastcgi-server4 nginx-light firebird3.0-server mariadb-server slapd ldap-utils curl"
+PKGS="python3 mono-complete mono-fastcgi-server4 nginx-light firebird3.0-server mariadb-server slapd ldap-utils curl"
 missing=""
 for p in $PKGS; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
 if [ -n "$missing" ]; then

@@ -16,6 +16,7 @@ stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -s stop 2>/dev/null || true
   rm -f "$RUN/fastcgi.pid"
   [ -n "$SITE_ONLY" ] && return 0
+  pkill -f "stubs/mail/mailsink.py" 2>/dev/null || true
   [ -f stubs/ldap/slapd.sh ] && bash stubs/ldap/slapd.sh stop || true
   type db_stop >/dev/null 2>&1 && db_stop || true
 }
@@ -31,13 +32,15 @@ stop >/dev/null 2>&1 || true
 if [ -z "$SITE_ONLY" ]; then
   if type db_start >/dev/null 2>&1; then db_start; db_create; fi
   [ -f stubs/ldap/slapd.sh ] && bash stubs/ldap/slapd.sh start
+  setsid nohup python3 stubs/mail/mailsink.py 2525 /tmp/cylelio-mail >"$ROOT/run/mailsink.log" 2>&1 < /dev/null &
 fi
 
 APPS=""
 for app in /:002_CyleLio/src /DeepZoomView:001_DeepZoomViewWeb/src /security:003_TelerikSecurity/example; do
   [ -f "${app#*:}/web.config" ] && APPS="$APPS${APPS:+,}${app%%:*}:$ROOT/${app#*:}"
 done
-setsid nohup fastcgi-mono-server4 /applications="$APPS" /socket=tcp:127.0.0.1:$FCGI_PORT \
+mkdir -p "$RUN/tmp"
+TMPDIR="$RUN/tmp" setsid nohup fastcgi-mono-server4 /applications="$APPS" /socket=tcp:127.0.0.1:$FCGI_PORT \
   /logfile="$RUN/fastcgi.log" /loglevels=Error,Warning >"$RUN/fastcgi.out" 2>&1 < /dev/null &
 echo $! > "$RUN/fastcgi.pid"
 

@@ -155,7 +155,7 @@ public class CustomMembershipProvider : MembershipProvider
                 }
             }
 
-            result = true;
+            result = dsDBData != null;
         }
         catch (Exception)
         {
@@ -210,7 +210,7 @@ public class CustomMembershipProvider : MembershipProvider
         }
 
         // Insert User.
-        if (passwordAnswer != null && passwordAnswer != "")
+        if (passwordQuestion == null || passwordQuestion == "")
         {
             retMsg = db.setTable("User", "'" + SqlEscape(passwordAnswer) + "','"
                 + SqlEscape(username) + "','"
@@ -318,7 +318,7 @@ public class CustomMembershipProvider : MembershipProvider
         {
         }
 
-        return result;
+        return GetUser(username, false);
     }
 
     public override bool DeleteUser(string username, bool deleteAllRelatedData)

@@ -1037,6 +1037,7 @@ public partial class EpxDB
                 if (pk != "")
                 {
                     command.Parameters.AddWithValue("@pk", pk);
+                    ret.retMsg = pk;
                 }
                 else
                 {

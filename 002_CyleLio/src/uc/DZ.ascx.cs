@@ -194,7 +194,7 @@ namespace CyleLio.uc
                         ccr.ImageQuality = 1;
                         ccr.Create(data, sDestino + "\\collection.xml");
 
-                        Xaml1.Source = "CtrlPlikos/uc/" + sDZd + "/Xaml.xaml";
+                        Xaml1.Source = "~/CtrlPlikos/uc/" + sDZd + "/Xaml.xaml";
                     }
                     catch (Exception)
                     {
@@ -203,7 +203,7 @@ namespace CyleLio.uc
             }
             else
             {
-                Xaml1.Source = "CtrlPlikos/uc/" + sDZd + "/Xaml.xaml";
+                Xaml1.Source = "~/CtrlPlikos/uc/" + sDZd + "/Xaml.xaml";
             }
         }
     }

@@ -252,7 +252,7 @@ namespace CyleLio.uc
             {
                 myData = myDB.getTable("documents", "*", "id = '" + SqlText(Session["tkabsid"].ToString()) + "'", "").retData;
                 bytes = new byte[0];
-                if (myData.Tables["documents"].Rows.Count > 0)
+                if (myData != null && myData.Tables["documents"].Rows.Count > 0)
                 {
                     snum = myData.Tables["documents"].Rows[0]["fname"].ToString();
                     cD = Convert.ToInt32(myData.Tables["documents"].Rows[0]["velikost"].ToString());

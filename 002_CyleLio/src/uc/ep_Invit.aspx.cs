@@ -132,7 +132,7 @@ namespace CyleLio.uc
 
         protected void gvUsers_RowDeleting(object sender, GridViewCommandEventArgs e)
         {
-            if (e.CommandName == "Delete")
+            if (e.CommandName == "DeleteUser")
             {
                 try
                 {
@@ -216,6 +216,8 @@ namespace CyleLio.uc
 
             SqlDataSource2.DeleteCommand = "DELETE From prirotec_plik.`P_Invit` WHERE ID='" + dID + "'";
             SqlDataSource2.Delete();
+
+            SqlDataSource2.SelectCommand = Session["InvitSelect"].ToString();
         }
 
         protected void Button7_Click(object sender, EventArgs e)

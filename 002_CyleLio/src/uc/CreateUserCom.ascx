@@ -1,0 +1,20 @@
+<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="CreateUserCom.ascx.cs" Inherits="CyleLio.uc.CreateUserCom" %>
+<ajaxToolkit:ToolkitScriptManager ID="ToolkitScriptManager1" runat="server" />
+<asp:CreateUserWizard ID="CreateUserWizard1" runat="server" MembershipProvider="CustomMembershipProvider">
+    <WizardSteps>
+        <asp:CreateUserWizardStep ID="CreateUserWizardStep1" runat="server">
+            <ContentTemplate>
+                <asp:TextBox ID="UserName" runat="server" />
+                <asp:TextBox ID="Password" runat="server" TextMode="Password" />
+                <asp:TextBox ID="Email" runat="server" />
+                <asp:TextBox ID="FirstName" runat="server" />
+                <asp:TextBox ID="LastName" runat="server" />
+                <asp:CheckBox ID="chkDemoMode" runat="server" Text="Demo" />
+                <asp:TextBox ID="activation_text" runat="server" />
+                <asp:Literal ID="ErrorMessage" runat="server" />
+            </ContentTemplate>
+        </asp:CreateUserWizardStep>
+        <asp:CompleteWizardStep ID="CompleteWizardStep1" runat="server" />
+    </WizardSteps>
+</asp:CreateUserWizard>
+<ajaxToolkit:NoBot ID="NoBot1" runat="server" />
