@@ -56,6 +56,7 @@ http {
   proxy_temp_path $RUN/nginx-proxy;
   server {
     listen 127.0.0.1:$PORT;
+    location ~ ^(/|/security/)\$ { rewrite ^(.*)\$ \$1Default.aspx last; }
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

@@ -24,7 +24,7 @@ namespace Tests
         [InlineData("InvitId=someuser", "/uc/ep_Invit.aspx?dId=scene1")]
         [InlineData("perm=1&user=u", "/uc/ep_Metadata.aspx?P=1")]
         [InlineData("", "/uc/ep_Xdoc.aspx?oid=1&invoice=2")]
-        [InlineData("", "/uc/System.Web.DynamicData.DynamicControl_AjaxJs.aspx")]
+        [InlineData("", "/uc/System.Web.DynamicData.DynamicControl_AjaxJs.aspx?iddok=1&kam=a&kam_id=1&mode=new")]
         public void PageOpens(string session, string url)
         {
             Browser b = new Browser();
