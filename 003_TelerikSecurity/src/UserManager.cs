@@ -5,7 +5,8 @@
  * GetSortedList and cut to a page by GetRange. Role changes first pass a constraint where one
  * applies, then go to the provider, and then mark the current principal's cached role list stale
  * if that principal was affected. Static helpers read the current principal from the HTTP context
- * or the thread, and Default shares one instance built with the default providers.
+ * or the thread, and Default shares one instance built with the default providers. A RolePrincipal's Identity and
+ * IsInRole are called through IPrincipal, as Mono's RolePrincipal does not derive from ClaimsPrincipal.
  */
 using System;
 using System.Collections;
@@ -134,9 +135,9 @@ namespace Telerik.Security
 		public MembershipUser CreateUser(string username, string password, string email, string passwordQuestion, string passwordAnswer, bool isApproved, object providerUserKey, out MembershipCreateStatus status)
 		{
 			MembershipUser user = MembershipProvider.CreateUser(username, password, email, passwordQuestion, passwordAnswer, isApproved, providerUserKey, out status);
-			if (user != null)
+			if (user != null && usersCount >= 0)
 			{
-				// Keeps the cached total in step without asking the provider again.
+				// Keeps a cached total in step without asking the provider again.
 				usersCount++;
 			}
 			return user;
@@ -439,7 +440,7 @@ namespace Telerik.Security
 				{
 					foreach (string username in usernames) 
 					{
-						if (user.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase))
+						if (((IPrincipal)user).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase))
 						{
 							user.SetDirty();
 							break;
@@ -462,7 +463,7 @@ namespace Telerik.Security
 				{
 					foreach (string username in usernames) 
 					{
-						if (user.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase))
+						if (((IPrincipal)user).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase))
 						{
 							user.SetDirty();
 							break;
@@ -481,7 +482,7 @@ namespace Telerik.Security
 			try
 			{
 				RolePrincipal user = GetCurrentUser() as RolePrincipal;
-				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && user.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) 
+				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && ((IPrincipal)user).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) 
 				{
 					user.SetDirty();
 				}
@@ -496,7 +497,7 @@ namespace Telerik.Security
 			try
 			{
 				RolePrincipal user = GetCurrentUser() as RolePrincipal;
-				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && user.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) 
+				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && ((IPrincipal)user).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) 
 				{
 					user.SetDirty();
 				}
@@ -528,7 +529,7 @@ namespace Telerik.Security
 				RolePrincipal user = GetCurrentUser() as RolePrincipal;
 				// IsInRole reads the principal's cached list, which still holds the deleted role
 				// at this point, so membership can still be detected.
-				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && user.IsInRole(roleName)) 
+				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && ((IPrincipal)user).IsInRole(roleName)) 
 				{
 					user.SetDirty();
 				}
@@ -598,7 +599,7 @@ namespace Telerik.Security
 			RolePrincipal user = GetCurrentUser() as RolePrincipal;
 			// For the current user, the principal's own role list is used; it may come from its
 			// cache rather than the provider.
-			if (user != null && user.ProviderName.Equals(RoleProvider.Name) && username.Equals(user.Identity.Name, StringComparison.OrdinalIgnoreCase))
+			if (user != null && user.ProviderName.Equals(RoleProvider.Name) && username.Equals(((IPrincipal)user).Identity.Name, StringComparison.OrdinalIgnoreCase))
 			{
 				roles = user.GetRoles();
 			}
@@ -636,9 +637,9 @@ namespace Telerik.Security
 			RolePrincipal user = GetCurrentUser() as RolePrincipal;
 			// Same shortcut as GetRolesForUser: the current user's membership is read from the
 			// principal.
-			if (user != null && user.ProviderName == RoleProvider.Name && username.Equals(user.Identity.Name, StringComparison.OrdinalIgnoreCase)) 
+			if (user != null && user.ProviderName == RoleProvider.Name && username.Equals(((IPrincipal)user).Identity.Name, StringComparison.OrdinalIgnoreCase)) 
 			{
-				isUserInRole = user.IsInRole(roleName);
+				isUserInRole = ((IPrincipal)user).IsInRole(roleName);
 			}
 			else
 			{
@@ -658,7 +659,7 @@ namespace Telerik.Security
 			try
 			{
 				RolePrincipal user = GetCurrentUser() as RolePrincipal;
-				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && user.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) 
+				if (user != null && user.ProviderName == RoleProvider.Name && user.IsRoleListCached && ((IPrincipal)user).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) 
 				{
 					user.SetDirty();
 				}
@@ -800,7 +801,7 @@ namespace Telerik.Security
         public static bool IsCurrentUserInRole(string roleName, string providerName)
         {
             RolePrincipal user = GetCurrentUser() as RolePrincipal;
-            return user != null && user.ProviderName.Equals(providerName) && user.IsInRole(roleName);
+            return user != null && user.ProviderName.Equals(providerName) && ((IPrincipal)user).IsInRole(roleName);
         }
 
         public static IPrincipal GetCurrentUser()

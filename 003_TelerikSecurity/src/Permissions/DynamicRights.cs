@@ -54,6 +54,7 @@ namespace Telerik.Security.Permissions
             // them. For example, Read and Write merged with CrudRights give Read the value 1,
             // Write 2, and the CrudRights keys 4, 8 and so on.
             this.keys.AddRange(keys);
+            this.names.AddRange(keys);
 
             this.Merge(rights);
         }

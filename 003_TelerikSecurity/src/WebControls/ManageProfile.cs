@@ -97,7 +97,7 @@ namespace Telerik.Security.WebControls
 			// Values are filled in after instantiation, so the controls with property-name IDs
 			// exist when they are looked up.
 			this.SetTemplateControls();
-			// The handlers are wired only if the template has controls with ID Submit or Cancel;
+			// The handlers are wired only if the template has controls with ID submitButton or cancelButton;
 			// without them, saving is left to a caller of SetProfileProperties.
 			if (editContainer.SubmitButton != null)
 				editContainer.SubmitButton.Click += new EventHandler(SubmitButton_Click);
@@ -590,7 +590,7 @@ namespace Telerik.Security.WebControls
 			}
 
 			/// <summary>
-			/// Looked up once by the ID Submit and then cached; a control with that ID must
+			/// Looked up once by the ID submitButton (as the default template names it) and then cached; a control with that ID must
 			/// implement IButtonControl or the cast throws.
 			/// </summary>
 			public IButtonControl SubmitButton
@@ -598,7 +598,7 @@ namespace Telerik.Security.WebControls
 				get
 				{
 					if (submitButton == null)
-						submitButton = (IButtonControl)FindOptionalControl<Control>("Submit");
+						submitButton = (IButtonControl)FindOptionalControl<Control>("submitButton");
 					return submitButton;
 				}
 			}
@@ -608,7 +608,7 @@ namespace Telerik.Security.WebControls
 				get
 				{
 					if (cancelButton == null)
-						cancelButton = (IButtonControl)FindOptionalControl<Control>("Cancel");
+						cancelButton = (IButtonControl)FindOptionalControl<Control>("cancelButton");
 					return cancelButton;
 				}
 			}

@@ -137,7 +137,7 @@ namespace Telerik.Security.WebControls {
                 fieldset.Controls.Add(rolesList);
 
                 if (this.parent != null && this.parent.item != null) {
-                    HtmlGenericControl ul = new HtmlGenericControl("pl");
+                    HtmlGenericControl ul = new HtmlGenericControl("ul");
                     fieldset.Controls.Add(ul);
                     Rights rights = this.parent.item.GetRights();
                     for (int i = 0; i < rights.Keys.Count; i++) {

@@ -121,7 +121,7 @@ namespace Telerik.Security.WebControls {
                 fieldset.Controls.Add(rolesList);
 
                 if (this.parent != null && this.parent.items != null) {
-                    HtmlGenericControl ul = new HtmlGenericControl("pl");
+                    HtmlGenericControl ul = new HtmlGenericControl("ul");
                     fieldset.Controls.Add(ul);
                     IList<ISecured> items = this.parent.items;
                     for (int i = 0; i < items.Count; i++) {
