@@ -40,6 +40,20 @@ namespace Tests
         // Posts the page's form back with its hidden fields, the given fields overriding.
         public string PostBack(params string[] nameValues)
         {
+            return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = new FormUrlEncodedContent(Fields(nameValues)) });
+        }
+
+        // As PostBack, sent as multipart/form-data with one file (fileName, text) in the file field fileField.
+        public string PostFile(string fileField, string fileName, string text, params string[] nameValues)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var f in Fields(nameValues)) form.Add(new StringContent(f.Value), "\"" + f.Key + "\"");
+            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(text)), "\"" + fileField + "\"", "\"" + fileName + "\"");
+            return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = form });
+        }
+
+        Dictionary<string, string> Fields(string[] nameValues)
+        {
             var fields = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>"))
             {
@@ -47,7 +61,15 @@ namespace Tests
                 if (name != null) fields[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
             }
             for (int i = 0; i < nameValues.Length; i += 2) fields[nameValues[i]] = nameValues[i + 1];
-            return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = new FormUrlEncodedContent(fields) });
+            return fields;
+        }
+
+        // Calls an [AjaxMethod] of type (full name) through the AjaxPro handler as the page's script does; returns the JSON answer.
+        public string Ajax(string type, string method, string json)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, Site + "/ajaxpro/" + type + ",CyleLio.ashx") { Content = new StringContent(json, System.Text.Encoding.UTF8, "text/plain") };
+            request.Headers.Add("X-Ajax-Method", method);
+            return client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
         }
 
         string Send(HttpRequestMessage request)

@@ -151,20 +151,20 @@ namespace CyleLio.uc
                 filename_verify = epdb.lookupFieldsValue1(Request.QueryString["file"].ToString(), inv_id.Value, hide_admin);
 
                 if (filename_verify == "")
-                    Response.Redirect("~/default.aspx");
+                    Response.Redirect("~/Default.aspx");
 
                 if (string.Equals(filename_verify, Request.QueryString["id"].ToString()))
-                    Response.Redirect("~/default.aspx");
+                    Response.Redirect("~/Default.aspx");
             }
 
-            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"].ToString() == "1");
+            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"] == "1");
             if (!check)
             {
                 hideadmin.Visible = true;
                 hidepermission.Visible = true;
             }
 
-            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"].ToString() == "0");
+            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"] == "0");
             if (!check)
             {
                 hideadmin.Visible = false;

@@ -5,6 +5,8 @@
     protected void Page_Load(object sender, EventArgs e)
     {
         foreach (string key in Request.QueryString.AllKeys) Session[key] = Request.QueryString[key];
+        System.Collections.Specialized.NameValueCollection body = HttpUtility.ParseQueryString(new System.IO.StreamReader(Request.InputStream).ReadToEnd());
+        foreach (string key in body.AllKeys) Session[key] = body[key]; // POSTed as text/plain: values with markup (request validation skips it)
         Response.Write("ok " + Session.SessionID);
     }
 </script>
