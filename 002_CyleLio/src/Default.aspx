@@ -78,5 +78,6 @@
     </div>
     <div id="legal" runat="server"><a id="priv" runat="server">Privacy</a> <a id="term" runat="server">Terms</a></div>
     </form>
+    <script type="text/javascript">setInterval(function () { EpxVar.refrSession(function () { }); }, 300000);</script>
 </body>
 </html>

@@ -15,14 +15,14 @@ namespace CyleLio
         {
             if (Request.QueryString["id"] != null)
             {
-                if (Request.QueryString["filesearch"].ToString() != "")
+                if (Request.QueryString["filesearch"] != null && Request.QueryString["filesearch"].ToString() != "")
                 {
                     Response.Redirect("~/Download.aspx?id=" + Request.QueryString["id"].ToString());
                 }
             }
 
             string[] search = Request.Headers.GetValues("User-Agent");
-            bool mobile = search != null && search[0] == "Mobile";
+            bool mobile = search != null && search[0].Contains("Mobile");
 
             if (mobile == false)
             {

@@ -52,6 +52,15 @@ namespace Tests
             return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = form });
         }
 
+        // As PostFile, with several files: (file field, file name, bytes).
+        public string PostFiles((string field, string name, byte[] data)[] files, params string[] nameValues)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var f in Fields(nameValues)) form.Add(new StringContent(f.Value), "\"" + f.Key + "\"");
+            foreach (var f in files) form.Add(new ByteArrayContent(f.data), "\"" + f.field + "\"", "\"" + f.name + "\"");
+            return Send(new HttpRequestMessage(HttpMethod.Post, Url) { Content = form });
+        }
+
         Dictionary<string, string> Fields(string[] nameValues)
         {
             var fields = new Dictionary<string, string>();

@@ -267,7 +267,7 @@ namespace CyleLio.uc
             Session["EPX_UNAME"] = null;
             Session["EPX_VIEW"] = "0";
             Response.BufferOutput = true;
-            Response.Redirect("default.aspx", true);
+            Response.Redirect("Default.aspx", true);
         }
         protected void Default_Login_LoggingOut(object sender, LoginCancelEventArgs e)
         {
