@@ -105,6 +105,10 @@ namespace CyleLio.uc
             }
 
             ds = (DataSet)epx.getTable("Usuario", "TipNoTip", "UserID = '" + (sUsuario ?? "").Replace("'", "''") + "'", "").retData;
+            if (ds == null)
+            {
+                Response.Redirect("~/Login.aspx");
+            }
             if (ds != null)
             {
                 if (ds.Tables["Usuario"].Rows.Count <= 0)
@@ -199,6 +203,10 @@ namespace CyleLio.uc
                     catch (Exception)
                     {
                     }
+                }
+                else
+                {
+                    Directory.Delete(Server.MapPath("~/CtrlPlikos/uc/" + sDZd), true);
                 }
             }
             else
