@@ -15,6 +15,15 @@ namespace Telerik.DataAccess.AspnetProviders
 
         public override string ApplicationName { get; set; }
 
+        // The roles the host's store already holds: the provider's "roles" attribute, comma-separated.
+        public override void Initialize(string name, System.Collections.Specialized.NameValueCollection config)
+        {
+            foreach (string role in (config["roles"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                roles[role.Trim()] = new List<string>();
+            config.Remove("roles");
+            base.Initialize(name, config);
+        }
+
         public override void CreateRole(string roleName)
         {
             lock (roles)

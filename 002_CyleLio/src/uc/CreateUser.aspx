@@ -4,7 +4,7 @@
 <head runat="server"><title>Create user</title></head>
 <body>
 <form id="form1" runat="server">
-<uc:CreateUserCom ID="CreateUserCom1" runat="server" />
+<uc:CreateUserCom ID="CreateUserCom1" runat="server" DefaultRoles="Users, Uploaders" />
 </form>
 </body>
 </html>
