@@ -474,6 +474,8 @@ public partial class EpxDB
                     ret.DESCRIPTION = dsTree.Tables[0].Rows[0][1].ToString();
                     ret.COMMENT = dsTree.Tables[0].Rows[0][2].ToString();
                     ret.TAGS = dsTree.Tables[0].Rows[0][3].ToString();
+                    ret.CREATED_BY = dsTree.Tables[0].Rows[0][4].ToString();
+                    ret.CREATED_DATE = dsTree.Tables[0].Rows[0][5].ToString();
 
                     dsTree.Dispose();
                     adt.Dispose();
@@ -490,9 +492,6 @@ public partial class EpxDB
 
                 if (Convert.ToInt32(dsTree1.Tables["ENOTA"].Rows.Count) > 0)
                 {
-                    ret.CREATED_BY = dsTree1.Tables[0].Rows[0][0].ToString();
-                    ret.CREATED_DATE = dsTree1.Tables[0].Rows[0][1].ToString();
-
                     dsTree1.Dispose();
                     adt.Dispose();
                     command.Dispose();

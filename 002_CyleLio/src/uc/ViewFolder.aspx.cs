@@ -40,7 +40,7 @@ namespace CyleLio.uc
         {
             if (HttpContext.Current.Session["epMail"] == null)
             {
-                Response.Redirect("Default.aspx");
+                Response.Redirect("~/Default.aspx");
             }
             if (Request.QueryString["mail"] != null)
             {

@@ -177,7 +177,7 @@ namespace CyleLio.uc
                         fw_value = Session["tkadminAdvanced"].ToString();
                     }
 
-                    row = myData.Tables["ssb_images"].Rows[0];
+                    row = myData.Tables[0].Rows[0];
                     if (row["javno"].ToString() == "1" ||
                         row["fw"].ToString() == fw_value ||
                         row["skupno"].ToString() == "1" ||

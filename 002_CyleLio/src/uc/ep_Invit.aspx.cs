@@ -204,7 +204,7 @@ namespace CyleLio.uc
 
             String dID;
 
-            dID = GridView1.DataKeys[0].Value.ToString();
+            dID = GridView1.DataKeys[((GridViewRow)((System.Web.UI.Control)e.CommandSource).NamingContainer).RowIndex].Value.ToString();
 
             if (ConfigurationManager.AppSettings["IsDemoData"].ToString() != "Yes")
             {
