@@ -24,6 +24,8 @@ namespace CyleLio.uc
 
 
             dataBoundItem = (DataRowView)e.Node.DataItem;
+            // the tree's queries select none of the look columns: one they don't select reads as empty
+            foreach (string c in new[] { "Caption", "CaptionLength", "Icon", "Button", "ID_AREA", "LevelNodes", "TreeType", "TypeFolder" }) if (!dataBoundItem.Row.Table.Columns.Contains(c)) dataBoundItem.Row.Table.Columns.Add(c);
             node = (RadTreeNode)e.Node;
 
             SetCssClass(node, "TreeNode");

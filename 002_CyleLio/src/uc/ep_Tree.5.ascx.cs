@@ -202,6 +202,8 @@ namespace CyleLio.uc {
         ShekIsp:
 
             string ispVol = status;
+            status = ((EpxDB.getData)defDoc(dbConn, kateri, "1669")).retMsg;
+            if (!"".Equals(status) && status != null) { cmdResult = "Not posible to delete folder with document! " + status; goto MakeExit; }
 
 
 
@@ -313,7 +315,7 @@ namespace CyleLio.uc {
                         eC.emailMsg = "Dear user, delete object: " + Request.Cookies["ime"].Value;
                         eC.contentInfo = "DeleteObject";
                         eC.eventKey = "DeleteFolder";
-                        eC.makeMyEmailNotification(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString(), Session[acDef.SESSIONDBConn].ToString(), kateri, "None", "1669", this.Page, "");
+                        eC.makeMyEmailNotification(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString(), dbConn, kateri, "None", "1669", this.Page, "");
                     }
                 }
 
@@ -422,8 +424,8 @@ namespace CyleLio.uc {
                 cmdResult = "Nothing in can!"; goto MakeExit;
             }
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatki where pformid=@pformid",
-                    "pformid", status)).retMsg;
+            db.querySql(dbConn, "delete from podatki where pformid=@pformid",
+                    "pformid", status);
 
             status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatkitemp where pformid=@pformid",
                 "pformid", status)).retMsg;

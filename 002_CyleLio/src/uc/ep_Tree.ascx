@@ -28,11 +28,12 @@ function loadViewer(det, inNewTab) {
             OnSelectedIndexChanged="Tree_Grid_SelectedIndexChanged" OnPreRender="Tree_Grid_PreRender">
             <MasterTableView>
                 <Columns>
-                    <telerik:GridButtonColumn UniqueName="OpenEnabled" ImageUrl="~/images/files/unknown.gif" CommandName="Select" Text="Open" />
+                    <telerik:GridButtonColumn UniqueName="OpenEnabled" HeaderText="" ImageUrl="~/images/files/unknown.gif" CommandName="Select" Text="Open" />
                     <telerik:GridBoundColumn DataField="NAZIV" HeaderText="Name" />
                     <telerik:GridBoundColumn DataField="MODIFIED" HeaderText="Modified" />
                     <telerik:GridBoundColumn DataField="TREE_DOX_ID" HeaderText="ID" Visible="false" />
                     <telerik:GridBoundColumn DataField="det" UniqueName="det" HeaderText="det" Visible="false" />
+                    <telerik:GridBoundColumn DataField="created_by" HeaderText="Owner" Visible="false" />
                 </Columns>
             </MasterTableView>
         </telerik:RadGrid>

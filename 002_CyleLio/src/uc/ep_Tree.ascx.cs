@@ -48,6 +48,7 @@ namespace CyleLio.uc
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            AjaxPro.Utility.RegisterTypeForAjax(typeof(ep_Tree));
             treemenu.Visible = true;
             if (Request.QueryString["appmenu"] == "yes")
             {
