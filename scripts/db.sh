@@ -12,7 +12,8 @@ db_port() { (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null; }
 db_sysdba() { ( . /etc/firebird/3.0/SYSDBA.password; export ISC_USER ISC_PASSWORD; isql-fb -q -b "$@" ); }
 
 db_start() {
-  if ! db_port 3050 && ! pgrep -u firebird -x -r D,R,S fbguard >/dev/null; then
+  if ! db_port 3050; then
+    pkill -x fbguard; pkill -x firebird; sleep 0.5
     mkdir -p /run/firebird3.0 && chown firebird:firebird /run/firebird3.0
     su firebird -s /bin/sh -c '/usr/sbin/fbguard -daemon -forever'
   fi
@@ -20,7 +21,7 @@ db_start() {
     (mysqld_safe --user=mysql --bind-address=127.0.0.1 >/dev/null 2>&1 &)
   fi
   local i
-  for i in $(seq 60); do db_port 3050 && mariadb-admin ping >/dev/null 2>&1 && return 0; sleep 0.5; done
+  for i in $(seq 120); do db_port 3050 && mariadb-admin ping >/dev/null 2>&1 && return 0; sleep 0.5; done
   echo "db_start: Firebird or MariaDB did not answer" >&2; return 1
 }
 
