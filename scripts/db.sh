@@ -13,7 +13,7 @@ db_sysdba() { ( . /etc/firebird/3.0/SYSDBA.password; export ISC_USER ISC_PASSWOR
 
 db_start() {
   if ! db_port 3050; then
-    pkill -x fbguard; pkill -x firebird; sleep 0.5
+    pkill -x fbguard || true; pkill -x firebird || true; sleep 0.5
     mkdir -p /run/firebird3.0 && chown firebird:firebird /run/firebird3.0
     su firebird -s /bin/sh -c '/usr/sbin/fbguard -daemon -forever'
   fi
