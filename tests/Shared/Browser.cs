@@ -6,6 +6,9 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 
+// One site serves every test, and some tests restart its application (web.config, files in the web root): one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     // Talks to the running site (scripts/start.sh) as a browser does: keeps cookies, posts forms back.
