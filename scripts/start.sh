@@ -40,7 +40,9 @@ for app in /:002_CyleLio/src /DeepZoomView:001_DeepZoomViewWeb/src /security:003
   [ -f "${app#*:}/web.config" ] && APPS="$APPS${APPS:+,}${app%%:*}:$ROOT/${app#*:}"
 done
 mkdir -p "$RUN/tmp"
-TMPDIR="$RUN/tmp" setsid nohup fastcgi-mono-server4 /applications="$APPS" /socket=tcp:127.0.0.1:$FCGI_PORT \
+# No file watching: Mono 6.8's server can crash while it unloads an application that a changed file restarts
+# (setup.aspx writes web.config); the start script's restart serves new builds.
+MONO_MANAGED_WATCHER=disabled TMPDIR="$RUN/tmp" setsid nohup fastcgi-mono-server4 /applications="$APPS" /socket=tcp:127.0.0.1:$FCGI_PORT \
   /logfile="$RUN/fastcgi.log" /loglevels=Error,Warning >"$RUN/fastcgi.out" 2>&1 < /dev/null &
 echo $! > "$RUN/fastcgi.pid"
 
