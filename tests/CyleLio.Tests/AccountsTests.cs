@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using FirebirdSql.Data.FirebirdClient;
 using Xunit;
 
 namespace Tests
@@ -15,17 +14,6 @@ namespace Tests
     {
         const string L = "DocLogi$Login1$", W = "CreateUserCom1$CreateUserWizard1$ctl02$";
         readonly string name = "ac" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-        static string Scalar(string sql, string value)
-        {
-            using (FbConnection c = new FbConnection(System.Configuration.ConfigurationManager.ConnectionStrings["EpxDB"].ConnectionString))
-            using (FbCommand cmd = new FbCommand(sql, c))
-            {
-                cmd.Parameters.AddWithValue("@v", value);
-                c.Open();
-                return Convert.ToString(cmd.ExecuteScalar());
-            }
-        }
 
         static Browser Register(string user, string password, string email)
         {
@@ -90,8 +78,8 @@ namespace Tests
 
                 Browser b = Register(name, "pw-one", email);
                 Assert.Contains("Your account has been successfully created.", b.Html);
-                Assert.Equal("pw-one", Scalar("SELECT PW1 FROM \"User\" WHERE NAME1 = @v", name));
-                string key = Scalar("SELECT KEY1 FROM \"User\" WHERE NAME1 = @v", name);
+                Assert.Equal("pw-one", DataTests.Scalar("SELECT PW1 FROM \"User\" WHERE NAME1 = @v", "v", name));
+                string key = DataTests.Scalar("SELECT KEY1 FROM \"User\" WHERE NAME1 = @v", "v", name);
                 string mail = Directory.GetFiles(MembershipTests.MailFolder, "*.eml").Select(File.ReadAllText)
                     .Where(m => m.Contains("\r\nTo: " + email + "\r\n"))
                     .Select(m => Encoding.UTF8.GetString(Convert.FromBase64String(m.Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None)[1])))
@@ -100,7 +88,7 @@ namespace Tests
                 Assert.Contains("Password : pw-one", mail);
                 Assert.Equal("Users,Uploaders", roles.Get("/test/SetRoles.aspx?user=" + name).Trim());
                 // its insert into users names 5 columns for 3 values: no row
-                Assert.Equal("0", Scalar("SELECT COUNT(*) FROM users WHERE email = @v OR userid = @v", email));
+                Assert.Equal("0", DataTests.Scalar("SELECT COUNT(*) FROM users WHERE email = @v OR userid = @v", "v", email));
             }
             finally { DataTests.Exec("DELETE FROM \"User\" WHERE NAME1 = @n", "n", name); }
         }
@@ -117,7 +105,7 @@ namespace Tests
             {
                 DataTests.Exec("INSERT INTO \"User\" (NAME1, PW1, EMAIL1) VALUES (@n, 'pw-one', 'ac@x.local')", "n", name);
                 Assert.Contains("Please enter a different user name.", Register(name, "pw-two", name + "@cylelio.local").Html);
-                Assert.Equal("1", Scalar("SELECT COUNT(*) FROM \"User\" WHERE NAME1 = @v", name));
+                Assert.Equal("1", DataTests.Scalar("SELECT COUNT(*) FROM \"User\" WHERE NAME1 = @v", "v", name));
             }
             finally { DataTests.Exec("DELETE FROM \"User\" WHERE NAME1 = @n", "n", name); }
         }

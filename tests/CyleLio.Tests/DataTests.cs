@@ -14,14 +14,20 @@ namespace Tests
         readonly string id = Guid.NewGuid().ToString("N").Substring(0, 12);
         readonly EpxDB db = new EpxDB();
 
-        public static void Exec(string sql, params string[] pairs)
+        public static void Exec(string sql, params object[] pairs)
+        {
+            Scalar(sql, pairs);
+        }
+
+        // Runs sql with the @name parameters of pairs (name, value, ...) on the test database; its first cell as text.
+        public static string Scalar(string sql, params object[] pairs)
         {
             using (FbConnection c = new FbConnection(Conn))
             using (FbCommand cmd = new FbCommand(sql, c))
             {
                 for (int i = 0; i < pairs.Length; i += 2) cmd.Parameters.AddWithValue("@" + pairs[i], pairs[i + 1]);
                 c.Open();
-                cmd.ExecuteNonQuery();
+                return Convert.ToString(cmd.ExecuteScalar());
             }
         }
 

@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.DataTests;
 
 namespace Tests
 {
@@ -26,7 +27,6 @@ namespace Tests
 
         public TreeTests() { http = new HttpClient(new HttpClientHandler { CookieContainer = cookies }); }
 
-        static void Exec(string sql, params string[] pairs) { DataTests.Exec(sql, pairs); }
 
         // each test's rows carry its id: removed after it
         public void Dispose()

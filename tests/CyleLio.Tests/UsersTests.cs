@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Net.Http;
-using FirebirdSql.Data.FirebirdClient;
 using Xunit;
+using static Tests.DataTests;
 
 namespace Tests
 {
@@ -15,17 +14,6 @@ namespace Tests
         const string T = "CyleLio.uc.ep_Users";
         readonly string id = "u9" + Guid.NewGuid().ToString("N").Substring(0, 10);
         readonly int n = new Random().Next(100000000, 999999999);
-
-        static string Scalar(string sql, params string[] pairs)
-        {
-            using (FbConnection c = new FbConnection(ConfigurationManager.ConnectionStrings["EpxDB"].ConnectionString))
-            using (FbCommand cmd = new FbCommand(sql, c))
-            {
-                for (int i = 0; i < pairs.Length; i += 2) cmd.Parameters.AddWithValue("@" + pairs[i], pairs[i + 1]);
-                c.Open();
-                return Convert.ToString(cmd.ExecuteScalar());
-            }
-        }
 
         // signs in through the site's own Login control with a row of table "User" (removed again by the caller)
         static Browser SignIn(string user, string pw)

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using FirebirdSql.Data.FirebirdClient;
 using MySqlConnector;
 using Xunit;
 
@@ -21,17 +20,6 @@ namespace Tests
         const string Invit = "Server=127.0.0.1;Database=prirotec_plik;User ID=cylelio;Password=cyl3lio";
         readonly string id = Guid.NewGuid().ToString("N").Substring(0, 10);
         readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
-
-        static void Fb(string sql, params object[] pairs)
-        {
-            using (FbConnection c = new FbConnection(System.Configuration.ConfigurationManager.ConnectionStrings["EpxDB"].ConnectionString))
-            using (FbCommand cmd = new FbCommand(sql, c))
-            {
-                for (int i = 0; i < pairs.Length; i += 2) cmd.Parameters.AddWithValue("@" + pairs[i], pairs[i + 1]);
-                c.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
 
         static string My(string sql, params string[] pairs)
         {
@@ -48,7 +36,7 @@ namespace Tests
         {
             MemoryStream ms = new MemoryStream();
             new Bitmap(40, 20).Save(ms, ImageFormat.Jpeg);
-            Fb("INSERT INTO " + table + " (id, fw, javno, slika, sirina, visina) VALUES (@a, @f, @j, @s, 40, 20)", "a", key, "f", fw, "j", javno, "s", ms.ToArray());
+            DataTests.Exec("INSERT INTO " + table + " (id, fw, javno, slika, sirina, visina) VALUES (@a, @f, @j, @s, 40, 20)", "a", key, "f", fw, "j", javno, "s", ms.ToArray());
         }
 
         HttpResponseMessage Get(string path) { return http.GetAsync(Browser.Site + path).Result; }
@@ -89,9 +77,9 @@ namespace Tests
             {
                 AddImage("ssb_images", "o" + id, "fw" + id, "0");
                 AddImage("ssb_images", "p" + id, "other", "1");
-                Fb("INSERT INTO documents_static (id, fw, javno, skupno, vsebina) VALUES (@a, 'other', '0', '1', 'shared text')", "a", "s" + id);
-                Fb("INSERT INTO documents_static (id, fw, javno, skupno, vsebina) VALUES (@a, 'other', '0', '0', 'closed text')", "a", "c" + id);
-                Fb("INSERT INTO documents (id, fw, javno, skupno, fname, velikost, data) VALUES (@a, 'other', '0', '0', 'f.txt', 5, @d)", "a", "d" + id, "d", Encoding.ASCII.GetBytes("hello"));
+                DataTests.Exec("INSERT INTO documents_static (id, fw, javno, skupno, vsebina) VALUES (@a, 'other', '0', '1', 'shared text')", "a", "s" + id);
+                DataTests.Exec("INSERT INTO documents_static (id, fw, javno, skupno, vsebina) VALUES (@a, 'other', '0', '0', 'closed text')", "a", "c" + id);
+                DataTests.Exec("INSERT INTO documents (id, fw, javno, skupno, fname, velikost, data) VALUES (@a, 'other', '0', '0', 'f.txt', 5, @d)", "a", "d" + id, "d", Encoding.ASCII.GetBytes("hello"));
 
                 Assert.EndsWith("/uc/Login.aspx", View("i=o" + id + "&n=a.jpg").RequestMessage.RequestUri.AbsolutePath);
                 Get("/test/SetSession.aspx?odprt_plan=1&administrator=false&tkadminAdvanced=fw" + id);
@@ -115,9 +103,9 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM ssb_images WHERE id IN (@a, @b)", "a", "o" + id, "b", "p" + id);
-                Fb("DELETE FROM documents_static WHERE id IN (@a, @b)", "a", "s" + id, "b", "c" + id);
-                Fb("DELETE FROM documents WHERE id = @a", "a", "d" + id);
+                DataTests.Exec("DELETE FROM ssb_images WHERE id IN (@a, @b)", "a", "o" + id, "b", "p" + id);
+                DataTests.Exec("DELETE FROM documents_static WHERE id IN (@a, @b)", "a", "s" + id, "b", "c" + id);
+                DataTests.Exec("DELETE FROM documents WHERE id = @a", "a", "d" + id);
             }
         }
 
@@ -140,8 +128,8 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM ssb_images WHERE id = @a", "a", "v" + id);
-                Fb("DELETE FROM ssb_images_arhiv WHERE id = @a", "a", "v" + id);
+                DataTests.Exec("DELETE FROM ssb_images WHERE id = @a", "a", "v" + id);
+                DataTests.Exec("DELETE FROM ssb_images_arhiv WHERE id = @a", "a", "v" + id);
             }
         }
 
@@ -151,7 +139,7 @@ namespace Tests
         {
             try
             {
-                Fb("INSERT INTO documents (id, fw, fname, velikost, data, opis) VALUES (@a, 'fw" + id + "', 'f.txt', 5, @d, '<p>about</p>')", "a", "x" + id, "d", Encoding.ASCII.GetBytes("hello"));
+                DataTests.Exec("INSERT INTO documents (id, fw, fname, velikost, data, opis) VALUES (@a, 'fw" + id + "', 'f.txt', 5, @d, '<p>about</p>')", "a", "x" + id, "d", Encoding.ASCII.GetBytes("hello"));
                 Get("/test/SetSession.aspx?odprt_plan=1&administrator=false&tkadminAdvanced=fw" + id + "&tkabsid=x" + id);
                 Assert.StartsWith("<html><body><p>about</p>", Text(View("x=info")));
                 Assert.StartsWith("<html><head></head><body onload=\"window.print();\"><div><p>about</p>", Text(View("x=print")));
@@ -171,7 +159,7 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM documents WHERE id = @a", "a", "x" + id);
+                DataTests.Exec("DELETE FROM documents WHERE id = @a", "a", "x" + id);
             }
         }
 
@@ -181,7 +169,7 @@ namespace Tests
         {
             try
             {
-                Fb("INSERT INTO imena (id1, fname) VALUES (@a, 'pic.jpg')", "a", "n" + id);
+                DataTests.Exec("INSERT INTO imena (id1, fname) VALUES (@a, 'pic.jpg')", "a", "n" + id);
                 Get("/test/SetSession.aspx?odprt_plan=1");
                 Assert.Contains("refreshContent: function (kateri, callback)", Text(Get("/uc/ViewImage.aspx")));
                 foreach (string[] c in new[] { new[] { "n" + id, "pic.jpg" }, new[] { "none", "" } })
@@ -194,7 +182,7 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM imena WHERE id1 = @a", "a", "n" + id);
+                DataTests.Exec("DELETE FROM imena WHERE id1 = @a", "a", "n" + id);
             }
         }
 
@@ -211,11 +199,11 @@ namespace Tests
         {
             try
             {
-                Fb("INSERT INTO RDB$SEC_STRINGS (RDB$SEC_STRING) VALUES (@a)", "a", "i" + id + ":<ASPRPADV><docnon>");
-                Fb("INSERT INTO PKC (PK, LAST_NAME, EMAIL, PARLANG) VALUES (@a, @b, @c, @d)", "a", id, "b", "bob" + id, "c", "bob@" + id, "d", "dia" + id);
-                Fb("INSERT INTO PKC (PK, LAST_NAME, PERMIS) VALUES (@a, @b, @c)", "a", id, "b", "dia" + id, "c", "perm" + id);
-                Fb("INSERT INTO PKC (PK, LAST_NAME, EMAIL, ISFIXED, LEVELR) VALUES (@a, @b, @c, 'PRIVATE', @d)", "a", id, "b", "dan" + id, "c", "dan@" + id, "d", "ann@" + id);
-                Fb("INSERT INTO ENOTA (ENOTA, LAST_NAME) VALUES (@a, @b)", "a", "i" + id, "b", "bob" + id);
+                DataTests.Exec("INSERT INTO RDB$SEC_STRINGS (RDB$SEC_STRING) VALUES (@a)", "a", "i" + id + ":<ASPRPADV><docnon>");
+                DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, EMAIL, PARLANG) VALUES (@a, @b, @c, @d)", "a", id, "b", "bob" + id, "c", "bob@" + id, "d", "dia" + id);
+                DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, PERMIS) VALUES (@a, @b, @c)", "a", id, "b", "dia" + id, "c", "perm" + id);
+                DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, EMAIL, ISFIXED, LEVELR) VALUES (@a, @b, @c, 'PRIVATE', @d)", "a", id, "b", "dan" + id, "c", "dan@" + id, "d", "ann@" + id);
+                DataTests.Exec("INSERT INTO ENOTA (ENOTA, LAST_NAME) VALUES (@a, @b)", "a", "i" + id, "b", "bob" + id);
                 Browser b = new Browser();
                 b.Get("/test/SetSession.aspx?" + string.Format(session, id));
                 b.Get("/uc/ep_ChatR.aspx?invid=i" + id + (user == "" ? "" : "&user=" + string.Format(user, id)));
@@ -223,9 +211,9 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM PKC WHERE PK = @a", "a", id);
-                Fb("DELETE FROM ENOTA WHERE ENOTA = @a", "a", "i" + id);
-                Fb("DELETE FROM RDB$SEC_STRINGS WHERE RDB$SEC_STRING STARTING @a", "a", "i" + id + ":");
+                DataTests.Exec("DELETE FROM PKC WHERE PK = @a", "a", id);
+                DataTests.Exec("DELETE FROM ENOTA WHERE ENOTA = @a", "a", "i" + id);
+                DataTests.Exec("DELETE FROM RDB$SEC_STRINGS WHERE RDB$SEC_STRING STARTING @a", "a", "i" + id + ":");
             }
         }
 
@@ -242,7 +230,7 @@ namespace Tests
             int cod = new Random().Next(100000, 999999999);
             try
             {
-                Fb("INSERT INTO CalbeLorDocset (dbser, dbcod) VALUES ('documents', " + cod + ")");
+                DataTests.Exec("INSERT INTO CalbeLorDocset (dbser, dbcod) VALUES ('documents', " + cod + ")");
                 Browser b = new Browser();
                 b.Get("/test/SetSession.aspx?connstring=");
                 b.Get("/uc/ep_Doc.aspx?" + string.Format(query, cod));
@@ -250,7 +238,7 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM CalbeLorDocset WHERE dbcod = " + cod);
+                DataTests.Exec("DELETE FROM CalbeLorDocset WHERE dbcod = " + cod);
             }
         }
 
@@ -341,8 +329,8 @@ namespace Tests
         {
             try
             {
-                Fb("INSERT INTO TREE (PK, PARENT, DESCRIPTION, COMMENT, TAGS, CREATED_BY, CREATED_DATE) VALUES (@a, 'f', 'd1', 'c1', 't1', @u, '2024-05-06 07:08:09')", "a", "m" + id, "u", "u" + id);
-                Fb("INSERT INTO TREE (PK, PARENT, DESCRIPTION, CREATED_BY) VALUES (@a, 'f', 'd2', 'someone')", "a", "n" + id);
+                DataTests.Exec("INSERT INTO TREE (PK, PARENT, DESCRIPTION, COMMENT, TAGS, CREATED_BY, CREATED_DATE) VALUES (@a, 'f', 'd1', 'c1', 't1', @u, '2024-05-06 07:08:09')", "a", "m" + id, "u", "u" + id);
+                DataTests.Exec("INSERT INTO TREE (PK, PARENT, DESCRIPTION, CREATED_BY) VALUES (@a, 'f', 'd2', 'someone')", "a", "n" + id);
                 Browser b = new Browser();
                 b.Get("/test/SetSession.aspx?perm=1&user=u" + id);
                 b.Get("/uc/ep_Metadata.aspx?P=m" + id);
@@ -362,7 +350,7 @@ namespace Tests
             }
             finally
             {
-                Fb("DELETE FROM TREE WHERE PK IN (@a, @b)", "a", "m" + id, "b", "n" + id);
+                DataTests.Exec("DELETE FROM TREE WHERE PK IN (@a, @b)", "a", "m" + id, "b", "n" + id);
             }
         }
 
