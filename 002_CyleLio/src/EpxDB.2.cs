@@ -88,7 +88,8 @@ public partial class EpxDB
 public static class EpxDBData
 {
     // getData(table, fields, condition[, order]): SELECT; a condition that starts with "where" is used as given.
-    // getData(procedure "sp_..." or any, mode, "@a=1, @b=2" or "1,2"): SELECT * FROM procedure(mode, values...).
+    // getData(procedure "sp_..." or any, mode, "@a=1, @b=2" or "1,2"): SELECT * FROM procedure(mode, values...);
+    // the values are written as in literal SQL ('' for a quote) and bound as the text they stand for.
     // getData(x, "select ..." or flag, "select ..."/" where ..."/flag): the given SQL.
     // getData(cfg template "...{0}...", b, c, d): the template filled with b, c, d.
     public static EpxDB.getData getData(this EpxDB db, string a, string b, string c = "", string d = "", CheckBoxList cbopt = null)
@@ -112,7 +113,7 @@ public static class EpxDBData
             for (int i = 0; i < values.Count; i++)
             {
                 pairs.Add("p" + i);
-                pairs.Add(Regex.Replace(values[i], @"^\s*@\w+=", ""));
+                pairs.Add(Regex.Replace(values[i], @"^\s*@\w+=", "").Replace("''", "'"));
             }
 
             sql = "SELECT * FROM " + a + "(@p" + string.Join(", @p", Enumerable.Range(0, values.Count)) + ")";

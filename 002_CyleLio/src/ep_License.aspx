@@ -6,7 +6,7 @@
     <form id="form1" runat="server">
     <div id="SETUPTABLE" runat="server">
         <asp:Label ID="Label1" runat="server" /><br />
-        <asp:TextBox ID="reg_code" runat="server" TextMode="MultiLine" /><br />
+        Registration code <asp:TextBox ID="reg_code" runat="server" TextMode="MultiLine" /><br />
         <asp:Label ID="Label2" runat="server" /><br />
         <asp:Button ID="Button1" runat="server" OnClick="Button1_Click" />
         <asp:Button ID="Button2" runat="server" Text="Renew" OnClick="Button2_Click" />

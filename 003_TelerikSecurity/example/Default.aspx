@@ -27,7 +27,7 @@
       <asp:LinkButton ID="cmdManageRoles" runat="server" CommandName="ManageRoles" Text="Manage roles" />
       <host:AlphabetLinks ID="alphabet" runat="server" />
       <asp:Repeater ID="rolesRepeater" runat="server" />
-      <asp:TextBox ID="RoleName" runat="server" />
+      New role <asp:TextBox ID="RoleName" runat="server" />
       <asp:Button ID="cmdCreateRole" runat="server" CommandName="CreateRole" Text="Create role" />
     </LayoutTemplate>
   </sec:UsersCommands>

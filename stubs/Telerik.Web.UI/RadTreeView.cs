@@ -250,7 +250,7 @@ namespace Telerik.Web.UI
                     writer.Write("<span class=\"toggle\" onclick=\"var u=this.parentNode.lastChild;u.style.display=u.style.display=='none'?'':'none';\">" + (n.Expanded ? "-" : "+") + "</span>");
                 if (CheckBoxes)
                     writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "\" value=\"" + n.Path + "\"" + (n.Checked ? " checked=\"checked\"" : "") + (enabled ? "" : " disabled=\"disabled\"") + " />");
-                if (n.ImageUrl != "") writer.Write("<img src=\"" + HttpUtility.HtmlAttributeEncode(ResolveUrl(n.ImageUrl)) + "\" alt=\"\" />");
+                if (n.ImageUrl != "") writer.Write("<img src=\"" + HttpUtility.HtmlAttributeEncode(n.ImageUrl) + "\" alt=\"\" />");
                 if (n.ContextMenuID != "") n.Attributes["data-contextmenu"] = n.ContextMenuID;
                 n.Attributes["data-value"] = n.Value;
                 n.RenderBeginTag(writer);

@@ -4,13 +4,13 @@
     <WizardSteps>
         <asp:CreateUserWizardStep ID="CreateUserWizardStep1" runat="server">
             <ContentTemplate>
-                <asp:TextBox ID="UserName" runat="server" />
-                <asp:TextBox ID="Password" runat="server" TextMode="Password" />
-                <asp:TextBox ID="Email" runat="server" />
-                <asp:TextBox ID="FirstName" runat="server" />
-                <asp:TextBox ID="LastName" runat="server" />
-                <asp:CheckBox ID="chkDemoMode" runat="server" Text="Demo" />
-                <asp:TextBox ID="activation_text" runat="server" />
+                User name <asp:TextBox ID="UserName" runat="server" /><br />
+                Password <asp:TextBox ID="Password" runat="server" TextMode="Password" /><br />
+                E-mail <asp:TextBox ID="Email" runat="server" /><br />
+                First name <asp:TextBox ID="FirstName" runat="server" /><br />
+                Last name <asp:TextBox ID="LastName" runat="server" /><br />
+                <asp:CheckBox ID="chkDemoMode" runat="server" Text="Demo" /><br />
+                Activation code <asp:TextBox ID="activation_text" runat="server" /><br />
                 <asp:Literal ID="ErrorMessage" runat="server" />
             </ContentTemplate>
         </asp:CreateUserWizardStep>

@@ -2,8 +2,8 @@
 <asp:Label ID="Label1" runat="server" />
 <asp:Login ID="Login1" runat="server" OnLoggedIn="Login1_LoggedIn" OnLoginError="Login1_LoginError">
     <LayoutTemplate>
-        <asp:TextBox ID="UserName" runat="server" />
-        <asp:TextBox ID="Password" runat="server" TextMode="Password" />
+        User name <asp:TextBox ID="UserName" runat="server" />
+        Password <asp:TextBox ID="Password" runat="server" TextMode="Password" />
         <asp:Button ID="LoginButton" runat="server" CommandName="Login" Text="Login" />
         <input type="button" id="btnlogin" runat="server" value="login" />
         <asp:Button ID="CancelButton" runat="server" Text="Cancel" />

@@ -49,7 +49,7 @@ namespace CyleLio.uc
             {
                 EpxDB db = new EpxDB();
                 DataSet ds = db.getTable("bp_Login_Return", "ret;retMsg", "'" + Request.QueryString["l"].ToString().Replace("'", "''") + "'", "").retData;
-                if (ds == null || ds.Tables[0].Rows[0][0].ToString() == "-99")
+                if (ds.Tables[0].Rows[0][0].ToString() == "-99")
                 {
                     Label1.Text = "Podales nieprawidlowe dane logowania !";
                 }

@@ -52,7 +52,7 @@ namespace CyleLio.uc
 
             EpxDB epDB = new EpxDB();
             pk = epDB.setMetadata(pk, fk, descr, comment, tags);
-            if (pk != "ERROR") {
+            if (pk != "ERR: setMetadata ") {
               PK.Text = pk;
               Label1.Text = "Metadata gespeichert!";
             } else {

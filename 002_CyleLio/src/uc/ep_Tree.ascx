@@ -9,7 +9,7 @@ function loadViewer(det, inNewTab) {
 </script>
 </telerik:RadCodeBlock>
 <div id="treemenu" runat="server">
-    <asp:TextBox ID="SearchBox" runat="server" />
+    Search <asp:TextBox ID="SearchBox" runat="server" />
     <asp:ImageButton ID="SearchButton" runat="server" AlternateText="Search" OnClick="SearchButton_Click" />
     <asp:Button ID="Button1" runat="server" Text="Options" OnClick="Button1_Click" />
     <asp:CheckBoxList ID="CBOpt" runat="server" Visible="false">

@@ -14,8 +14,8 @@
     <ContentTemplate>
         <telerik:RadTreeView ID="Tree_User" runat="server" CheckBoxes="true" OnNodeDataBound="Tree_User_NodeBound" OnNodeClick="Tree_User_NodeClick" />
         <div id="invit_options" runat="server" visible="false">
-            <telerik:RadNumericTextBox ID="DOWNLOAD_LIMIT" runat="server" />
-            <telerik:RadDatePicker ID="EXPIRATION_DATE" runat="server" />
+            Download limit <telerik:RadNumericTextBox ID="DOWNLOAD_LIMIT" runat="server" />
+            Expires <telerik:RadDatePicker ID="EXPIRATION_DATE" runat="server" />
             <asp:Button ID="Button2" runat="server" Text="OK" />
         </div>
     </ContentTemplate>
@@ -28,7 +28,7 @@
     <asp:CheckBox ID="CB_SEND_SMS" runat="server" Text="SMS" />
     <asp:CheckBox ID="CB_CHAT_SMS" runat="server" Text="Chat SMS" />
     <asp:CheckBox ID="CBSSL" runat="server" Text="SSL" />
-    <asp:TextBox ID="TextBox6" runat="server" />
+    Message <asp:TextBox ID="TextBox6" runat="server" />
     <asp:Button ID="Users_Send" runat="server" Text="Send" />
 </div>
 <div id="HiddenControl2" runat="server">

@@ -4,12 +4,12 @@
     <asp:Label ID="Label1" runat="server" />
 </div>
 <div id="ep_upload" runat="server">
-    <telerik:RadUpload ID="RadUpload1" runat="server" />
-    <input type="text" name="<%= RadUpload1.UniqueID %>$naziv0" />
-    <input type="text" name="<%= RadUpload1.UniqueID %>$up_desc0" />
-    <input type="checkbox" name="<%= RadUpload1.UniqueID %>$unzip0" value="1" />
-    <input type="text" name="<%= RadUpload1.UniqueID %>$folder0" />
-    <input type="text" name="<%= RadUpload1.UniqueID %>$subfolder0" />
+    File <telerik:RadUpload ID="RadUpload1" runat="server" />
+    Name <input type="text" name="<%= RadUpload1.UniqueID %>$naziv0" />
+    Description <input type="text" name="<%= RadUpload1.UniqueID %>$up_desc0" />
+    <input type="checkbox" name="<%= RadUpload1.UniqueID %>$unzip0" value="1" /> Unzip
+    Folder <input type="text" name="<%= RadUpload1.UniqueID %>$folder0" />
+    Subfolder <input type="text" name="<%= RadUpload1.UniqueID %>$subfolder0" />
     <asp:Button ID="Button2" runat="server" Text="Upload" OnClick="Button2_Click" />
     <telerik:RadProgressArea ID="RadProgressArea1" runat="server" />
 </div>

@@ -113,7 +113,7 @@ namespace CyleLio.uc
                 Bitmap imgPhoto = new Bitmap(is_stream);
                 MemoryStream resStream = new MemoryStream();
                 imgPhoto.Save(resStream, System.Drawing.Imaging.ImageFormat.Jpeg);
-                r["UP_FILE"] = resStream.GetBuffer();
+                r["UP_FILE"] = resStream.ToArray();
                 resStream.Dispose();
 
                 int width = imgPhoto.Width;
@@ -140,7 +140,7 @@ namespace CyleLio.uc
                 System.Drawing.Image image = imgPhoto.GetThumbnailImage(newWidth, newHeight, null, System.IntPtr.Zero);
                 MemoryStream memStream = new MemoryStream();
                 image.Save(memStream, System.Drawing.Imaging.ImageFormat.Jpeg);
-                r["UP_FILE_I"] = memStream.GetBuffer();
+                r["UP_FILE_I"] = memStream.ToArray();
                 memStream.Dispose();
                 r["UP_I_TYPE"] = "jpg";
                 r["UP_I_WIDTH"] = newWidth;
@@ -173,7 +173,7 @@ namespace CyleLio.uc
                     Bitmap bmpResult = new Bitmap(orig, lnewWidth, lnewHeight);
                     MemoryStream previewStream = new MemoryStream();
                     bmpResult.Save(previewStream, System.Drawing.Imaging.ImageFormat.Jpeg);
-                    r["UP_FILE_P"] = previewStream.GetBuffer();
+                    r["UP_FILE_P"] = previewStream.ToArray();
                     int previewLength = Convert.ToInt32(previewStream.Length);
                     r["UP_I_LENGTH"] = previewLength;
                     previewStream.Dispose();
