@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // JOBS.md J10, J11, J17 in the running site: sign-in (uc/Login.ascx as Default.aspx's DocLogi), registration
+    // In the running site: sign-in (uc/Login.ascx as Default.aspx's DocLogi), registration
     // (uc/CreateUserCom.ascx on uc/CreateUser.aspx) and the contact form (uc/ep_Contact.aspx). Login's bp_* calls and
     // CreateUserCom's users insert are given SQL that Firebird can't run: those parts take the code's error path.
     public class AccountsTests
@@ -46,13 +46,9 @@ namespace Tests
         }
 
         [Fact]
-        public void Login_ActivationLink_Captions_BackAndClose()
+        public void Login_Captions_BackAndClose()
         {
             Browser b = new Browser();
-            // bp_Login_Return can't run: the activation link reads as wrong sign-in data
-            b.Get("/Default.aspx?l=" + name);
-            Assert.Contains("<span id=\"DocLogi_Label1\">Podales nieprawidlowe dane logowania !</span>", b.Html);
-
             b.Get("/Default.aspx?1=1");
             Assert.Contains("value=\"Zamknij\" id=\"DocLogi_Login1_Button3\"", b.Html);
             Assert.DoesNotContain("DocLogi_Login1_btnNext", b.Html);

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Data;
+using System.Data.Common;
 using FirebirdSql.Data.FirebirdClient;
 using Xunit;
 
@@ -16,18 +17,46 @@ namespace Tests
 
         public static void Exec(string sql, params object[] pairs)
         {
-            Scalar(sql, pairs);
+            Table(sql, pairs);
         }
 
-        // Runs sql with the @name parameters of pairs (name, value, ...) on the test database; its first cell as text.
+        // Runs sql with the @name parameters of pairs (name, value, ...) on the test database, or on another database
+        // through the connection given; its first cell as text.
         public static string Scalar(string sql, params object[] pairs)
         {
-            using (FbConnection c = new FbConnection(Conn))
-            using (FbCommand cmd = new FbCommand(sql, c))
+            return Scalar(new FbConnection(Conn), sql, pairs);
+        }
+
+        public static string Scalar(DbConnection c, string sql, params object[] pairs)
+        {
+            DataTable t = Table(c, sql, pairs);
+            return t.Rows.Count > 0 ? Convert.ToString(t.Rows[0][0]) : "";
+        }
+
+        // As Scalar, all its rows.
+        public static DataTable Table(string sql, params object[] pairs)
+        {
+            return Table(new FbConnection(Conn), sql, pairs);
+        }
+
+        public static DataTable Table(DbConnection c, string sql, params object[] pairs)
+        {
+            using (c)
+            using (DbCommand cmd = c.CreateCommand())
             {
-                for (int i = 0; i < pairs.Length; i += 2) cmd.Parameters.AddWithValue("@" + pairs[i], pairs[i + 1]);
-                c.Open();
-                return Convert.ToString(cmd.ExecuteScalar());
+                cmd.CommandText = sql;
+                for (int i = 0; i < pairs.Length; i += 2)
+                {
+                    DbParameter p = cmd.CreateParameter();
+                    p.ParameterName = "@" + pairs[i];
+                    p.Value = pairs[i + 1];
+                    cmd.Parameters.Add(p);
+                }
+                DbDataAdapter adapter = DbProviderFactories.GetFactory(c).CreateDataAdapter();
+                adapter.SelectCommand = cmd;
+                DataTable t = new DataTable();
+                adapter.Fill(t);
+                return t;
             }
         }
 
@@ -135,8 +164,8 @@ namespace Tests
         {
             try
             {
-                Exec("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, " + dirSize + ")", "id", id);
-                Exec("INSERT INTO import_file (UP_USER, UP_LENGTH) VALUES (@id, " + storedMB * 1048576 + ")", "id", id);
+                Exec("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, @size)", "id", id, "size", dirSize);
+                Exec("INSERT INTO import_file (UP_USER, UP_LENGTH) VALUES (@id, @length)", "id", id, "length", storedMB * 1048576);
                 Assert.Equal(expected, db.getStorage(id));
             }
             finally

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J12: web.config's membership provider (CustomMembershipProvider) through Membership, on the Firebird table "User".
+    // Web.config's membership provider (CustomMembershipProvider) through Membership, on the Firebird table "User".
     public class MembershipTests
     {
         // Where the mail server stand-in (stubs/mail, started by scripts/start.sh) writes each mail.

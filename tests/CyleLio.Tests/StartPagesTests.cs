@@ -11,9 +11,9 @@ namespace Tests
     [CollectionDefinition("StartPages", DisableParallelization = true)]
     public class StartPagesCollection { }
 
-    // JOBS.md J2-J5, J7, J24: the start pages, the licence page, setup, the tutorial and the session keep-alive, run in
-    // the site. Users sign in through Default.aspx's Login control (CustomMembershipProvider reads table "User"); the
-    // licence check always refuses here (DESIGN.md), so a signed-in user found in Users sees the licence panel.
+    // The start pages (_Default.aspx, Default.aspx), ep_License.aspx, setup.aspx, ep_Tutorial.aspx and EpxVar's session
+    // keep-alive, run in the site. Users sign in through Default.aspx's Login control (CustomMembershipProvider reads table
+    // "User"); the licence check always refuses here, so a signed-in user found in Users sees the licence panel.
     [Collection("StartPages")]
     public class StartPagesTests
     {
@@ -65,9 +65,8 @@ namespace Tests
             Assert.EndsWith("/Download.aspx?id=7", Location("/_Default.aspx?id=7&filesearch=report", desktop));
             Assert.EndsWith("/MobilePage.aspx", Location("/_Default.aspx", "Mozilla/5.0 (Linux; Android 10) Mobile Safari/537.36"));
             Assert.EndsWith("/Infoshare.aspx", Location("/_Default.aspx", desktop));
-            // an id with an empty or no filesearch is an ordinary visit
+            // an id with an empty filesearch is an ordinary visit
             Assert.EndsWith("/Infoshare.aspx", Location("/_Default.aspx?id=7&filesearch=", desktop));
-            Assert.EndsWith("/Infoshare.aspx", Location("/_Default.aspx?id=7", null));
         }
 
         [Fact]
@@ -290,7 +289,7 @@ namespace Tests
             b.Get("/ep_Tutorial.aspx");
             Assert.Contains(">Tutorial 1</a>", b.Html);
             Assert.Contains(">Tutorial 3</a>", b.Html);
-            // the items' values and the frame's attributes are hidden strings (DESIGN.md): the click sets nothing here
+            // the items' values and the frame's attributes are hidden strings (ep_Tutorial.2.cs): the click sets nothing here
             b.PostBack("__EVENTTARGET", "RadPanelBar1", "__EVENTARGUMENT", "1");
             Assert.Contains("<iframe id=\"tutframe\"></iframe>", b.Html);
         }

@@ -12,10 +12,10 @@ using static Tests.DataTests;
 
 namespace Tests
 {
-    // The documents tree uc/ep_Tree.ascx (JOBS.md J9), hosted by uc/ViewFolder.aspx (session epMail). Its public folderTree
+    // The documents tree uc/ep_Tree.ascx, hosted by uc/ViewFolder.aspx (session epMail). Its public folderTree
     // and publicTree, which nothing in 002 calls, run through the test page /test/TreeHost.aspx (the larger program's host).
-    // AJAX calls go to the AjaxPro handler as the page's script sends them. Session values of the larger program
-    // (gaps-002.md 4.6; the RSA key parts with the kdo cookie they decrypt) are set through /test/SetSession.aspx.
+    // AJAX calls go to the AjaxPro handler as the page's script sends them. Session values that the larger program sets
+    // (the RSA key parts with the kdo cookie they decrypt among them) are set through /test/SetSession.aspx.
     public class TreeTests : IDisposable
     {
         readonly string id = Guid.NewGuid().ToString("N").Substring(0, 10);
@@ -35,11 +35,6 @@ namespace Tests
                 "podatki WHERE id STARTING WITH @id", "podatkitemp WHERE id STARTING WITH @id OR kdo = 'u' || @id", "preistecitudi WHERE shramba = @id", "pot_predmet WHERE id = @id",
                 "PKC WHERE PK = @id", "ENOTA WHERE SPOSOBNOST_IZDELKA = @id", "documents WHERE id STARTING WITH @id" })
                 Exec("DELETE FROM " + t, "id", id);
-        }
-
-        string Scalar(string sql, params string[] pairs)
-        {
-            return new EpxDB().querySql(ConfigMy.connectionStringConfig, sql, pairs.Length > 0 ? pairs : new[] { "id", id }).retMsg;
         }
 
         static string V(string value) { return "{\"value\":\"" + value + "\"}"; }
@@ -146,13 +141,13 @@ namespace Tests
             // the default document types: the tree from TREE_DOC by ID_MASTER, each node with the default look
             Browser b = Host("TreeType=X&username=" + User, "/test/TreeHost.aspx?pub=0");
             Assert.Equal(new[] { id, id + ".pdf" }, Nodes(b.Html));
-            Assert.Contains(" /><img src=\"/uc/images/tree/folder.gif\" alt=\"\" /><span class=\"TreeNode\" data-value=\"" + n1 + "\"", b.Html);
+            Assert.Contains(" /><img src=\"images/tree/folder.gif\" alt=\"\" /><span class=\"TreeNode\" data-value=\"" + n1 + "\"", b.Html);
             // no folder given: the user's own types from the session
             b.Get("/test/SetSession.aspx?" + User + "-DocTypes=" + Uri.EscapeDataString("'R'"));
             Assert.Equal(new[] { id + ".txt" }, Nodes(b.Get("/test/TreeHost.aspx?pub=")));
             // the automatic view (TreeType DOC, CollapseAll): a node filed under the user's code is marked auto, others disabled
             b = Host("TreeType=DOC&CollapseAll=1&code=" + id, "/test/TreeHost.aspx?pub=0");
-            Assert.Contains("<img src=\"/uc/images/tree/auto.gif\" alt=\"\" /><span class=\"TreeNode TreeNodeAuto\" data-value=\"" + n1 + "\"><a", b.Html);
+            Assert.Contains("<img src=\"images/tree/auto.gif\" alt=\"\" /><span class=\"TreeNode TreeNodeAuto\" data-value=\"" + n1 + "\"><a", b.Html);
             Assert.Contains("<span disabled=\"disabled\" class=\"TreeNode TreeNodeAuto\" data-value=\"" + n + "\">" + id + "</span>", b.Html);
         }
 
@@ -198,11 +193,11 @@ namespace Tests
             string path = Regex.Match(html, "value=\"([0-9_]+)\" /><img[^>]*/><span class=\"TreeNode\" data-value=\"" + n + "\"").Groups[1].Value;
             // not the shared folders view: nothing is deleted; the tree is refreshed (its SQL's error path: empty)
             Assert.Empty(Nodes(PostBack("/test/TreeHost.aspx?pub=0", html, "DocTree$Tree_Doc", path, "DocTree$ButDelete", "Delete")));
-            Assert.Equal(id, Scalar("SELECT id FROM podatkitemp WHERE id = @id"));
+            Assert.Equal(id, Scalar("SELECT id FROM podatkitemp WHERE id = @id", "id", id));
             // the shared view: a checked folder goes through deleteFolder (form id: the user name box)
             Get("/test/SetSession.aspx?direktorij_Skupni_dostop=1");
             PostBack("/test/TreeHost.aspx?pub=0", Get("/test/TreeHost.aspx?pub=0"), "DocTree$Tree_Doc", path, "DocTree$Tree_Delete", "Delete");
-            Assert.Equal("", Scalar("SELECT id FROM podatkitemp WHERE id = @id"));
+            Assert.Equal("", Scalar("SELECT id FROM podatkitemp WHERE id = @id", "id", id));
         }
 
         [Fact]
@@ -217,14 +212,14 @@ namespace Tests
             // view 1, filtered: only into the user's own case (pot_predmet), the register cleared
             Assert.Equal(V(""), Ajax("dropObject", "source", id + "2", "destination", "x" + id, "dest_view", "1"));
             Assert.Equal(V("OK"), Ajax("dropObject", "source", id + "2", "destination", id, "dest_view", "1"));
-            Assert.Equal(id + "|", Scalar("SELECT tree || '|' || COALESCE(registar, '') FROM dokumenti WHERE id = @id || '2'"));
+            Assert.Equal(id + "|", Scalar("SELECT tree || '|' || COALESCE(registar, '') FROM dokumenti WHERE id = @id || '2'", "id", id));
             // view 2: into the user's private folder; no document: ""
             Assert.Equal(V("OK"), Ajax("dropObject", "source", id + "1", "destination", "f2", "dest_view", "2"));
-            Assert.Equal("f2", Scalar("SELECT tree FROM dokumenti WHERE id = @id || '1'"));
+            Assert.Equal("f2", Scalar("SELECT tree FROM dokumenti WHERE id = @id || '1'", "id", id));
             Assert.Equal(V(""), Ajax("dropObject", "source", "", "destination", "f2", "dest_view", "2"));
             // rename, quotes kept; no name: caught
             Assert.Equal(V("OK"), Ajax("renameObject", "kateri", id + "1", "newName", "O'Brien"));
-            Assert.Equal("O'Brien", Scalar("SELECT naziv FROM dokumenti WHERE id = @id || '1'"));
+            Assert.Equal("O'Brien", Scalar("SELECT naziv FROM dokumenti WHERE id = @id || '1'", "id", id));
             Assert.Equal(V("TapakaErr"), Ajax("renameObject", "kateri", id + "1"));
         }
 
@@ -239,8 +234,8 @@ namespace Tests
             // private becomes public; public becomes private when its storage is the user's; else (or unknown) ERROR
             Assert.Equal(V("Public"), Ajax("makePrivatePublic", "kateri", id + "1"));
             Assert.Equal(V("Private"), Ajax("makePrivatePublic", "kateri", id + "2"));
-            Assert.Equal("0", Scalar("SELECT private FROM podatki WHERE id = @id || '1'"));
-            Assert.Equal("1", Scalar("SELECT private FROM podatki WHERE id = @id || '2'"));
+            Assert.Equal("0", Scalar("SELECT private FROM podatki WHERE id = @id || '1'", "id", id));
+            Assert.Equal("1", Scalar("SELECT private FROM podatki WHERE id = @id || '2'", "id", id));
             Assert.Equal(V("ERROR"), Ajax("makePrivatePublic", "kateri", id + "3"));
             Assert.Equal(V("ERROR"), Ajax("makePrivatePublic", "kateri", "x" + id));
         }
@@ -256,11 +251,11 @@ namespace Tests
             string[] before = Directory.Exists("/tmp/cylelio-mail") ? Directory.GetFiles("/tmp/cylelio-mail") : new string[0];
             // an empty folder: deactivated, and its owner is mailed
             Assert.Equal(V("OK"), Ajax("deleteObject", "kateri", id + "1", "naziv", ""));
-            Assert.Equal("0", Scalar("SELECT aktiven FROM podatki WHERE id = @id || '1'"));
+            Assert.Equal("0", Scalar("SELECT aktiven FROM podatki WHERE id = @id || '1'", "id", id));
             Assert.Contains("Dear user, delete object: Folder" + id, Directory.GetFiles("/tmp/cylelio-mail").Except(before).Select(File.ReadAllText).Single(m => m.Contains(User)));
             // a folder with a document stays; a name with a dot is refused; no id: no folder
             Assert.Equal(V("Not posible to delete folder with document! Kept.pdf"), Ajax("deleteObject", "kateri", id + "2", "naziv", ""));
-            Assert.Equal("1", Scalar("SELECT aktiven FROM podatki WHERE id = @id || '2'"));
+            Assert.Equal("1", Scalar("SELECT aktiven FROM podatki WHERE id = @id || '2'", "id", id));
             Assert.Equal(V("Not possible to delete non-empty folder! 1"), Ajax("deleteObject", "kateri", id + "2", "naziv", "a.pdf"));
             Assert.Equal(V("Not posible to delete folder! 2"), Ajax("deleteObject", "kateri", "", "naziv", ""));
         }
@@ -274,10 +269,10 @@ namespace Tests
             // a folder with folders under it stays; an empty one leaves the user's temporary folders
             Assert.Equal(V("Not possible to delete non-empty folder! 3"), Ajax("deleteFolder", "kateri", id + "1", "user", "", "formid", ""));
             Assert.Equal(V("1"), Ajax("deleteFolder", "kateri", id + "2", "user", "", "formid", id + "f2"));
-            Assert.Equal("", Scalar("SELECT id FROM podatkitemp WHERE id = @id || '2'"));
+            Assert.Equal("", Scalar("SELECT id FROM podatkitemp WHERE id = @id || '2'", "id", id));
             // no folder: its SQL (ambiguous kdo) is not Firebird SQL: "1", nothing deleted
             Assert.Equal(V("1"), Ajax("deleteFolder", "kateri", "", "user", "", "formid", id + "c"));
-            Assert.Equal(id + "c", Scalar("SELECT id FROM podatki WHERE id = @id || 'c'"));
+            Assert.Equal(id + "c", Scalar("SELECT id FROM podatki WHERE id = @id || 'c'", "id", id));
             // the bin: the root folder stays, each call takes one item out until nothing is in it
             foreach (string k in new[] { "r", "t1", "t2" }) Exec("INSERT INTO podatkitemp (id, pformid, kdo) VALUES (@id || @k, @id || 'f' || @k, @u)", "id", id, "k", k, "u", User);
             Exec("INSERT INTO podatki (id, kdo, pformid) VALUES (@id || 't1', @u, @id || 'ft1')", IU);
@@ -285,7 +280,7 @@ namespace Tests
             Assert.Equal(V(""), Ajax("emptyCan"));
             Assert.Equal(V("Nothing in can!"), Ajax("emptyCan"));
             Assert.Equal(id + "r", Scalar("SELECT LIST(id) FROM podatkitemp WHERE kdo = @u", "u", User));
-            Assert.Equal("", Scalar("SELECT id FROM podatki WHERE id = @id || 't1'"));
+            Assert.Equal("", Scalar("SELECT id FROM podatki WHERE id = @id || 't1'", "id", id));
         }
 
         [Fact]

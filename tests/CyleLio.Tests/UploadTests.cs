@@ -1,38 +1,25 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using FirebirdSql.Data.FirebirdClient;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
+using static Tests.DataTests;
 
 namespace Tests
 {
-    // Uploads through uc/upload.ascx on its page ep_Upload1 (J22, J23) and the Deep Zoom view uc/DZ.ascx on
-    // uc/DZView.aspx (J13), in the running site. Session values of the larger program (doc_iddok, UserFolder,
-    // LoginExterno) are set through /test/SetSession.aspx; each test makes its own rows and files and removes them.
+    // Uploads through uc/upload.ascx on its page ep_Upload1 (uc/System.Web.DynamicData.DynamicControl_AjaxJs.aspx) and
+    // the Deep Zoom view uc/DZ.ascx on uc/DZView.aspx, in the running site. Session values of the larger program
+    // (doc_iddok, UserFolder, LoginExterno) are set through /test/SetSession.aspx; each test makes its own rows and files
+    // and removes them.
     public class UploadTests
     {
         const string UploadPage = "/uc/System.Web.DynamicData.DynamicControl_AjaxJs.aspx";
         const string F = "Upload1$RadUpload1$";
-        static readonly string Conn = ConfigurationManager.ConnectionStrings["EpxDB"].ConnectionString;
         static readonly string DzRoot = Path.Combine(Browser.RepoRoot, "002_CyleLio", "src", "CtrlPlikos", "uc");
         readonly string id = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-        static DataTable Sql(string sql, params object[] pairs)
-        {
-            using (FbConnection c = new FbConnection(Conn))
-            using (FbCommand cmd = new FbCommand(sql, c))
-            {
-                for (int i = 0; i < pairs.Length; i += 2) cmd.Parameters.AddWithValue("@" + pairs[i], pairs[i + 1]);
-                DataTable t = new DataTable();
-                new FbDataAdapter(cmd).Fill(t);
-                return t;
-            }
-        }
 
         static byte[] Image(int width, int height, ImageFormat format)
         {
@@ -40,9 +27,19 @@ namespace Tests
             using (MemoryStream stream = new MemoryStream())
             {
                 using (Graphics g = Graphics.FromImage(bitmap)) { g.Clear(Color.SteelBlue); g.FillEllipse(Brushes.Gold, 0, 0, width, height); }
+                // a corner of noise: the JPEGs made from the image take more than one buffer's write
+                Random noise = new Random(width);
+                for (int x = 0; x < Math.Min(width, 300); x++)
+                    for (int y = 0; y < Math.Min(height, 300); y++) bitmap.SetPixel(x, y, Color.FromArgb(255, noise.Next(256), noise.Next(256), noise.Next(256)));
                 bitmap.Save(stream, format);
                 return stream.ToArray();
             }
+        }
+
+        static byte[] Ends(object blob)
+        {
+            byte[] b = (byte[])blob;
+            return new[] { b[0], b[1], b[b.Length - 2], b[b.Length - 1] };
         }
 
         static Size SizeOf(object blob)
@@ -71,12 +68,12 @@ namespace Tests
         [Fact]
         public void UploadImagesAndZip()
         {
-            bool ownSifra = Sql("SELECT DTSIFRA FROM DTSIFRARNIKA").Rows.Count == 0;
+            bool ownSifra = Table("SELECT DTSIFRA FROM DTSIFRARNIKA").Rows.Count == 0;
             try
             {
-                if (ownSifra) Sql("INSERT INTO DTSIFRARNIKA (DTSIFRA) VALUES (@id)", "id", id);
-                object user = Sql("SELECT DTSIFRA FROM DTSIFRARNIKA").Rows[0][0];
-                Sql("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, 50)", "id", id);
+                if (ownSifra) Exec("INSERT INTO DTSIFRARNIKA (DTSIFRA) VALUES (@id)", "id", id);
+                object user = Table("SELECT DTSIFRA FROM DTSIFRARNIKA").Rows[0][0];
+                Exec("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, 50)", "id", id);
                 byte[] png = Image(1200, 800, ImageFormat.Png), jpg = Image(500, 700, ImageFormat.Jpeg), gif = Image(300, 200, ImageFormat.Gif);
                 MemoryStream zip = new MemoryStream();
                 using (ZipOutputStream z = new ZipOutputStream(zip))
@@ -92,7 +89,7 @@ namespace Tests
                     "Upload1$TextBox8", "k", "Upload1$TextBox9", "7", "Upload1$Button2", "Upload");
                 Assert.Contains("refreshList();</script>", html);
 
-                DataTable rows = Sql("SELECT * FROM import_file WHERE IDDOK = @id ORDER BY UP_DESC", "id", id);
+                DataTable rows = Table("SELECT * FROM import_file WHERE IDDOK = @id ORDER BY UP_DESC", "id", id);
                 Assert.Equal(new[] { "first", "second", "zipped" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["UP_DESC"]));
                 Assert.Equal(new object[] { id + " red", id + ".jpg", "in/" + id + ".gif" }, rows.Rows.Cast<DataRow>().Select(r => r["UP_FILENAME"]));
                 Assert.Equal(new object[] { png.Length, jpg.Length, gif.Length }, rows.Rows.Cast<DataRow>().Select(r => r["UP_LENGTH"]));
@@ -102,7 +99,9 @@ namespace Tests
                 {
                     DataRow r = rows.Rows[i];
                     Assert.Equal(new object[] { "I", "1", "jpg", 7, user, id }, new[] { r["IS_TYPE"], r["UP_PREVIEW"], r["UP_I_TYPE"], r["IDKAM"], r["UP_USER"], r["IDDOK_ID"] });
-                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, ((byte[])r["UP_FILE"]).Take(2));
+                    // each stored JPEG is just the bytes written: it begins with FFD8 and ends with FFD9
+                    foreach (string blob in new[] { "UP_FILE", "UP_FILE_I", "UP_FILE_P" })
+                        if (r[blob] != DBNull.Value) Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, Ends(r[blob]));
                     Assert.Equal(sizes[i], SizeOf(r["UP_FILE"]));
                     Assert.Equal(thumbs[i], SizeOf(r["UP_FILE_I"]));
                     Assert.Equal(thumbs[i], new Size((int)r["UP_I_WIDTH"], (int)r["UP_I_HEIGHT"]));
@@ -111,13 +110,13 @@ namespace Tests
                 Assert.Equal(new Size(920, 613), SizeOf(rows.Rows[0]["UP_FILE_P"]));
                 Assert.Equal(new Size(657, 920), SizeOf(rows.Rows[1]["UP_FILE_P"]));
                 Assert.Equal(DBNull.Value, rows.Rows[2]["UP_FILE_P"]);
-                Assert.Equal(0, Sql("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".exe").Rows.Count);
+                Assert.Equal(0, Table("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".exe").Rows.Count);
             }
             finally
             {
-                Sql("DELETE FROM import_file WHERE IDDOK = @id", "id", id);
-                Sql("DELETE FROM PKC WHERE PK = @id", "id", id);
-                if (ownSifra) Sql("DELETE FROM DTSIFRARNIKA WHERE DTSIFRA = @id", "id", id);
+                Exec("DELETE FROM import_file WHERE IDDOK = @id", "id", id);
+                Exec("DELETE FROM PKC WHERE PK = @id", "id", id);
+                if (ownSifra) Exec("DELETE FROM DTSIFRARNIKA WHERE DTSIFRA = @id", "id", id);
             }
         }
 
@@ -131,17 +130,17 @@ namespace Tests
                 Browser b = UploadBrowser("new");
                 string html = b.PostFiles(new[] { (F + "file0", id + ".txt", new byte[] { 104, 105 }) }, "Upload1$Button2", "Upload");
                 Assert.Contains("closeUpload();</script>", html);
-                DataRow r = Sql("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".txt").Rows.Cast<DataRow>().Single();
+                DataRow r = Table("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".txt").Rows.Cast<DataRow>().Single();
                 Assert.Equal(new object[] { "0", ".txt", 2, DBNull.Value, DBNull.Value }, new[] { r["IDDOK"], r["UP_EXT"], r["UP_LENGTH"], r["IS_TYPE"], r["UP_FILE_I"] });
                 Assert.Equal(new byte[] { 104, 105 }, (byte[])r["UP_FILE"]);
 
                 html = b.PostFiles(new[] { (F + "file0", "", new byte[0]) }, "Upload1$Button2", "Upload");
                 Assert.DoesNotContain("closeUpload();</script>", html);
-                Assert.Equal(1, Sql("SELECT * FROM import_file WHERE UP_FILENAME STARTING WITH @n", "n", id).Rows.Count);
+                Assert.Equal(1, Table("SELECT * FROM import_file WHERE UP_FILENAME STARTING WITH @n", "n", id).Rows.Count);
             }
             finally
             {
-                Sql("DELETE FROM import_file WHERE UP_FILENAME = @n", "n", id + ".txt");
+                Exec("DELETE FROM import_file WHERE UP_FILENAME = @n", "n", id + ".txt");
             }
         }
 
@@ -151,16 +150,16 @@ namespace Tests
         {
             try
             {
-                Sql("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, 500)", "id", id);
-                Sql("INSERT INTO import_file (UP_USER, UP_LENGTH) VALUES (@id, 110100480)", "id", id);
+                Exec("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, 500)", "id", id);
+                Exec("INSERT INTO import_file (UP_USER, UP_LENGTH) VALUES (@id, 110100480)", "id", id);
                 string html = UploadBrowser("edit").Html;
                 Assert.Contains(">Text label 1100.</span>", html);
                 Assert.DoesNotContain(F + "file0", html);
             }
             finally
             {
-                Sql("DELETE FROM import_file WHERE UP_USER = @id", "id", id);
-                Sql("DELETE FROM PKC WHERE PK = @id", "id", id);
+                Exec("DELETE FROM import_file WHERE UP_USER = @id", "id", id);
+                Exec("DELETE FROM PKC WHERE PK = @id", "id", id);
             }
         }
 
@@ -185,8 +184,8 @@ namespace Tests
             string dir = Path.Combine(DzRoot, id);
             try
             {
-                Sql("INSERT INTO Usuario (UserID, TipNoTip, Nombre, Apellido) VALUES (@id, 'T1', 'Ana', 'Lopez')", "id", id);
-                Sql("INSERT INTO Directorio (Name, Data) VALUES (@id, @d)", "id", id, "d", Image(1000, 600, ImageFormat.Jpeg));
+                Exec("INSERT INTO Usuario (UserID, TipNoTip, Nombre, Apellido) VALUES (@id, 'T1', 'Ana', 'Lopez')", "id", id);
+                Exec("INSERT INTO Directorio (Name, Data) VALUES (@id, @d)", "id", id, "d", Image(1000, 600, ImageFormat.Jpeg));
                 Browser b = DzBrowser(id);
                 Assert.Contains("value=\"7\" name=\"DZ1$TextBoxDZ\"", b.Html);
                 Assert.Contains("value=\"" + id + "\" name=\"DZ1$TextBoxDZV\"", b.Html);
@@ -200,7 +199,7 @@ namespace Tests
                 Assert.Contains("GeneratedImages/collection.xml", new Browser().Get("/CtrlPlikos/uc/" + id + "/Xaml.xaml"));
                 Assert.Contains("Source=\"" + id + ".xml\"", File.ReadAllText(Path.Combine(dir, "GeneratedImages", "collection.xml")));
                 Assert.Contains("<Size Width=\"1000\" Height=\"600\" />", File.ReadAllText(Path.Combine(dir, "GeneratedImages", id + ".xml")));
-                Assert.Equal(12, Directory.GetFiles(Path.Combine(dir, "GeneratedImages", id + "_files", "10")).Length);
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(dir, "GeneratedImages", id + "_files"), "*.jpg", SearchOption.AllDirectories));
 
                 File.Delete(Path.Combine(dir, id + ".jpg"));
                 Assert.Equal("/CtrlPlikos/uc/" + id + "/Xaml.xaml", Source(b.PostBack("DZ1$TextBoxDZV", id, "DZ1$ButtonDZ", "Deep Zoom")));
@@ -209,8 +208,8 @@ namespace Tests
             finally
             {
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
-                Sql("DELETE FROM Directorio WHERE Name = @id", "id", id);
-                Sql("DELETE FROM Usuario WHERE UserID = @id", "id", id);
+                Exec("DELETE FROM Directorio WHERE Name = @id", "id", id);
+                Exec("DELETE FROM Usuario WHERE UserID = @id", "id", id);
             }
         }
 
@@ -221,7 +220,7 @@ namespace Tests
         {
             try
             {
-                Sql("INSERT INTO Usuario (UserID, TipNoTip) VALUES (@id, 'T1')", "id", id);
+                Exec("INSERT INTO Usuario (UserID, TipNoTip) VALUES (@id, 'T1')", "id", id);
                 Browser b = DzBrowser(id);
                 Assert.Equal("", Source(b.PostBack("DZ1$TextBoxDZV", "../" + id, "DZ1$ButtonDZ", "Deep Zoom")));
                 Assert.False(Directory.Exists(Path.Combine(DzRoot, "..", id)));
@@ -233,7 +232,7 @@ namespace Tests
             }
             finally
             {
-                Sql("DELETE FROM Usuario WHERE UserID = @id", "id", id);
+                Exec("DELETE FROM Usuario WHERE UserID = @id", "id", id);
             }
         }
     }

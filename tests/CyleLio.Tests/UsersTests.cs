@@ -6,7 +6,7 @@ using static Tests.DataTests;
 
 namespace Tests
 {
-    // Users and contacts (JOBS.md J6, J8): ep_Users1.aspx and uc/ep_Users.ascx in the running site, its AJAX methods
+    // Users and contacts: ep_Users1.aspx and uc/ep_Users.ascx in the running site, its AJAX methods
     // through the AjaxPro handler. Users sign in through Default.aspx's Login control; session values that the larger
     // program sets come from /test/SetSession.aspx; the host that calls publicTree is /test/UsersHost.aspx.
     public class UsersTests
@@ -129,7 +129,7 @@ namespace Tests
                 Assert.Contains("<span class=\"node-user-admin\" data-value=\"admin\">" + id + " Boss</span>", TreeOf(b.Html, "DocCon"));
                 Assert.Contains("<span class=\"node-user\" data-value=\"admin\">" + id + " Clerk</span>", TreeOf(b.Html, "DocCon"));
                 Assert.Contains("disabled=\"disabled\"", TreeOf(b.Html, "DocCon"));
-                Assert.Contains("image/icon/2008/preferences.png", TreeOf(b.Html, "DocCon"));
+                Assert.Contains("<img src=\"image/icon/2008/preferences.png\"", TreeOf(b.Html, "DocCon")); // relative to the page
                 string path = System.Text.RegularExpressions.Regex.Match(TreeOf(b.Html, "DocCon"), "value=\"([0-9_]+)\"[^>]*/><img[^>]*><span class=\"node-user-admin\" data-value=\"admin\">" + id).Groups[1].Value;
                 b.PostBack("__EVENTTARGET", "DocCon$Tree_User", "__EVENTARGUMENT", path);
                 Assert.Contains(id + " Boss", b.Html);
@@ -188,8 +188,8 @@ namespace Tests
             }
         }
 
-        // renameContact, deleteGroup (only a group with an admin; with its members), dropContact (a share by a
-        // numeric source, else a copy of the user into the group; no source: nothing)
+        // renameContact (an apostrophe kept), deleteGroup (only a group with an admin; with its members), dropContact (a share
+        // by a numeric source, else a copy of the user into the group; no source: nothing)
         [Fact]
         public void RenameDeleteGroupAndDropContact()
         {
@@ -200,8 +200,8 @@ namespace Tests
                 DataTests.Exec("INSERT INTO Users (userid, UserName, node_id, node_type) VALUES (@g, @g, @g, 'G')", "g", g);
                 DataTests.Exec("INSERT INTO vsehperm (dostop, shramba, kdo) VALUES ('share', @id, @n)", "id", id, "n", n.ToString());
                 Browser b = new Browser();
-                Assert.Equal("{\"value\":\"true\"}", b.Ajax(T, "renameContact", "{\"kateri\":\"" + id + "\",\"newName\":\"Nova Ime\"}"));
-                Assert.Equal("Nova Ime", Scalar("SELECT FullName FROM Users WHERE userid = @id", "id", id));
+                Assert.Equal("{\"value\":\"true\"}", b.Ajax(T, "renameContact", "{\"kateri\":\"" + id + "\",\"newName\":\"Bor O'Neil\"}"));
+                Assert.Equal("Bor O'Neil", Scalar("SELECT FullName FROM Users WHERE userid = @id", "id", id));
                 Assert.Equal("{\"value\":\"\"}", b.Ajax(T, "renameContact", "{\"kateri\":\"\",\"newName\":\"x\"}"));
 
                 Assert.Equal("{\"value\":\"REAL_ERROR\"}", b.Ajax(T, "dropContact", "{\"source\":\"" + id + "\",\"destination\":\"" + g + "\",\"username\":\"d" + id + "\",\"usermail\":\"d@x.local\"}"));

@@ -12,25 +12,16 @@ using Xunit;
 
 namespace Tests
 {
-    // The viewers and document pages (JOBS.md J14-J16, J18-J21): uc/ViewFolder, ViewImage, ep_ChatR, ep_Doc, ep_Invit
-    // (MariaDB prirotec_plik), ep_Metadata, ep_Xdoc. Session values of the larger program (gaps-002.md 4.6) are set
-    // through /test/SetSession.aspx; each test makes its own rows (unique ids) and removes them.
+    // The viewers and document pages: uc/ViewFolder, ViewImage, ep_ChatR, ep_Doc, ep_Invit (MariaDB prirotec_plik),
+    // ep_Metadata, ep_Xdoc. Session values that the larger program sets and nothing in 002 does are set through
+    // /test/SetSession.aspx; each test makes its own rows (unique ids) and removes them.
     public class ViewerTests
     {
         const string Invit = "Server=127.0.0.1;Database=prirotec_plik;User ID=cylelio;Password=cyl3lio";
         readonly string id = Guid.NewGuid().ToString("N").Substring(0, 10);
         readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
 
-        static string My(string sql, params string[] pairs)
-        {
-            using (MySqlConnection c = new MySqlConnection(Invit))
-            using (MySqlCommand cmd = new MySqlCommand(sql, c))
-            {
-                for (int i = 0; i < pairs.Length; i += 2) cmd.Parameters.AddWithValue("@" + pairs[i], pairs[i + 1]);
-                c.Open();
-                return Convert.ToString(cmd.ExecuteScalar());
-            }
-        }
+        static string My(string sql, params object[] pairs) { return DataTests.Scalar(new MySqlConnection(Invit), sql, pairs); }
 
         static void AddImage(string table, string key, string fw, string javno)
         {
@@ -53,7 +44,7 @@ namespace Tests
 
         static string Text(HttpResponseMessage r) { return r.Content.ReadAsStringAsync().Result; }
 
-        // J14: without epMail the visitor goes to Default.aspx; a recipient's document opens, and Button1's recipients
+        // ViewFolder: without epMail the visitor goes to Default.aspx; a recipient's document opens, and Button1's recipients
         // list takes its error path (the given getTable calls name no table: "SELECT  FROM  WHERE WHERE ...").
         [Fact]
         public void ViewFolderOpensAndListsNoRecipients()
@@ -68,7 +59,7 @@ namespace Tests
             Assert.DoesNotContain("id=\"DataList1", b.Html);
         }
 
-        // J15: images (?i=) inline or as a download, to their owner (fw), the public (javno) or an administrator only;
+        // ViewImage: images (?i=) inline or as a download, to their owner (fw), the public (javno) or an administrator only;
         // static text (?s=) and documents (?d=) also to the shared (skupno); without odprt_plan the visitor goes to Login.aspx.
         [Fact]
         public void ViewImageServesOnlyToOwnerPublicSharedOrAdmin()
@@ -109,7 +100,7 @@ namespace Tests
             }
         }
 
-        // J15 previews: ?p= takes its error path (the given filter gives "WHERE id = '..' id") and serves noimage.jpg;
+        // ViewImage previews: ?p= takes its error path (the given filter gives "WHERE id = '..' id") and serves noimage.jpg;
         // from the archive (&a=) the image, its square crop (&w=) and, for another user, nothing.
         [Fact]
         public void ViewImagePreviews()
@@ -133,13 +124,13 @@ namespace Tests
             }
         }
 
-        // J15 ?x=: the session's document (tkabsid) as info, print, file, picture (owner or administrator), pdf, docnum; close echoes ?n=.
+        // ViewImage ?x=: the session's document (tkabsid) as info, print, file, picture (owner or administrator), pdf, docnum; close echoes ?n=.
         [Fact]
         public void ViewImageSessionDocument()
         {
             try
             {
-                DataTests.Exec("INSERT INTO documents (id, fw, fname, velikost, data, opis) VALUES (@a, 'fw" + id + "', 'f.txt', 5, @d, '<p>about</p>')", "a", "x" + id, "d", Encoding.ASCII.GetBytes("hello"));
+                DataTests.Exec("INSERT INTO documents (id, fw, fname, velikost, data, opis) VALUES (@a, @f, 'f.txt', 5, @d, '<p>about</p>')", "a", "x" + id, "f", "fw" + id, "d", Encoding.ASCII.GetBytes("hello"));
                 Get("/test/SetSession.aspx?odprt_plan=1&administrator=false&tkadminAdvanced=fw" + id + "&tkabsid=x" + id);
                 Assert.StartsWith("<html><body><p>about</p>", Text(View("x=info")));
                 Assert.StartsWith("<html><head></head><body onload=\"window.print();\"><div><p>about</p>", Text(View("x=print")));
@@ -163,7 +154,7 @@ namespace Tests
             }
         }
 
-        // J15 AJAX: ViewImage.refreshContent(kateri) as the page's script sends it gives the name's file name ("" when unknown).
+        // ViewImage AJAX: ViewImage.refreshContent(kateri) as the page's script sends it gives the name's file name ("" when unknown).
         [Fact]
         public void RefreshContentGivesFileName()
         {
@@ -186,7 +177,7 @@ namespace Tests
             }
         }
 
-        // J16: the chat mode from the session (isLog, crPlayer, userType) and the invitation's users (PKC, RDB$SEC_STRINGS);
+        // ep_ChatR: the chat mode from the session (isLog, crPlayer, userType) and the invitation's users (PKC, RDB$SEC_STRINGS);
         // without ?user= the invitation's main user (getMainUser) fills the user field.
         [Theory]
         [InlineData("isLog=bob@{0}&crPlayer=x&userType=t", "bob@{0}", "bob@{0}", "MLP")]
@@ -217,7 +208,7 @@ namespace Tests
             }
         }
 
-        // J18: a known code (CalbeLorDocset) or a checked table name leads to the document lookup, whose given SQL
+        // ep_Doc: a known code (CalbeLorDocset) or a checked table name leads to the document lookup, whose given SQL
         // ("select scomessageid, * from ...") takes its error path to ep_Msg.aspx; a bad code or name goes to Default.aspx.
         [Theory]
         [InlineData("", "/Default.aspx")]
@@ -230,7 +221,7 @@ namespace Tests
             int cod = new Random().Next(100000, 999999999);
             try
             {
-                DataTests.Exec("INSERT INTO CalbeLorDocset (dbser, dbcod) VALUES ('documents', " + cod + ")");
+                DataTests.Exec("INSERT INTO CalbeLorDocset (dbser, dbcod) VALUES ('documents', @c)", "c", cod);
                 Browser b = new Browser();
                 b.Get("/test/SetSession.aspx?connstring=");
                 b.Get("/uc/ep_Doc.aspx?" + string.Format(query, cod));
@@ -238,17 +229,21 @@ namespace Tests
             }
             finally
             {
-                DataTests.Exec("DELETE FROM CalbeLorDocset WHERE dbcod = " + cod);
+                DataTests.Exec("DELETE FROM CalbeLorDocset WHERE dbcod = @c", "c", cod);
             }
         }
 
-        // J19 on prirotec_plik: owner o<id> has 11 invitations (users on the first three; one user hides its delete button),
+        // ep_Invit on prirotec_plik: owner o<id> has 11 invitations (users on the first three; one user hides its delete button),
         // and is the scene of one invitation of another user (the "for me" tab).
         string[] MakeInvitations()
         {
             string[] ids = new string[12];
             for (int i = 0; i < 12; i++)
-                ids[i] = My("INSERT INTO P_Invit (USER_ID, SCENE_UID) VALUES (@u, @s); SELECT LAST_INSERT_ID()", "u", i < 11 ? "o" + id : "x" + id, "s", i < 11 ? "s" + i + id : "o" + id);
+            {
+                object[] pairs = { "u", i < 11 ? "o" + id : "x" + id, "s", i < 11 ? "s" + i + id : "o" + id };
+                My("INSERT INTO P_Invit (USER_ID, SCENE_UID) VALUES (@u, @s)", pairs);
+                ids[i] = My("SELECT ID FROM P_Invit WHERE USER_ID = @u AND SCENE_UID = @s", pairs);
+            }
             foreach (string[] u in new[] { new[] { "0", "a" }, new[] { "0", "b" }, new[] { "1", "c" }, new[] { "2", "d" }, new[] { "2", "e" }, new[] { "11", "f" } })
                 My("INSERT INTO P_Invit_User (INVIT_ID, USER_ID) VALUES (@i, @u)", "i", ids[int.Parse(u[0])], "u", u[1] + id);
             return ids;
@@ -276,7 +271,7 @@ namespace Tests
                 b.PostBack("GridView1$ctl04$gvUsers$ctl03$imgDelete.x", "1", "GridView1$ctl04$gvUsers$ctl03$imgDelete.y", "1");
                 Assert.StartsWith(i[0] + " a b " + i[1] + " c " + i[2] + " d " + i[3] + " ", Rows(b.Html));
                 b.PostBack("GridView1$ctl03$imgEdit.x", "1", "GridView1$ctl03$imgEdit.y", "1");
-                Assert.Equal("0", My("SELECT COUNT(*) FROM P_Invit WHERE ID = " + i[1]));
+                Assert.Equal("0", My("SELECT COUNT(*) FROM P_Invit WHERE ID = @i", "i", i[1]));
                 Assert.Equal("0", My("SELECT COUNT(*) FROM P_Invit_User WHERE USER_ID = @u", "u", "c" + id));
                 Assert.StartsWith(i[0] + " a b " + i[2] + " d " + i[3] + " ", Rows(b.Html));
             }
@@ -286,7 +281,7 @@ namespace Tests
             }
         }
 
-        // J19 the tabs (Button7 mine, Button8 for me: no delete buttons), paging, and ?dId= (one scene's invitation).
+        // ep_Invit: the tabs (Button7 mine, Button8 for me: no delete buttons), paging, and ?dId= (one scene's invitation).
         [Fact]
         public void InvitTabsPagingAndOneScene()
         {
@@ -323,7 +318,8 @@ namespace Tests
             return (v.Success ? v.Groups[1].Value : m.Groups[1].Value).Trim();
         }
 
-        // J20: a tree item's metadata with its author and date; Button5 (shown to the author only) saves them.
+        // ep_Metadata: a tree item's metadata with its author and date; Button5 (shown to the author only) saves them,
+        // or says that it failed.
         [Fact]
         public void MetadataShowsAndSavesForAuthor()
         {
@@ -340,6 +336,10 @@ namespace Tests
                 Assert.Equal(new[] { "Metadata gespeichert!", "m" + id }, new[] { Field(b.Html, "Label1"), Field(b.Html, "PK") });
                 EpxDB.metaData md = new EpxDB().getMetaData("m" + id);
                 Assert.Equal(new[] { "d new", "c new", "a%26b" }, new[] { md.DESCRIPTION, md.COMMENT, md.TAGS });
+                // a description longer than TREE holds is not saved: the page says so and keeps the item's PK
+                b.PostBack("DESCRIPTION", new string('x', 303), "Button5", "Save");
+                Assert.Equal(new[] { "Fehler!", "m" + id }, new[] { Field(b.Html, "Label1"), Field(b.Html, "PK") });
+                Assert.Equal("d new", new EpxDB().getMetaData("m" + id).DESCRIPTION);
 
                 b.Get("/uc/ep_Metadata.aspx?P=n" + id);
                 Assert.Equal("d2", Field(b.Html, "DESCRIPTION"));
@@ -354,7 +354,7 @@ namespace Tests
             }
         }
 
-        // J21: the document and its partner frame, and Button1's list of the invoice's documents, take their error path:
+        // ep_Xdoc: the document and its partner frame, and Button1's list of the invoice's documents, take their error path:
         // the given getTable calls give "... FROM inffa WHERE and ...".
         [Fact]
         public void XdocTakesItsErrorPath()

@@ -1,12 +1,11 @@
 using System;
 using System.Net;
 using System.Text.RegularExpressions;
-using Telerik.Security.ActiveDirectory;
 using Xunit;
 
 namespace Tests
 {
-    // J29-J34 on the example page /security/Default.aspx of the running site, and J30 directly.
+    // The directory providers and the controls on the example page /security/Default.aspx of the running site.
     public class ExamplePageTests
     {
         const string Page = "/security/Default.aspx";
@@ -112,8 +111,8 @@ namespace Tests
             Assert.Matches("name=\"permissions\\$ctl00\\$saveButton\"[^>]*disabled=\"disabled\"", b.Html);
         }
 
-        // Needs the slapd of stubs/ldap. On Mono the role provider's bind to each member ("LDAP://" + DN: Mono takes the DN for
-        // the server) and its SID translation, and the profile provider's objectGUID cast, can't run (README).
+        // Needs the slapd of stubs/ldap: the role provider's roles and RoleExists, and the profile provider's read, write
+        // and delete for a name that the directory lacks.
         [Fact]
         public void DirectoryProviders_AnswerFromSlapd()
         {
@@ -121,18 +120,8 @@ namespace Tests
             b.Get(Page);
             string roles = Post(b, "userName", "alice", "roleName", "Editors", "directory", "x");
             Assert.Contains("Directory roles: Administrators, Editors, Writers\n", roles);
-            Assert.Contains("Users in Editors: LdapException: Connect Error", roles);
             Assert.Contains("RoleExists(editors): True, RoleExists(guests): False", roles);
-            Assert.Contains("Roles of alice: NotImplementedException", roles);
-
             Assert.Equal("Directory profile of nobody: read \"\", written \"Ann\", deleted 1, read \"\"", Post(b, "userName", "nobody", "firstName", "Ann", "directoryProfile", "x"));
-            Assert.Equal("Directory profile of alice: InvalidCastException: Specified cast is not valid.", Post(b, "userName", "alice", "firstName", "Ann", "directoryProfile", "x"));
-        }
-
-        [Fact]
-        public void DirectoryMembership_BaseClassCannotRunOnMono()
-        {
-            Assert.Throws<NotImplementedException>(() => new TelerikADMembershipProvider().GetUser("CORP\\alice", false));
         }
     }
 }

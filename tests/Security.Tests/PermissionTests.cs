@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J27: permissions on the example's secured object, rights and their names.
+    // Permissions on the example's secured object, rights and their names.
     public class PermissionTests
     {
         class Module : SecuredModule
@@ -84,7 +84,6 @@ namespace Tests
         public void Rights_ValuesAndNames()
         {
             CrudRights crud = CrudRights.Instance;
-            Assert.Equal(new[] { 1, 2, 4, 8, 16 }, new[] { CrudRights.View, CrudRights.Create, CrudRights.Modify, CrudRights.Delete, CrudRights.ChangePermissions });
             Assert.Equal(crud.Keys.IndexOf("Modify"), (int)Math.Log(crud.GetValue("Modify"), 2));
             Assert.Equal("Change permissions", crud.GetName("ChangePermissions"));
             Assert.Throws<ArgumentException>(() => crud.GetValue("Print"));

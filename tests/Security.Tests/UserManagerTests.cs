@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J25 and J26: UserManager over the host's membership and role providers, in an application configured as the example.
+    // UserManager over the host's membership and role providers, in an application configured as the example.
     public class UserManagerTests
     {
         [Fact]

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" EnableSessionState="True" %>
 <%-- Test-only page (copied into the site at 002_CyleLio/src/test/ by scripts/test.sh): sets the session values
-     that the larger program would set (gaps-002.md 4.6): every query-string pair becomes Session[key] = value. --%>
+     that the larger program would set and nothing in 002 sets: every query-string pair becomes Session[key] = value. --%>
 <script runat="server">
     protected void Page_Load(object sender, EventArgs e)
     {
