@@ -41,9 +41,9 @@ namespace DeepZoomView.Web {
                 // Set number of extra pixels on each edge of each tile:
                 imageCreator.TileOverlap = 0;
 
-                string outputImagePath = outputImagesBaseFolderPath + @"\output_images\" + Path.GetFileNameWithoutExtension(p);
+                string outputImagePath = outputImagesBaseFolderPath + @"\output_images\" + Path.ChangeExtension(p.Substring(Path.GetFullPath(inputImagesBaseFolderPath).Length), ".xml");
                 imageCreator.Create(p, outputImagePath);
-                output.Add(Path.ChangeExtension(outputImagePath, ".xml"));
+                output.Add(outputImagePath);
             }
             // Create XML file:
             CollectionCreator collectionCreator = new CollectionCreator();

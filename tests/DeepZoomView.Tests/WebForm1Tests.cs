@@ -34,6 +34,9 @@ namespace Tests
             MakeImage(Path.Combine(input, "wide.jpg"), 600, 400, System.Drawing.Imaging.ImageFormat.Jpeg);
             MakeImage(Path.Combine(input, "sub", "tall.jpg"), 300, 700, System.Drawing.Imaging.ImageFormat.Jpeg);
             MakeImage(Path.Combine(input, "other.png"), 50, 50, System.Drawing.Imaging.ImageFormat.Png);
+            // the same name in a subfolder, and a name with a dot of its own
+            MakeImage(Path.Combine(input, "sub", "wide.jpg"), 200, 100, System.Drawing.Imaging.ImageFormat.Jpeg);
+            MakeImage(Path.Combine(input, "my.photo.jpg"), 100, 100, System.Drawing.Imaging.ImageFormat.Jpeg);
 
             var browser = new Browser();
             browser.Get("/DeepZoomView/WebForm1.aspx");
@@ -41,14 +44,16 @@ namespace Tests
 
             // a descriptor with its tiles for each .jpg, subfolders too; the .png skipped; one collection naming each image
             string images = Path.Combine(output, "output_images");
-            foreach (string name in new[] { "wide", "tall" })
+            foreach (string name in new[] { "wide", "sub/tall", "sub/wide", "my.photo" })
             {
                 Assert.Equal("256", (string)XDocument.Load(Path.Combine(images, name + ".xml")).Root.Attribute("TileSize"));
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(images, name + "_files"), "*.jpg", SearchOption.AllDirectories));
             }
             Assert.False(File.Exists(Path.Combine(images, "other.xml")));
             XElement collection = XDocument.Load(Path.Combine(output, "output.xml")).Root;
-            Assert.Equal(new[] { "tall.xml", "wide.xml" }, collection.Descendants(Ns + "I").Select(i => Path.GetFileName((string)i.Attribute("Source"))).OrderBy(s => s));
+            Assert.Equal(new[] { "my.photo.xml", "sub/tall.xml", "sub/wide.xml", "wide.xml" },
+                collection.Descendants(Ns + "I").Select(i => ((string)i.Attribute("Source")).Replace("output_images/", "").TrimStart('/')).OrderBy(s => s));
+            Assert.Equal("200", (string)XDocument.Load(Path.Combine(images, "sub/wide.xml")).Root.Element(Ns + "Size").Attribute("Width"));
         }
     }
 }
