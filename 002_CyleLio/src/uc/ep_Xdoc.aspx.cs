@@ -91,7 +91,7 @@ namespace CyleLio.uc
             }
             DataListItem item = (DataListItem)e.Item;
             HtmlControl control = (HtmlControl)item.FindControl("myrow");
-            control.Attributes.Add("onclick", "openEdiArchive('DOCDOC','" + ediinv.Text + "','" + ((Label)item.FindControl("ordid")).Text);
+            control.Attributes.Add("onclick", "openEdiArchive('DOCDOC','" + HttpUtility.JavaScriptStringEncode(ediinv.Text) + "','" + HttpUtility.JavaScriptStringEncode(((Label)item.FindControl("ordid")).Text) + "')");
         }
 
         public ep_Xdoc()
