@@ -73,7 +73,10 @@ namespace Tests
                 DataTests.Exec("INSERT INTO documents (id, fw, javno, skupno, fname, velikost, data) VALUES (@a, 'other', '0', '0', 'f.txt', 5, @d)", "a", "d" + id, "d", Encoding.ASCII.GetBytes("hello"));
 
                 Assert.EndsWith("/uc/Login.aspx", View("i=o" + id + "&n=a.jpg").RequestMessage.RequestUri.AbsolutePath);
-                Get("/test/SetSession.aspx?odprt_plan=1&administrator=false&tkadminAdvanced=fw" + id);
+                Get("/test/SetSession.aspx?odprt_plan=1&administrator=false");
+                Assert.NotNull(Image(View("i=p" + id + "&n=p.jpg"))); // no tkadminAdvanced: the public image only
+                Assert.Null(Image(View("i=o" + id + "&n=a.jpg")));
+                Get("/test/SetSession.aspx?tkadminAdvanced=fw" + id);
                 HttpResponseMessage r = View("i=o" + id + "&n=a.jpg");
                 Assert.Equal(new Size(40, 20), Image(r));
                 Assert.Equal("inline; filename=a.jpg", r.Content.Headers.ContentDisposition.ToString());
@@ -185,14 +188,15 @@ namespace Tests
         [InlineData("isLog=ann@{0}&crPlayer=carl&userType=dan{0}", "dan@{0}", "dan@{0}", "MLDA")]
         [InlineData("isLog=ann@{0}&crPlayer=carl&userType=t", "dan@{0}", "dan@{0}", "ONLY")]
         [InlineData("isLog=ann@{0}&crPlayer=dan@{0}&userType=t", "dan@{0}", "dan@{0}", "")]
-        [InlineData("isLog=ann@{0}&crPlayer=carl&userType=t", "", "perm{0}", "ONLY")]
+        [InlineData("isLog=ann@{0}&crPlayer=carl&userType=t", "", "bob@{0}", "ONLY")]
+        [InlineData("isLog=ann@{0}&crPlayer=bob{0}&userType=t", "", "bob@{0}", "MLP")]
         public void ChatModeForInvitationAndUser(string session, string user, string shownUser, string mode)
         {
             try
             {
                 DataTests.Exec("INSERT INTO RDB$SEC_STRINGS (RDB$SEC_STRING) VALUES (@a)", "a", "i" + id + ":<ASPRPADV><docnon>");
                 DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, EMAIL, PARLANG) VALUES (@a, @b, @c, @d)", "a", id, "b", "bob" + id, "c", "bob@" + id, "d", "dia" + id);
-                DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, PERMIS) VALUES (@a, @b, @c)", "a", id, "b", "dia" + id, "c", "perm" + id);
+                DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, PERMIS) VALUES (@a, @b, @c)", "a", id, "b", "dia" + id, "c", "bob@" + id);
                 DataTests.Exec("INSERT INTO PKC (PK, LAST_NAME, EMAIL, ISFIXED, LEVELR) VALUES (@a, @b, @c, 'PRIVATE', @d)", "a", id, "b", "dan" + id, "c", "dan@" + id, "d", "ann@" + id);
                 DataTests.Exec("INSERT INTO ENOTA (ENOTA, LAST_NAME) VALUES (@a, @b)", "a", "i" + id, "b", "bob" + id);
                 Browser b = new Browser();
@@ -206,6 +210,13 @@ namespace Tests
                 DataTests.Exec("DELETE FROM ENOTA WHERE ENOTA = @a", "a", "i" + id);
                 DataTests.Exec("DELETE FROM RDB$SEC_STRINGS WHERE RDB$SEC_STRING STARTING @a", "a", "i" + id + ":");
             }
+        }
+
+        // ep_ChatR without a signed-in session sends the visitor to Login.aspx.
+        [Fact]
+        public void ChatWithoutSessionGoesToLogin()
+        {
+            Assert.EndsWith("/uc/Login.aspx", Get("/uc/ep_ChatR.aspx?invid=i" + id).RequestMessage.RequestUri.AbsolutePath);
         }
 
         // ep_Doc: a known code (CalbeLorDocset) or a checked table name leads to the document lookup, whose given SQL
@@ -233,14 +244,14 @@ namespace Tests
             }
         }
 
-        // ep_Invit on prirotec_plik: owner o<id> has 11 invitations (users on the first three; one user hides its delete button),
+        // ep_Invit on prirotec_plik: owner o'<id> (a name with an apostrophe) has 11 invitations (users on the first three; one user hides its delete button),
         // and is the scene of one invitation of another user (the "for me" tab).
         string[] MakeInvitations()
         {
             string[] ids = new string[12];
             for (int i = 0; i < 12; i++)
             {
-                object[] pairs = { "u", i < 11 ? "o" + id : "x" + id, "s", i < 11 ? "s" + i + id : "o" + id };
+                object[] pairs = { "u", i < 11 ? "o'" + id : "x" + id, "s", i < 11 ? "s" + i + id : "o'" + id };
                 My("INSERT INTO P_Invit (USER_ID, SCENE_UID) VALUES (@u, @s)", pairs);
                 ids[i] = My("SELECT ID FROM P_Invit WHERE USER_ID = @u AND SCENE_UID = @s", pairs);
             }
@@ -264,7 +275,7 @@ namespace Tests
             {
                 string[] i = MakeInvitations();
                 Browser b = new Browser();
-                b.Get("/test/SetSession.aspx?InvitId=o" + id);
+                b.Get("/test/SetSession.aspx?InvitId=o'" + id);
                 b.Get("/uc/ep_Invit.aspx");
                 Assert.StartsWith(i[0] + " a b " + i[1] + " c " + i[2] + " d e " + i[3] + " ", Rows(b.Html));
                 Assert.DoesNotContain("GridView1$ctl03$gvUsers$ctl02$imgDelete", b.Html);
@@ -289,7 +300,7 @@ namespace Tests
             {
                 string[] i = MakeInvitations();
                 Browser b = new Browser();
-                b.Get("/test/SetSession.aspx?InvitId=o" + id);
+                b.Get("/test/SetSession.aspx?InvitId=o'" + id);
                 b.Get("/uc/ep_Invit.aspx");
                 b.PostBack("__EVENTTARGET", "GridView1", "__EVENTARGUMENT", "Page$2");
                 Assert.Equal(i[10], Rows(b.Html));
@@ -352,6 +363,15 @@ namespace Tests
             {
                 DataTests.Exec("DELETE FROM TREE WHERE PK IN (@a, @b)", "a", "m" + id, "b", "n" + id);
             }
+        }
+
+        // ep_Xdoc's rows (bound by the test-only /test/XdocHost.aspx as Button1 binds an invoice's documents, which the given
+        // SQL can't fetch here) open the archive with the invoice and the row's document, as whole script strings.
+        [Fact]
+        public void XdocRowOpensArchive()
+        {
+            string html = new Browser().Get("/test/XdocHost.aspx?invoice=O'Neil 7&rows=d1");
+            Assert.Equal("openEdiArchive('DOCDOC','O\\u0027Neil 7','d1')", WebUtility.HtmlDecode(Regex.Match(html, "onclick=\"([^\"]*)\"").Groups[1].Value));
         }
 
         // ep_Xdoc: the document and its partner frame, and Button1's list of the invoice's documents, take their error path:

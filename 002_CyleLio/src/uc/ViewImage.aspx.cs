@@ -52,7 +52,7 @@ namespace CyleLio.uc
                 if (myData != null)
                 {
                     row = myData.Tables["ssb_images"].Rows[0];
-                    if (row["fw"].ToString() == Session["tkadminAdvanced"].ToString() ||
+                    if (row["fw"].ToString() == Convert.ToString(Session["tkadminAdvanced"]) ||
                         Session["administrator"].ToString() == "true" ||
                         row["javno"].ToString() == "1")
                     {
@@ -274,7 +274,7 @@ namespace CyleLio.uc
                 myData = myDB.getTable("documents", "*", "id = '" + SqlText(Session["tkabsid"].ToString()) + "'", "").retData;
                 if (myData != null)
                 {
-                    if (myData.Tables["documents"].Rows[0]["fw"].ToString() == Session["tkadminAdvanced"].ToString() ||
+                    if (myData.Tables["documents"].Rows[0]["fw"].ToString() == Convert.ToString(Session["tkadminAdvanced"]) ||
                         Session["administrator"].ToString() == "true")
                     {
                         Response.ContentType = "image/jpeg";
@@ -288,7 +288,7 @@ namespace CyleLio.uc
                 myData = myDB.getTable("documents", "*", "id = '" + SqlText(Session["tkabsid"].ToString()) + "'", "").retData;
                 if (myData != null)
                 {
-                    if (myData.Tables["documents"].Rows[0]["fw"].ToString() == Session["tkadminAdvanced"].ToString() ||
+                    if (myData.Tables["documents"].Rows[0]["fw"].ToString() == Convert.ToString(Session["tkadminAdvanced"]) ||
                         Session["administrator"].ToString() == "true")
                     {
                         Response.ContentType = "application/pdf";

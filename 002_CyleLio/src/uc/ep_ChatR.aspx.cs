@@ -34,12 +34,15 @@ namespace CyleLio.uc
                 EpxDB objDb;
                 objDb = new EpxDB();
 
-                String strUser = objDb.getUserName(user.Value, invid.Value);
-
                 if (user.Value == "")
                 {
                     user.Value = objDb.getMainUser(invid.Value);
                 }
+
+                String strUser = objDb.getUserName(user.Value, invid.Value);
+
+                if (Session["isLog"] == null)
+                    Response.Redirect("Login.aspx");
 
                 if (Session["isLog"].ToString() != user.Value && Session["crPlayer"].ToString() != strUser)
                 {

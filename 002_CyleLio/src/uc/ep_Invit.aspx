@@ -11,7 +11,9 @@
             <telerik:RadWindow ID="EditWindow" runat="server" />
         </telerik:RadWindowManager>
         <asp:SqlDataSource ID="SqlDataSource1" runat="server" ConnectionString="<%$ ConnectionStrings:prirotec_plik %>" ProviderName="MySqlConnector" />
-        <asp:SqlDataSource ID="SqlDataSource2" runat="server" ConnectionString="<%$ ConnectionStrings:prirotec_plik %>" ProviderName="MySqlConnector" />
+        <asp:SqlDataSource ID="SqlDataSource2" runat="server" ConnectionString="<%$ ConnectionStrings:prirotec_plik %>" ProviderName="MySqlConnector">
+            <SelectParameters><asp:Parameter Name="InvitID" /></SelectParameters>
+        </asp:SqlDataSource>
         <asp:SqlDataSource ID="SqlDataSource4" runat="server" ConnectionString="<%$ ConnectionStrings:prirotec_plik %>" ProviderName="MySqlConnector"
             SelectCommand="SELECT * FROM prirotec_plik.P_Invit WHERE SCENE_UID=@dId AND USER_ID=@InvitId">
             <SelectParameters><asp:QueryStringParameter Name="dId" QueryStringField="dId" /><asp:SessionParameter Name="InvitId" SessionField="InvitId" /></SelectParameters>

@@ -51,7 +51,7 @@ namespace CyleLio.uc
 
             if (Session["InvitId"] != null && Session["InvitId"].ToString() != "")
             {
-                myDataSet = myEpxDB.getTable("prirotec_plik", "P_Invit", "ID='" + Session["InvitId"].ToString() + "'", "").retData;
+                myDataSet = myEpxDB.querySql(EpxDB.EpxConn, "SELECT P_Invit FROM prirotec_plik WHERE ID=@id", "id", Session["InvitId"].ToString()).retData;
 
                 InvitID = Session["InvitId"].ToString();
 
@@ -59,7 +59,7 @@ namespace CyleLio.uc
             }
             else
             {
-                myDataSet = myEpxDB.getTable("prirotec_plik", "P_Invit", "USER_ID='" + Page.User.Identity.Name + "'", "").retData;
+                myDataSet = myEpxDB.querySql(EpxDB.EpxConn, "SELECT P_Invit FROM prirotec_plik WHERE USER_ID=@id", "id", Page.User.Identity.Name).retData;
 
                 InvitID = Page.User.Identity.Name;
             }
@@ -68,9 +68,9 @@ namespace CyleLio.uc
             {
                 if (Request.QueryString["dId"] != null)
                 {
-                    SqlDataSource4.SelectCommand = "SELECT * FROM prirotec_plik.P_Invit WHERE SCENE_UID='" + Request.QueryString["dId"].Replace("'", "''") + "' AND USER_ID='" + Session["InvitId"] + "'";
+                    SqlDataSource4.SelectCommand = "SELECT * FROM prirotec_plik.P_Invit WHERE SCENE_UID=@dId AND USER_ID=@InvitId";
 
-                    Session["UsersSelect"] = "SELECT * FROM prirotec_plik.P_Invit WHERE SCENE_UID='" + Request.QueryString["dId"].Replace("'", "''") + "' AND USER_ID='" + Session["InvitId"] + "'";
+                    Session["UsersSelect"] = "SELECT * FROM prirotec_plik.P_Invit WHERE SCENE_UID=@dId AND USER_ID=@InvitId";
                 }
             }
 
@@ -81,9 +81,11 @@ namespace CyleLio.uc
 
             if (ConfigurationManager.AppSettings["IsDemoData"].ToString() == "Yes")
             {
-                SqlDataSource2.SelectCommand = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID='" + InvitID + "'";
+                SqlDataSource2.SelectParameters["InvitID"].DefaultValue = InvitID;
 
-                Session["InvitSelect"] = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID='" + InvitID + "'";
+                SqlDataSource2.SelectCommand = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID=@InvitID";
+
+                Session["InvitSelect"] = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID=@InvitID";
             }
 
             GridView1.DataBind();
@@ -161,8 +163,11 @@ namespace CyleLio.uc
 
         protected void GridView1_PageIndexChanged(object sender, EventArgs e)
         {
-            SqlDataSource2.SelectCommand = Session["InvitSelect"].ToString();
-            GridView1.DataBind();
+            if (Session["InvitSelect"] != null)
+            {
+                SqlDataSource2.SelectCommand = Session["InvitSelect"].ToString();
+                GridView1.DataBind();
+            }
             return;
         }
 
@@ -224,9 +229,11 @@ namespace CyleLio.uc
         {
             if (ConfigurationManager.AppSettings["IsDemoData"].ToString() == "Yes")
             {
-                SqlDataSource2.SelectCommand = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID='" + Session["InvitId"].ToString() + "'";
+                SqlDataSource2.SelectParameters["InvitID"].DefaultValue = Session["InvitId"].ToString();
 
-                Session["InvitSelect"] = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID='" + Session["InvitId"].ToString() + "'";
+                SqlDataSource2.SelectCommand = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID=@InvitID";
+
+                Session["InvitSelect"] = "SELECT * FROM prirotec_plik.`P_Invit` WHERE USER_ID=@InvitID";
             }
 
             Session["ScriptId"] = "0";
@@ -241,9 +248,11 @@ namespace CyleLio.uc
         {
             if (ConfigurationManager.AppSettings["IsDemoData"].ToString() == "Yes")
             {
-                SqlDataSource2.SelectCommand = "SELECT * FROM prirotec_plik.`P_Invit` WHERE SCENE_UID='" + Session["InvitId"].ToString() + "'";
+                SqlDataSource2.SelectParameters["InvitID"].DefaultValue = Session["InvitId"].ToString();
 
-                Session["InvitSelect"] = "SELECT * FROM prirotec_plik.`P_Invit` WHERE SCENE_UID='" + Session["InvitId"].ToString() + "'";
+                SqlDataSource2.SelectCommand = "SELECT * FROM prirotec_plik.`P_Invit` WHERE SCENE_UID=@InvitID";
+
+                Session["InvitSelect"] = "SELECT * FROM prirotec_plik.`P_Invit` WHERE SCENE_UID=@InvitID";
             }
 
             Session["ScriptId"] = "1";
@@ -256,9 +265,12 @@ namespace CyleLio.uc
 
         protected void GridView2_PageIndexChanged(object sender, EventArgs e)
         {
-            SqlDataSource4.SelectCommand = Session["UsersSelect"].ToString();
+            if (Session["UsersSelect"] != null)
+            {
+                SqlDataSource4.SelectCommand = Session["UsersSelect"].ToString();
 
-            GridView2.DataBind();
+                GridView2.DataBind();
+            }
             return;
         }
     }
