@@ -63,7 +63,7 @@ namespace Tests
             Assert.Contains("enctype=\"multipart/form-data\"", html);
         }
 
-        // Two images and a zip to unpack (an image and an .exe) for a document with room: rows with the user from
+        // Three images (one .tif) and a zip to unpack (an image and an .exe) for a document with room: rows with the user from
         // DTSIFRARNIKA, each image as JPEG with a thumbnail (350 px) and a preview (920 px); the .exe is skipped.
         [Fact]
         public void UploadImagesAndZip()
@@ -74,7 +74,7 @@ namespace Tests
                 if (ownSifra) Exec("INSERT INTO DTSIFRARNIKA (DTSIFRA) VALUES (@id)", "id", id);
                 object user = Table("SELECT DTSIFRA FROM DTSIFRARNIKA").Rows[0][0];
                 Exec("INSERT INTO PKC (PK, LAST_NAME, DIRSIZE) VALUES (@id, @id, 50)", "id", id);
-                byte[] png = Image(1200, 800, ImageFormat.Png), jpg = Image(500, 700, ImageFormat.Jpeg), gif = Image(300, 200, ImageFormat.Gif);
+                byte[] png = Image(1200, 800, ImageFormat.Png), jpg = Image(500, 700, ImageFormat.Jpeg), gif = Image(300, 200, ImageFormat.Gif), tif = Image(400, 300, ImageFormat.Tiff);
                 MemoryStream zip = new MemoryStream();
                 using (ZipOutputStream z = new ZipOutputStream(zip))
                 {
@@ -84,18 +84,18 @@ namespace Tests
                     z.Write(new byte[] { 77, 90 }, 0, 2);
                 }
                 Browser b = UploadBrowser("edit");
-                string html = b.PostFiles(new[] { (F + "file0", "a.png", png), (F + "file1", id + ".jpg", jpg), (F + "file2", "pack.zip", zip.ToArray()) },
+                string html = b.PostFiles(new[] { (F + "file0", "a.png", png), (F + "file1", id + ".jpg", jpg), (F + "file2", "pack.zip", zip.ToArray()), (F + "file3", id + ".tif", tif) },
                     F + "naziv0", id + " red", F + "up_desc0", "first", F + "up_desc1", "second", F + "unzip2", "1", F + "up_desc2", "zipped",
-                    "Upload1$TextBox8", "k", "Upload1$TextBox9", "7", "Upload1$Button2", "Upload");
+                    F + "up_desc3", "third", "Upload1$TextBox8", "k", "Upload1$TextBox9", "7", "Upload1$Button2", "Upload");
                 Assert.Contains("refreshList();</script>", html);
 
                 DataTable rows = Table("SELECT * FROM import_file WHERE IDDOK = @id ORDER BY UP_DESC", "id", id);
-                Assert.Equal(new[] { "first", "second", "zipped" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["UP_DESC"]));
-                Assert.Equal(new object[] { id + " red", id + ".jpg", "in/" + id + ".gif" }, rows.Rows.Cast<DataRow>().Select(r => r["UP_FILENAME"]));
-                Assert.Equal(new object[] { png.Length, jpg.Length, gif.Length }, rows.Rows.Cast<DataRow>().Select(r => r["UP_LENGTH"]));
-                Size[] sizes = { new Size(1200, 800), new Size(500, 700), new Size(300, 200) };
-                Size[] thumbs = { new Size(350, 233), new Size(250, 350), new Size(350, 233) };
-                for (int i = 0; i < 3; i++)
+                Assert.Equal(new[] { "first", "second", "third", "zipped" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["UP_DESC"]));
+                Assert.Equal(new object[] { id + " red", id + ".jpg", id + ".tif", "in/" + id + ".gif" }, rows.Rows.Cast<DataRow>().Select(r => r["UP_FILENAME"]));
+                Assert.Equal(new object[] { png.Length, jpg.Length, tif.Length, gif.Length }, rows.Rows.Cast<DataRow>().Select(r => r["UP_LENGTH"]));
+                Size[] sizes = { new Size(1200, 800), new Size(500, 700), new Size(400, 300), new Size(300, 200) };
+                Size[] thumbs = { new Size(350, 233), new Size(250, 350), new Size(350, 262), new Size(350, 233) };
+                for (int i = 0; i < 4; i++)
                 {
                     DataRow r = rows.Rows[i];
                     Assert.Equal(new object[] { "I", "1", "jpg", 7, user, id }, new[] { r["IS_TYPE"], r["UP_PREVIEW"], r["UP_I_TYPE"], r["IDKAM"], r["UP_USER"], r["IDDOK_ID"] });
@@ -109,7 +109,7 @@ namespace Tests
                 // a preview only for an image over 920 x 690, its longer side 920
                 Assert.Equal(new Size(920, 613), SizeOf(rows.Rows[0]["UP_FILE_P"]));
                 Assert.Equal(new Size(657, 920), SizeOf(rows.Rows[1]["UP_FILE_P"]));
-                Assert.Equal(DBNull.Value, rows.Rows[2]["UP_FILE_P"]);
+                Assert.Equal(DBNull.Value, rows.Rows[3]["UP_FILE_P"]);
                 Assert.Equal(0, Table("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".exe").Rows.Count);
             }
             finally
@@ -120,27 +120,29 @@ namespace Tests
             }
         }
 
-        // A new document (mode=new): a file that is no image is kept as it is, under document 0, and the page closes;
-        // a post with no file stores nothing.
+        // A new document (mode=new): a file that is no image is kept as it is, under document 0, and the page closes,
+        // and so is a metafile (.wmf: an image that isn't converted); a post with no file stores nothing.
         [Fact]
         public void NewDocumentFileAndEmptyPost()
         {
             try
             {
                 Browser b = UploadBrowser("new");
-                string html = b.PostFiles(new[] { (F + "file0", id + ".txt", new byte[] { 104, 105 }) }, "Upload1$Button2", "Upload");
+                string html = b.PostFiles(new[] { (F + "file0", id + ".txt", new byte[] { 104, 105 }), (F + "file1", id + ".wmf", new byte[] { 1, 0, 9 }) }, "Upload1$Button2", "Upload");
                 Assert.Contains("closeUpload();</script>", html);
                 DataRow r = Table("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".txt").Rows.Cast<DataRow>().Single();
                 Assert.Equal(new object[] { "0", ".txt", 2, DBNull.Value, DBNull.Value }, new[] { r["IDDOK"], r["UP_EXT"], r["UP_LENGTH"], r["IS_TYPE"], r["UP_FILE_I"] });
                 Assert.Equal(new byte[] { 104, 105 }, (byte[])r["UP_FILE"]);
+                r = Table("SELECT * FROM import_file WHERE UP_FILENAME = @n", "n", id + ".wmf").Rows.Cast<DataRow>().Single();
+                Assert.Equal(new object[] { "I", new byte[] { 1, 0, 9 } }, new[] { r["IS_TYPE"], r["UP_FILE"] });
 
                 html = b.PostFiles(new[] { (F + "file0", "", new byte[0]) }, "Upload1$Button2", "Upload");
                 Assert.DoesNotContain("closeUpload();</script>", html);
-                Assert.Equal(1, Table("SELECT * FROM import_file WHERE UP_FILENAME STARTING WITH @n", "n", id).Rows.Count);
+                Assert.Equal(2, Table("SELECT * FROM import_file WHERE UP_FILENAME STARTING WITH @n", "n", id).Rows.Count);
             }
             finally
             {
-                Exec("DELETE FROM import_file WHERE UP_FILENAME = @n", "n", id + ".txt");
+                Exec("DELETE FROM import_file WHERE UP_FILENAME STARTING WITH @n", "n", id);
             }
         }
 
@@ -167,7 +169,7 @@ namespace Tests
         {
             Browser b = new Browser();
             b.Get("/test/SetSession.aspx?LoginExterno=" + login);
-            b.Get("/uc/DZView.aspx?dz=7&dzv=" + id);
+            b.Get("/uc/DZView.aspx?dz=7&dzv=q" + id);
             return b;
         }
 
@@ -176,8 +178,8 @@ namespace Tests
             return System.Text.RegularExpressions.Regex.Match(html, "<param name=\"source\" value=\"([^\"]*)\"").Groups[1].Value;
         }
 
-        // ?dz=&dzv= fill the boxes; ButtonDZ writes the stored image under CtrlPlikos/uc/<name>/, makes its tiles and
-        // collection and points the viewer there; a second click only points the viewer.
+        // ?dz=&dzv= fill the boxes; ButtonDZ writes the stored image named in the box (here not the link's) under
+        // CtrlPlikos/uc/<name>/, makes its tiles and collection and points the viewer there; a second click only points the viewer.
         [Fact]
         public void DeepZoomOfStoredImage()
         {
@@ -188,7 +190,7 @@ namespace Tests
                 Exec("INSERT INTO Directorio (Name, Data) VALUES (@id, @d)", "id", id, "d", Image(1000, 600, ImageFormat.Jpeg));
                 Browser b = DzBrowser(id);
                 Assert.Contains("value=\"7\" name=\"DZ1$TextBoxDZ\"", b.Html);
-                Assert.Contains("value=\"" + id + "\" name=\"DZ1$TextBoxDZV\"", b.Html);
+                Assert.Contains("value=\"q" + id + "\" name=\"DZ1$TextBoxDZV\"", b.Html);
                 Assert.Equal("", Source(b.Html));
                 // the page's script calls setVisible through the AJAX handler
                 Assert.Contains("ajaxMethodCall(\"/ajaxpro/CyleLio.uc.DZ,CyleLio.ashx\", \"setVisible\", {}", b.Html);
@@ -213,7 +215,7 @@ namespace Tests
             }
         }
 
-        // A name that leaves the folder is refused; a name not stored in Directorio leaves no folder and no viewer;
+        // A name that leaves the folder is refused; a name not stored in Directorio, or stored with no image, leaves no folder and no viewer;
         // a user not in Usuario is sent to the login page.
         [Fact]
         public void DeepZoomRefusals()
@@ -221,18 +223,24 @@ namespace Tests
             try
             {
                 Exec("INSERT INTO Usuario (UserID, TipNoTip) VALUES (@id, 'T1')", "id", id);
+                Exec("INSERT INTO Directorio (Name, Data) VALUES (@n, @d)", "n", "n" + id, "d", new byte[] { 104, 105 });
                 Browser b = DzBrowser(id);
                 Assert.Equal("", Source(b.PostBack("DZ1$TextBoxDZV", "../" + id, "DZ1$ButtonDZ", "Deep Zoom")));
                 Assert.False(Directory.Exists(Path.Combine(DzRoot, "..", id)));
-                for (int i = 0; i < 2; i++)
-                    Assert.Equal("", Source(b.PostBack("DZ1$TextBoxDZV", id, "DZ1$ButtonDZ", "Deep Zoom")));
-                Assert.False(Directory.Exists(Path.Combine(DzRoot, id)));
+                foreach (string name in new[] { id, "n" + id })
+                {
+                    for (int i = 0; i < 2; i++)
+                        Assert.Equal("", Source(b.PostBack("DZ1$TextBoxDZV", name, "DZ1$ButtonDZ", "Deep Zoom")));
+                    Assert.False(Directory.Exists(Path.Combine(DzRoot, name)));
+                }
 
                 Assert.Equal(Browser.Site + "/Login.aspx", DzBrowser("x" + id).Url);
             }
             finally
             {
                 Exec("DELETE FROM Usuario WHERE UserID = @id", "id", id);
+                Exec("DELETE FROM Directorio WHERE Name = @n", "n", "n" + id);
+                if (Directory.Exists(Path.Combine(DzRoot, "n" + id))) Directory.Delete(Path.Combine(DzRoot, "n" + id), true);
             }
         }
     }

@@ -80,7 +80,7 @@ namespace CyleLio.uc
             string sUsuario;
             DataSet ds;
 
-            if (Request.QueryString["dz"] != null)
+            if (!IsPostBack && Request.QueryString["dz"] != null)
             {
                 TextBoxDZ.Text = Request.QueryString["dz"].ToString();
                 TextBoxDZV.Text = Request.QueryString["dzv"].ToString();
@@ -202,6 +202,7 @@ namespace CyleLio.uc
                     }
                     catch (Exception)
                     {
+                        Directory.Delete(Server.MapPath("~/CtrlPlikos/uc/" + sDZd), true);
                     }
                 }
                 else

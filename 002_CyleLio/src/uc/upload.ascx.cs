@@ -103,12 +103,12 @@ namespace CyleLio.uc
                 file_kind = "I";
             }
 
-            if (file_kind == "F")
+            if ((file_kind == "F") || (extension == ".emf") || (extension == ".wmf"))
             {
                 r["UP_FILE"] = byteData;
             }
 
-            if ((extension == ".bmp") || (extension == ".jpg") || (extension == ".jpeg") || (extension == ".tiff") || (extension == ".png") || (extension == ".gif"))
+            if ((extension == ".bmp") || (extension == ".jpg") || (extension == ".jpeg") || (extension == ".tiff") || (extension == ".tif") || (extension == ".png") || (extension == ".gif") || (extension == ".ico"))
             {
                 Bitmap imgPhoto = new Bitmap(is_stream);
                 MemoryStream resStream = new MemoryStream();
@@ -146,6 +146,7 @@ namespace CyleLio.uc
                 r["UP_I_WIDTH"] = newWidth;
                 r["UP_I_HEIGHT"] = newHeight;
 
+                is_stream.Position = 0;
                 Bitmap orig = new Bitmap(is_stream);
                 if ((orig.Width > 920) || (orig.Height > 690))
                 {
