@@ -16,6 +16,19 @@ namespace AjaxPro
         public string ClientNamespace { get; private set; }
     }
 
+    // The session a method needs (the handler here always gives the caller's session).
+    public enum HttpSessionStateRequirement { ReadWrite, Read, None }
+
     [AttributeUsage(AttributeTargets.Method)]
-    public class AjaxMethodAttribute : Attribute { }
+    public class AjaxMethodAttribute : Attribute
+    {
+        public AjaxMethodAttribute() { }
+
+        public AjaxMethodAttribute(HttpSessionStateRequirement requireSessionState)
+        {
+            RequireSessionState = requireSessionState;
+        }
+
+        public HttpSessionStateRequirement RequireSessionState { get; private set; }
+    }
 }

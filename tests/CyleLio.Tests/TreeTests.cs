@@ -32,7 +32,8 @@ namespace Tests
         public void Dispose()
         {
             foreach (string t in new[] { "dokumenti WHERE id STARTING WITH @id OR registar = @id", "TREE_DOC WHERE NAZIV = @id", "enote WHERE sifra_enota STARTING WITH @id",
-                "podatki WHERE id STARTING WITH @id", "podatkitemp WHERE id STARTING WITH @id OR kdo = 'u' || @id", "preistecitudi WHERE shramba = @id", "pot_predmet WHERE id = @id",
+                "podatki WHERE id STARTING WITH @id OR kdo = 'u' || @id", "podatkitemp WHERE id STARTING WITH @id OR kdo = 'u' || @id", "preistecitudi WHERE shramba STARTING WITH @id",
+                "vsehperm WHERE shramba STARTING WITH @id", "izvajalci WHERE idt = 'u' || @id", "pot_predmet WHERE id = @id",
                 "PKC WHERE PK = @id", "ENOTA WHERE SPOSOBNOST_IZDELKA = @id", "documents WHERE id STARTING WITH @id" })
                 Exec("DELETE FROM " + t, "id", id);
         }
@@ -154,8 +155,9 @@ namespace Tests
         [Fact]
         public void FolderTreeOfUnits()
         {
-            Exec("INSERT INTO enote VALUES (@id, NULL, @id)", "id", id);
+            // the root's row after a child's, the root's own parent not in the tree
             Exec("INSERT INTO enote VALUES (@id || 'a', @id, @id || 'a')", "id", id);
+            Exec("INSERT INTO enote VALUES (@id, 'x' || @id, @id)", "id", id);
             Exec("INSERT INTO enote VALUES (@id || 'b', @id, @id || 'b')", "id", id);
             Browser b = Host("TreeType=X", "/test/TreeHost.aspx?folder=" + id);
             Assert.Equal(new[] { id, id + "a", id + "b" }, Nodes(b.Html));
@@ -188,11 +190,13 @@ namespace Tests
             string n = new Random().Next(100000000, 999999999).ToString();
             Exec("INSERT INTO TREE_DOC (TREE_DOX_ID, NAZIV, EXT, TIP, SEQ) VALUES (@n, @id, '', 'Data_Doc', 1)", "n", n, "id", id);
             Exec("INSERT INTO podatkitemp (id, pformid, kdo) VALUES (@id, @u, @u)", IU);
+            Exec("INSERT INTO podatki (id, kdo, pformid, aktiven) VALUES (@n, @u, @id, 1)", "n", n, "id", id, "u", User);
             SignIn("TreeType=X&username=" + User + "&direktorij_Skupni_dostop=0&tree_pathDok=5");
             string html = Get("/test/TreeHost.aspx?pub=0");
             string path = Regex.Match(html, "value=\"([0-9_]+)\" /><img[^>]*/><span class=\"TreeNode\" data-value=\"" + n + "\"").Groups[1].Value;
-            // not the shared folders view: nothing is deleted; the tree is refreshed (its SQL's error path: empty)
+            // not the shared folders view: the checked item goes through deleteObject; the tree is refreshed (its SQL's error path: empty)
             Assert.Empty(Nodes(PostBack("/test/TreeHost.aspx?pub=0", html, "DocTree$Tree_Doc", path, "DocTree$ButDelete", "Delete")));
+            Assert.Equal("0", Scalar("SELECT aktiven FROM podatki WHERE id = @n", "n", n));
             Assert.Equal(id, Scalar("SELECT id FROM podatkitemp WHERE id = @id", "id", id));
             // the shared view: a checked folder goes through deleteFolder (form id: the user name box)
             Get("/test/SetSession.aspx?direktorij_Skupni_dostop=1");
@@ -205,6 +209,7 @@ namespace Tests
         {
             Exec("INSERT INTO dokumenti (id, naziv, tree, closed_user) VALUES (@id || '1', 'A', 'old', @u)", IU);
             Exec("INSERT INTO dokumenti (id, naziv, tree, closed_user, registar) VALUES (@id || '2', 'B', 'old', @u, 'r')", IU);
+            Exec("INSERT INTO dokumenti (id, naziv, tree, closed_user) VALUES (@id || '3', 'C', 'old', 'o' || @id)", "id", id);
             Exec("INSERT INTO pot_predmet VALUES (@id, @u)", IU);
             // no session: caught
             Assert.Equal(V("TapakaErr"), Ajax("dropObject", "source", id + "2", "destination", id, "dest_view", "1"));
@@ -221,6 +226,13 @@ namespace Tests
             Assert.Equal(V("OK"), Ajax("renameObject", "kateri", id + "1", "newName", "O'Brien"));
             Assert.Equal("O'Brien", Scalar("SELECT naziv FROM dokumenti WHERE id = @id || '1'", "id", id));
             Assert.Equal(V("TapakaErr"), Ajax("renameObject", "kateri", id + "1"));
+            // view 1, unfiltered: the user's own document is shared; another user's is neither moved nor renamed
+            Get("/test/SetSession.aspx?docFilter=0");
+            Assert.Equal(V("OK"), Ajax("dropObject", "source", id + "1", "destination", "f0", "dest_view", "1"));
+            Ajax("dropObject", "source", id + "3", "destination", "f0", "dest_view", "1");
+            Ajax("renameObject", "kateri", id + "3", "newName", "X");
+            Assert.Equal("f00", Scalar("SELECT tree || closed_user FROM dokumenti WHERE id = @id || '1'", "id", id));
+            Assert.Equal("oldC", Scalar("SELECT tree || naziv FROM dokumenti WHERE id = @id || '3'", "id", id));
         }
 
         [Fact]
@@ -229,6 +241,7 @@ namespace Tests
             Exec("INSERT INTO podatki (id, private, kdo, koren) VALUES (@id || '1', 1, @u, @id)", IU);
             Exec("INSERT INTO podatki (id, private, kdo, koren) VALUES (@id || '2', 0, @u, @id)", IU);
             Exec("INSERT INTO podatki (id, private, kdo, koren) VALUES (@id || '3', 0, @u, 'x' || @id)", IU);
+            Exec("INSERT INTO podatki (id, private, kdo, koren) VALUES (@id || '4', 1, 'o' || @id, @id)", "id", id);
             Exec("INSERT INTO preistecitudi VALUES (@id, @u)", IU);
             SignIn("");
             // private becomes public; public becomes private when its storage is the user's; else (or unknown) ERROR
@@ -238,6 +251,9 @@ namespace Tests
             Assert.Equal("1", Scalar("SELECT private FROM podatki WHERE id = @id || '2'", "id", id));
             Assert.Equal(V("ERROR"), Ajax("makePrivatePublic", "kateri", id + "3"));
             Assert.Equal(V("ERROR"), Ajax("makePrivatePublic", "kateri", "x" + id));
+            // another user's private item stays private
+            Assert.Equal(V("ERROR"), Ajax("makePrivatePublic", "kateri", id + "4"));
+            Assert.Equal("1", Scalar("SELECT private FROM podatki WHERE id = @id || '4'", "id", id));
         }
 
         [Fact]
@@ -245,12 +261,15 @@ namespace Tests
         {
             Exec("INSERT INTO podatki (id, kdo, koren, pformid, aktiven) VALUES (@id || '1', @u, '', @id || 'f1', 1)", IU);
             Exec("INSERT INTO podatki (id, kdo, koren, pformid, aktiven) VALUES (@id || '2', @u, '', @id || 'f2', 1)", IU);
+            Exec("INSERT INTO podatki (id, kdo, koren, pformid, aktiven) VALUES (@id || '3', 'o' || @id, @id || 'k', @id || 'f3', 1)", "id", id);
+            Exec("INSERT INTO podatki (id, kdo, koren, pformid, aktiven) VALUES (@id || '4', @u, @id || 'L', @id || 'f4', 1)", IU);
+            Exec("INSERT INTO preistecitudi VALUES (@id || 'L', @u)", IU);
             Exec("INSERT INTO dokumenti (id, naziv, tree, deleted) VALUES (@id, 'Kept.pdf', @id || '2', 0)", "id", id);
             Exec("INSERT INTO PKC (PK, LAST_NAME, EMAIL) VALUES (@id, @u, @u || '@cylelio.local')", IU);
             SignIn("");
             string[] before = Directory.Exists("/tmp/cylelio-mail") ? Directory.GetFiles("/tmp/cylelio-mail") : new string[0];
-            // an empty folder: deactivated, and its owner is mailed
-            Assert.Equal(V("OK"), Ajax("deleteObject", "kateri", id + "1", "naziv", ""));
+            // an empty folder (a name without a dot): deactivated, and its owner is mailed
+            Assert.Equal(V("OK"), Ajax("deleteObject", "kateri", id + "1", "naziv", "Plan"));
             Assert.Equal("0", Scalar("SELECT aktiven FROM podatki WHERE id = @id || '1'", "id", id));
             Assert.Contains("Dear user, delete object: Folder" + id, Directory.GetFiles("/tmp/cylelio-mail").Except(before).Select(File.ReadAllText).Single(m => m.Contains(User)));
             // a folder with a document stays; a name with a dot is refused; no id: no folder
@@ -258,21 +277,31 @@ namespace Tests
             Assert.Equal("1", Scalar("SELECT aktiven FROM podatki WHERE id = @id || '2'", "id", id));
             Assert.Equal(V("Not possible to delete non-empty folder! 1"), Ajax("deleteObject", "kateri", id + "2", "naziv", "a.pdf"));
             Assert.Equal(V("Not posible to delete folder! 2"), Ajax("deleteObject", "kateri", "", "naziv", ""));
+            // a folder in a storage locked for the user stays; another user's stays, with and without a document limit
+            Assert.Equal(V("Not posible to delete locked folder! 1"), Ajax("deleteObject", "kateri", id + "4", "naziv", ""));
+            Assert.Equal(V("Not possible to delete non-empty folder! 1"), Ajax("deleteObject", "kateri", id + "3", "naziv", ""));
+            Exec("INSERT INTO izvajalci VALUES ('1', @u, NULL)", "u", User);
+            Assert.Equal(V("Not possible to delete non-empty folder! 1"), Ajax("deleteObject", "kateri", id + "3", "naziv", ""));
+            Assert.Equal("11", Scalar("SELECT LIST(aktiven, '') FROM podatki WHERE id IN (@id || '3', @id || '4')", "id", id));
         }
 
         [Fact]
         public void DeleteFolderAndEmptyCan()
         {
-            Exec("INSERT INTO podatki (id, kdo, koren) VALUES (@id || 'c', @u, @id || '1')", IU);
+            Exec("INSERT INTO podatki (id, kdo, koren, pformid) VALUES (@id || 'c', @u, @id || '1', @id || 'fc')", IU);
             Exec("INSERT INTO podatkitemp (id, pformid, kdo) VALUES (@id || '2', @id || 'f2', @u)", IU);
+            Exec("INSERT INTO preistecitudi VALUES (@id || '3', 'x')", "id", id);
+            Exec("INSERT INTO vsehperm VALUES ('share', @id || '2', @u)", IU);
             SignIn("");
-            // a folder with folders under it stays; an empty one leaves the user's temporary folders
+            // a folder with folders under it stays, a locked one too; an empty one leaves the user's temporary folders and shares
             Assert.Equal(V("Not possible to delete non-empty folder! 3"), Ajax("deleteFolder", "kateri", id + "1", "user", "", "formid", ""));
+            Assert.Equal(V("Not posible to delete locked folder! 1"), Ajax("deleteFolder", "kateri", id + "3", "user", "", "formid", id + "f3"));
             Assert.Equal(V("1"), Ajax("deleteFolder", "kateri", id + "2", "user", "", "formid", id + "f2"));
             Assert.Equal("", Scalar("SELECT id FROM podatkitemp WHERE id = @id || '2'", "id", id));
-            // no folder: its SQL (ambiguous kdo) is not Firebird SQL: "1", nothing deleted
-            Assert.Equal(V("1"), Ajax("deleteFolder", "kateri", "", "user", "", "formid", id + "c"));
-            Assert.Equal(id + "c", Scalar("SELECT id FROM podatki WHERE id = @id || 'c'", "id", id));
+            Assert.Equal("0", Scalar("SELECT COUNT(*) FROM vsehperm WHERE shramba = @id || '2'", "id", id));
+            // no folder: the user's folder of that form is deleted
+            Assert.Equal(V("1"), Ajax("deleteFolder", "kateri", "", "user", "", "formid", id + "fc"));
+            Assert.Equal("", Scalar("SELECT id FROM podatki WHERE id = @id || 'c'", "id", id));
             // the bin: the root folder stays, each call takes one item out until nothing is in it
             foreach (string k in new[] { "r", "t1", "t2" }) Exec("INSERT INTO podatkitemp (id, pformid, kdo) VALUES (@id || @k, @id || 'f' || @k, @u)", "id", id, "k", k, "u", User);
             Exec("INSERT INTO podatki (id, kdo, pformid) VALUES (@id || 't1', @u, @id || 'ft1')", IU);
@@ -289,6 +318,7 @@ namespace Tests
             Exec("INSERT INTO ENOTA (ENOTA, SPOSOBNOST_IZDELKA, LAST_NAME) VALUES (@id, @id, 'other')", "id", id);
             foreach (string k in new[] { "1", "2" }) Exec("INSERT INTO documents (id, images, name, ext) VALUES (@id || @k, 'img' || @k || '.jpg', @id || '_' || @k, '.jpg')", "id", id, "k", k);
             Exec("INSERT INTO documents (id, images, name, ext) VALUES (@id || '3', 'link', @id || '_3', 'URL')", "id", id);
+            Exec("INSERT INTO documents (id, images, name, ext) VALUES (@id || '4', 'other.jpg', @id || '4_1', '.jpg')", "id", id);
             SignIn("username=" + User);
             // the unit is copied under the next code and given to the user; an unknown target: the error
             string code = Regex.Match(Ajax("copyObject", "kam", "ENOTA", "kateri", id, "user", "", "formid", ""), "\"value\":\"(\\d+)\"").Groups[1].Value;

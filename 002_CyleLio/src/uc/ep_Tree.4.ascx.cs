@@ -109,7 +109,7 @@ namespace CyleLio.uc
             return admin;
         }
 
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string dropObject(string source, string destination, string dest_view)
         {
             DataSet ds;
@@ -135,7 +135,7 @@ namespace CyleLio.uc
                         if (HttpContext.Current.Session["docFilter"].ToString() == "0")
                         {
                             extra = "closed_user='0'";
-                            db.update("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "'", "");
+                            db.update("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user IN ('" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "', '0')", "");
                             return "OK";
                         }
                     }
@@ -154,7 +154,7 @@ namespace CyleLio.uc
             return "";
         }
 
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string renameObject(string kateri, string newName)
         {
             string ret;
@@ -165,7 +165,7 @@ namespace CyleLio.uc
                 newName = newName.Replace("'", "''");
                 if (kateri != "")
                 {
-                    db.update("dokumenti", "naziv='" + newName + "'", "id='" + sqlText(kateri) + "'", "");
+                    db.update("dokumenti", "naziv='" + newName + "'", "id='" + sqlText(kateri) + "' AND closed_user IN ('" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "', '0')", "");
                     ret = "OK";
                 }
                 else

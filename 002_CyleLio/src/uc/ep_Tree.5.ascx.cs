@@ -22,7 +22,7 @@ namespace CyleLio.uc {
     [AjaxNamespace("ep_Tree")]
     public partial class ep_Tree : System.Web.UI.UserControl
     {
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string makePrivatePublic(string kateri)
         {
             string cmdResult = "";
@@ -42,7 +42,7 @@ namespace CyleLio.uc {
 
                 if (kateri == "2") kateri = "";
 
-                status = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id",
+                status = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id and kdo=@kdo",
                     "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
                     "id", kateri)).retMsg;
                 if (status != null && status.Equals("1"))
@@ -54,7 +54,7 @@ namespace CyleLio.uc {
                 }
                 else
                 {
-                    DataSet ds = ((EpxDB.getData)db.querySql(dbConn, "select koren, kdo from podatki where id=@id",
+                    DataSet ds = ((EpxDB.getData)db.querySql(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
                         "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
                         "id", kateri)).retData;
                     if (ds != null && ds.Tables[0].Rows.Count > 0)
@@ -68,7 +68,7 @@ namespace CyleLio.uc {
                             if (ispVol != null && ispVol.Tables[0].Rows.Count > 0)
                             {
                                 string status2st;
-                                status2st = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id",
+                                status2st = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id and kdo=@kdo",
                                     "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
                                     "id", kateri)).retMsg;
                                 if (status2st != null && status2st.Equals("1"))
@@ -104,7 +104,7 @@ namespace CyleLio.uc {
             return cmdResult;
         }
 
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string deleteObject(string kateri, string naziv)
         {
 
@@ -143,7 +143,7 @@ namespace CyleLio.uc {
                 bool DoDelete = false;
                 bool allowByDocLimit = false;
 
-                if (naziv.CompareTo(".") < 0) DoDelete = true;
+                if (naziv.IndexOf(".") < 0) DoDelete = true;
 
                 ///preverjanja opravljena
 
@@ -179,7 +179,7 @@ namespace CyleLio.uc {
                 {
                     if (!allowByDocLimit)
                     {
-                        status = ((EpxDB.getData)db.queryOne(dbConn, "select koren, kdo from podatki where id=@id",
+                        status = ((EpxDB.getData)db.queryOne(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
                       "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
                         "id", kateri)).retMsg;
                         if (!"".Equals(status) && status != null)
@@ -189,7 +189,11 @@ namespace CyleLio.uc {
                     }
                     else
                     {
-                        goto ShekIsp;
+                        EpxDB.getData koren = (EpxDB.getData)db.queryOne(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
+                      "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
+                        "id", kateri);
+                        status = koren.retMsg;
+                        if (koren.retData != null) goto ShekIsp;
                     }
                 }
                 cmdResult = "Not possible to delete non-empty folder! 1";
@@ -218,6 +222,7 @@ namespace CyleLio.uc {
 
         MakePublic:
 
+            if (idID != null && !"".Equals(idID)) kateri = idID;
 
             status = ((EpxDB.getData)db.querySql(dbConn, "select pformid from podatki where id=@id",
                 "id", kateri)).retMsg;
@@ -327,7 +332,7 @@ namespace CyleLio.uc {
             return cmdResult;
         }
 
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string deleteFolder(string kateri, string user, string formid)
         {
 
@@ -365,7 +370,7 @@ namespace CyleLio.uc {
             }
 
         ShekIsp:
-            ispVol = status;
+            ispVol = kateri;
 
             status = ((EpxDB.getData)db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba",
                         "shramba", ispVol)).retMsg;
@@ -383,14 +388,14 @@ namespace CyleLio.uc {
                     "kdo", user, //kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
                     "pformid", formid)).retMsg;
 
-                status = ((EpxDB.getData)db.querySql(dbConn, "delete from vsehperm where dostop=@dostop and shramba=@shramba and kdo=@kdo",
-                    "dostop", ispVol,
+                status = ((EpxDB.getData)db.querySql(dbConn, "delete from vsehperm where shramba=@shramba and kdo=@kdo",
+                    "shramba", ispVol,
                     "kdo", user)).retMsg;//kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
                 goto MakeExit;
             }
             else
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatki where podatki.pformid=@pformid and podatkitemp.kdo=@kdo",
+                status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatki where podatki.pformid=@pformid and podatki.kdo=@kdo",
                     "kdo", user, //kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
                     "pformid", formid)).retMsg;
                 goto MakeExit;
@@ -401,7 +406,7 @@ namespace CyleLio.uc {
             return cmdResult;
         }
 
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string emptyCan(string kateri, string user, string formid)
         {
 
@@ -436,7 +441,7 @@ namespace CyleLio.uc {
             return cmdResult;
         }
 
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string copyObject(string kam, string kateri, string user, string formid)
         {
 

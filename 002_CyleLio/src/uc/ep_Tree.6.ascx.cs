@@ -62,7 +62,7 @@ namespace CyleLio.uc
         }
 
 
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public ReturnImages getImages(string kateri, string formid)
         {
             string username;
@@ -83,7 +83,7 @@ namespace CyleLio.uc
             ri.retImages = new string[200];
 
             s = "select images from documents";
-            s = s + " where name like '" + SqlText(kateri) + "_%' and ext<>'URL' ORDER BY name";
+            s = s + " where name like '" + SqlText(kateri) + "\\_%' escape '\\' and ext<>'URL' ORDER BY name";
 
             try
             {
@@ -130,7 +130,7 @@ namespace CyleLio.uc
             Tree_Doc.DataFieldParentID = "parent_id";
             Tree_Doc.DataTextField = "polnaziv";
             Tree_Doc.DataValueField = "sifra";
-            ds.Tables[0].Rows[0][1] = DBNull.Value;
+            foreach (DataRow row in ds.Tables[0].Rows) if (row[0].ToString() == kateri) row[1] = DBNull.Value;
             Tree_Doc.DataSource = ds;
             Tree_Doc.DataBind();
 

@@ -66,7 +66,7 @@ namespace CyleLio.uc
                                 deleteFolder((string)node.Value, (session_appint("tree_pathDok")).ToString(), username.Text);
                             }
                             else
-                                if ((ds.Tables[0].Rows.Count > 1) && (!node.Value.Equals(obrobljen))) deleteObject((string)node.Value, username.Text);
+                                if ((ds.Tables[0].Rows.Count > 0) && (node.Value.Equals(obrobljen))) deleteObject((string)node.Value, username.Text);
                         }
                     }
                 Tree_Doc_Refresh(this, null);
@@ -98,7 +98,7 @@ namespace CyleLio.uc
                                 deleteFolder((string)node.Value, (session_appint("tree_pathDok")).ToString(), username.Text);
                             }
                             else
-                                if ((ds.Tables[0].Rows.Count > 1) && (!node.Value.Equals(obrobljen))) deleteObject((string)node.Value, username.Text);
+                                if ((ds.Tables[0].Rows.Count > 0) && (node.Value.Equals(obrobljen))) deleteObject((string)node.Value, username.Text);
                         }
                     }
                 Tree_Doc_Refresh(this, null);
