@@ -74,7 +74,7 @@ namespace CyleLio
                         {
                             Tree_User.Enabled = false;
                         }
-                        username.Value = ((DB.EpxDB.getData)ViewState["post_data"]).retData.ToString();
+                        username.Value = ((DataSet)((DB.EpxDB.getData)ViewState["post_data"]).retData).Tables[0].Rows[0]["username"].ToString();
                     }
                 }
                 else if (Page.User.Identity.IsAuthenticated && (ViewState["post_data"] == null))
@@ -127,7 +127,7 @@ namespace CyleLio
                     catch (Exception ex) { }
                     if (retMsg == null || !retMsg.Contains("Грешка"))
                     {
-                        ViewState["post_data"] = de.getData("ep_Users", "ID", "(username = N'" + username.Value.Replace("'", "''") + "')", "");
+                        ViewState["post_data"] = de.getData("ep_Users", "ID,username", "(username = N'" + username.Value.Replace("'", "''") + "')", "");
                     }
                     else
                     {
@@ -146,6 +146,7 @@ namespace CyleLio
                 DB.EpxDB de = new DB.EpxDB();
                 DataSet ds_user;
 
+                Label1.Text = "";
                 //како проверувач.. доколку ги нема, па ги внесува сите од новодобиен листа
                 foreach (RadTreeNode TreeNode in Tree_User.CheckedNodes)
                 {
@@ -161,12 +162,18 @@ namespace CyleLio
                                 {
                                     string retMsg = ((DB.EpxDB.getData)de.setData("ep_Users_Folders", "folder",
                                         "(userID," + "folder" + ") VALUES(" + data_userID + ",N'" + TreeNode1.Value.Replace("'", "''") + "')")).retMsg;
+                                    if (retMsg != "")
+                                        Label1.Text = "Грешка: измените не се зачувани";
                                 }
                             }
                         }
+                        else
+                        {
+                            Label1.Text = "Грешка: измените не се зачувани";
+                        }
 
                     }
-                    catch (Exception ex) { }
+                    catch (Exception ex) { Label1.Text = "Грешка: измените не се зачувани"; }
                 }
 
             }

@@ -86,15 +86,19 @@ namespace Tests
             finally { DataTests.Exec("DELETE FROM \"User\" WHERE PW1 = @p", "p", id); }
         }
 
-        // the tree from table Users by the user's own user_filter: its query names the column admin (reserved in
-        // Firebird), so the tree stays empty; Users_Refresh rebinds it, Button1 switches to the invitation options
+        // the tree from table Users by the user's own user_filter (?id names another user for the admin only): its query
+        // names the column admin (reserved in Firebird), so the tree stays empty; Users_Refresh rebinds it, Button1
+        // switches to the invitation options
         [Fact]
         public void UsersTreeRefreshAndOptions()
         {
             try
             {
                 DataTests.Exec("INSERT INTO Users (userid, UserName, FullName, user_filter, parent_id) VALUES (@id, @id, 'Own Name', 'parent_id = ''' || @id || '''', @id)", "id", id);
+                DataTests.Exec("INSERT INTO Users (userid, UserName) VALUES ('o' || @id, 'o' || @id)", "id", id);
                 Browser b = SignIn(id, id);
+                b.Get("/ep_Users1.aspx?id=o" + id);
+                Assert.Contains("id=\"DocCon_Fields_username\" type=\"text\" value=\"" + id + "\"", b.Html);
                 b.Get("/ep_Users1.aspx");
                 Assert.Contains("id=\"DocCon_Fields_username\" type=\"text\" value=\"" + id + "\"", b.Html);
                 Assert.DoesNotContain("<li", TreeOf(b.Html, "DocCon"));
@@ -109,7 +113,7 @@ namespace Tests
             }
             finally
             {
-                DataTests.Exec("DELETE FROM Users WHERE userid = @id", "id", id);
+                DataTests.Exec("DELETE FROM Users WHERE userid IN (@id, 'o' || @id)", "id", id);
                 DataTests.Exec("DELETE FROM \"User\" WHERE PW1 = @id", "id", id);
             }
         }
@@ -188,7 +192,7 @@ namespace Tests
             }
         }
 
-        // renameContact (an apostrophe kept), deleteGroup (only a group with an admin; with its members), dropContact (a share
+        // renameContact (an apostrophe kept), deleteGroup (only a group with an admin, by that admin; with its members), dropContact (a share
         // by a numeric source, else a copy of the user into the group; no source: nothing)
         [Fact]
         public void RenameDeleteGroupAndDropContact()
@@ -214,6 +218,10 @@ namespace Tests
 
                 Assert.Equal("{\"value\":\"empty\"}", b.Ajax(T, "deleteGroup", "{\"kateri\":\"" + g + "\",\"user\":\"\",\"formid\":\"\"}"));
                 DataTests.Exec("UPDATE Users SET \"ADMIN\" = 1 WHERE userid = @id", "id", id);
+                b.Get("/test/SetSession.aspx?papir-user=o" + id);
+                Assert.Equal("{\"value\":\"\"}", b.Ajax(T, "deleteGroup", "{\"kateri\":\"" + g + "\",\"user\":\"\",\"formid\":\"\"}"));
+                Assert.Equal("3", Scalar("SELECT COUNT(*) FROM Users WHERE @g IN (node_id, parent_id)", "g", g));
+                b.Get("/test/SetSession.aspx?papir-user=" + id);
                 Assert.Equal("{\"value\":\"true\"}", b.Ajax(T, "deleteGroup", "{\"kateri\":\"" + g + "\",\"user\":\"\",\"formid\":\"\"}"));
                 Assert.Equal("0", Scalar("SELECT COUNT(*) FROM Users WHERE @g IN (node_id, parent_id)", "g", g));
             }

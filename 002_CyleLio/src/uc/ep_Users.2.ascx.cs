@@ -129,6 +129,10 @@ namespace CyleLio.uc
             }
 
             string userId = HttpContext.Current.Session["username"].ToString();
+            if (kdo != userId)
+            {// deletions run only as the signed-in user
+                return "";
+            }
             System.Data.DataSet dsUser = epx.getData(cfg.epx.ru_epxmaster, "", "ep_username='" + sqlValue(kdo) + "'", "").retData; // get user's id
             userId = dsUser.Tables[0].Rows[0]["_id"].ToString();
 

@@ -19,7 +19,7 @@ namespace CyleLio.uc
             try
             {
                 EpxDB storage = new EpxDB();
-                System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.getData("BelterelUsers", "getuser", "@userid=" + kateri + "", "")).retData;
+                System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.getData("BelterelUsers", "getuser", "@userid=" + sqlValue(kateri) + "", "")).retData;
                 if (data != null)
                 {
                     user.emailid = data.Tables[0].Rows[0]["m_mail"].ToString();
@@ -58,8 +58,8 @@ namespace CyleLio.uc
                 {
                     string izpis = "";
                     EpxDB storage = new EpxDB();
-                    izpis = ((EpxDB.getData)storage.getData("BelterelUsers", "get-shared-rights", "@docid=" + docid + ", @userid=" + userid + "")).retMsg;
-                    izpis = ((EpxDB.getData)storage.setData("update-shared-rights", "@docid=" + docid + ", @userid=" + userid + "", "")).retMsg;
+                    izpis = ((EpxDB.getData)storage.getData("BelterelUsers", "get-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "")).retMsg;
+                    izpis = ((EpxDB.getData)storage.setData("update-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "", "")).retMsg;
                     return docid;
                 }
                 else
@@ -83,13 +83,13 @@ namespace CyleLio.uc
                     if (pid != "")
                     {
                         //Add
-                        object data = ((EpxDB.getData)storage.setData("insert", "@m_username=" + username + ", @m_mail=" + usermail + "", "", "@m_id=" + pid + "")).retData;
+                        object data = ((EpxDB.getData)storage.setData("insert", "@m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "", "@m_id=" + sqlValue(pid) + "")).retData;
                         return pid;
                     }
                     else
                     {
                         string izpis = "";
-                        izpis = ((EpxDB.getData)storage.setData("update", "@m_id=" + Session["papir-user"].ToString() + ", @m_username=" + username + ", @m_mail=" + usermail + "", "")).retMsg;
+                        izpis = ((EpxDB.getData)storage.setData("update", "@m_id=" + Session["papir-user"].ToString() + ", @m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "")).retMsg;
                         return izpis;
                     }
                 } else
@@ -111,7 +111,7 @@ namespace CyleLio.uc
                 newName = newName.Replace("'", "''");
                 if (kateri != "")
                 {
-                    System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.setData("rename", "@newname=" + newName + "", "@userid=" + kateri + "", "")).retData;
+                    System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.setData("rename", "@newname=" + newName + "", "@userid=" + sqlValue(kateri) + "", "")).retData;
                     return "true";
                 } else
                 {
@@ -130,14 +130,18 @@ namespace CyleLio.uc
             string rtrn = "";
             EpxDB storage = new EpxDB();
             string thisUser = "";
-            thisUser = ((EpxDB.getData)storage.getData("BelterelUsers", "getAdminId", "@groupid=" + kateri + "", "")).retMsg;
+            thisUser = ((EpxDB.getData)storage.getData("BelterelUsers", "getAdminId", "@groupid=" + sqlValue(kateri) + "", "")).retMsg;
             if (thisUser == "none")
             {
                 rtrn = "empty";
             }
+            else if (thisUser != Convert.ToString(Session["papir-user"]))
+            {// only the group's admin deletes it
+                rtrn = "";
+            }
             else
             {
-                string shres = ((EpxDB.getData)storage.getData("BelterelUsers", "deleteGroup", "@groupid=" + kateri + "")).retMsg;
+                string shres = ((EpxDB.getData)storage.getData("BelterelUsers", "deleteGroup", "@groupid=" + sqlValue(kateri) + "")).retMsg;
                 if (shres == "ok")
                 {
                     rtrn = "true";
@@ -162,11 +166,11 @@ namespace CyleLio.uc
                     try
                     {
                         int src = Convert.ToInt32(source);
-                        DataSet data = (DataSet)((EpxDB.getData)storage.setData("copy_share", "@destination=" + destination + "", "@source=" + source + "", "")).retData;
+                        DataSet data = (DataSet)((EpxDB.getData)storage.setData("copy_share", "@destination=" + sqlValue(destination) + "", "@source=" + source + "", "")).retData;
                         return "true";
                     } catch (Exception ex)
                     {
-                        string izpis = (string)((EpxDB.getData)storage.setData("copy_user", "@destination=" + destination + ", @userid=" + Session["papir-user"].ToString() + ", @username=" + username + ", @usermail=" + usermail + "", "")).retMsg;
+                        string izpis = (string)((EpxDB.getData)storage.setData("copy_user", "@destination=" + sqlValue(destination) + ", @userid=" + Session["papir-user"].ToString() + ", @username=" + sqlValue(username) + ", @usermail=" + sqlValue(usermail) + "", "")).retMsg;
                         return izpis;
                     }
                 }

@@ -88,11 +88,11 @@ namespace CyleLio.uc
             string user_fullname, user_mail;
             bool set;
 
-            set = Request.QueryString["id"] == null;
+            set = Request.QueryString["id"] == null || Profile.UserName != "admin";
             if (!set)
                 username_admin = Request.QueryString["id"].ToString();
 
-            set = Request.QueryString["id"] != null;
+            set = Request.QueryString["id"] != null && Profile.UserName == "admin";
             if (!set)
                 username_admin = this.Page.User.Identity.Name;
 
@@ -107,10 +107,10 @@ namespace CyleLio.uc
             user_fullname = ds.Tables["Users"].Rows[0]["FullName"].ToString();
             user_mail = ds.Tables["Users"].Rows[0]["email"].ToString();
 
-            if (Request.QueryString["id"] != null)
+            if (Request.QueryString["id"] != null && Profile.UserName == "admin")
                 username.Value = Request.QueryString["id"].ToString() ;
 
-            if (Request.QueryString["id"] == null)
+            if (Request.QueryString["id"] == null || Profile.UserName != "admin")
                 username.Value = this.Page.User.Identity.Name;
 
             ds = epdb.getData("Users", "UserName,FullName,admin,email,node_id,parent_id,node_type,group_name", " where " + user_filter + " ", " order by admin desc,UserName  ").retData;
