@@ -152,6 +152,11 @@ public class CustomMembershipProvider : MembershipProvider
                     }
 
                     string retMsg = db.updTable("User", "PW1='" + SqlEscape(newPassword) + "'", "NAME1='" + SqlEscape(username) + "'", "").retMsg;
+                    if (retMsg.StartsWith("ERR"))
+                    {
+                        result = false;
+                        return result;
+                    }
                 }
             }
 
@@ -206,6 +211,7 @@ public class CustomMembershipProvider : MembershipProvider
 
         if (retMsg != "0")
         {
+            status = MembershipCreateStatus.ProviderError;
             return result;
         }
 
@@ -228,6 +234,7 @@ public class CustomMembershipProvider : MembershipProvider
 
         if (retMsg != "Y")
         {
+            status = MembershipCreateStatus.ProviderError;
             return result;
         }
 

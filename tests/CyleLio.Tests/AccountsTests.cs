@@ -8,8 +8,8 @@ using Xunit;
 namespace Tests
 {
     // In the running site: sign-in (uc/Login.ascx as Default.aspx's DocLogi), registration
-    // (uc/CreateUserCom.ascx on uc/CreateUser.aspx) and the contact form (uc/ep_Contact.aspx). Login's bp_* calls and
-    // CreateUserCom's users insert are given SQL that Firebird can't run: those parts take the code's error path.
+    // (uc/CreateUserCom.ascx on uc/CreateUser.aspx) and the contact form (uc/ep_Contact.aspx). Login's bp_* calls
+    // are given SQL that Firebird can't run: those parts take the code's error path.
     public class AccountsTests
     {
         const string L = "DocLogi$Login1$", W = "CreateUserCom1$CreateUserWizard1$ctl02$";
@@ -19,7 +19,7 @@ namespace Tests
         {
             Browser b = new Browser();
             b.Get("/uc/CreateUser.aspx");
-            b.PostBack(W + "UserName", user, W + "Password", password, W + "Email", email, W + "FirstName", "Ana", W + "LastName", "Kos",
+            b.PostBack(W + "UserName", user, W + "Password", password, W + "Email", email, W + "FirstName", "Ana", W + "LastName", "K" + user,
                 "CreateUserCom1$CreateUserWizard1$CustomNavigationTemplateContainerID0$StepNextButtonButton", "Create User");
             return b;
         }
@@ -83,10 +83,15 @@ namespace Tests
                 Assert.Contains("Default.aspx?XX=" + key + "\"", mail);
                 Assert.Contains("Password : pw-one", mail);
                 Assert.Equal("Users,Uploaders", roles.Get("/test/SetRoles.aspx?user=" + name).Trim());
-                // its insert into users names 5 columns for 3 values: no row
-                Assert.Equal("0", DataTests.Scalar("SELECT COUNT(*) FROM users WHERE email = @v OR userid = @v", "v", email));
+                // and a users row: the login, the last name (the name its check looks for), the mail and the first name
+                Assert.Equal(name + " K" + name + " " + email + " Ana",
+                    DataTests.Scalar("SELECT userid || ' ' || username || ' ' || email || ' ' || firstname FROM users WHERE userid = @v", "v", name));
             }
-            finally { DataTests.Exec("DELETE FROM \"User\" WHERE NAME1 = @n", "n", name); }
+            finally
+            {
+                DataTests.Exec("DELETE FROM \"User\" WHERE NAME1 = @n", "n", name);
+                DataTests.Exec("DELETE FROM users WHERE userid = @n", "n", name);
+            }
         }
 
         [Fact]

@@ -51,6 +51,27 @@ namespace Tests
             }
         }
 
+        // PW1 holds 255 characters: a longer password is not stored, and neither call says it was.
+        [Fact]
+        public void FailedWritesAreReported()
+        {
+            string user = "j63" + Guid.NewGuid().ToString("N").Substring(0, 12), email = user + "@cylelio.local", longPw = new string('p', 300);
+            try
+            {
+                Membership.CreateUser(user, "first-pw", email);
+                Assert.False(Membership.Provider.ChangePassword(user, "first-pw", longPw));
+                Assert.True(Membership.ValidateUser(user, "first-pw"));
+
+                MembershipCreateStatus status;
+                Assert.Null(Membership.CreateUser("x" + user, longPw, "x" + email, null, null, true, out status));
+                Assert.Equal(MembershipCreateStatus.ProviderError, status);
+            }
+            finally
+            {
+                DataTests.Exec("DELETE FROM \"User\" WHERE NAME1 IN (@name, @x)", "name", user, "x", "x" + user);
+            }
+        }
+
         // The body of the mail to address (in the mail folder) that holds text.
         static string Mail(string address, string text)
         {

@@ -56,14 +56,18 @@ namespace CyleLio.uc
 
 			    if (_getResp == "0")
 			    {
-			        string[] sqls = new string[5];
+			        string[] sqls = new string[9];
 
-			        sqls[0] = "insert into users(userid, username, email, passwd, roleid) values(  '";
+			        sqls[0] = "insert into users(userid, username, email, firstname, roleid) values(  '";
 
-			        sqls[1] = EscapeSql(email.Text);
+			        sqls[1] = EscapeSql(CreateUserWizard1.UserName);
 			        sqls[2] = "','";
-			        sqls[3] = EscapeSql(firstName.Text);
-			        sqls[4] = "',1)";
+			        sqls[3] = EscapeSql(lastName.Text);
+			        sqls[4] = "','";
+			        sqls[5] = EscapeSql(email.Text);
+			        sqls[6] = "','";
+			        sqls[7] = EscapeSql(firstName.Text);
+			        sqls[8] = "',1)";
 
 			        string sql = string.Concat(sqls);
 

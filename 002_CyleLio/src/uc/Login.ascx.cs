@@ -122,16 +122,16 @@ namespace CyleLio.uc
 
                 if (ds != null)
                 {
-                    if (ds.Tables["Table"].Rows.Count >= 0)
+                    if (ds.Tables[0].Rows.Count > 0)
                     {
                         Login1.FailureText = "Podales nieprawidlowe dane logowania !";
+                        return;
                     }
-                    return;
                 }
                 ds = db.getTable("bp_Login", "", "'" + Login1.UserName.Replace("'", "''") + "'", "'" + Login1.Password.Replace("'", "''") + "'").retData;
                 if (ds != null)
                 {
-                    if (ds.Tables["Table"].Rows.Count >= 0)
+                    if (ds.Tables[0].Rows.Count > 0)
                     {
                         Login1.FailureText = "Konto jest nieaktywne.";
                         Button Button1 = (Button)Login1.FindControl("Button1");
