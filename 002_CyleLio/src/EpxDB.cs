@@ -424,8 +424,8 @@ public partial class EpxDB
 
                 if (Convert.ToInt32(ds.Tables["PKC"].Rows.Count) > 0)
                 {
-                    ret.FIRST_NAME = ds.Tables[0].Rows[0][0].ToString();
-                    ret.LAST_NAME = ds.Tables[0].Rows[0][1].ToString();
+                    ret.FIRST_NAME = ds.Tables[0].Rows[0][1].ToString();
+                    ret.LAST_NAME = ds.Tables[0].Rows[0][2].ToString();
 
                     ds.Dispose();
                     adt.Dispose();
@@ -626,10 +626,13 @@ public partial class EpxDB
         }
         catch
         {
+            retMsg = "";
+        }
+        finally
+        {
             command.Dispose();
             connection.Close();
             connection.Dispose();
-            retMsg = "";
         }
 
         return retMsg;
@@ -975,11 +978,11 @@ public partial class EpxDB
                 connection.Close();
                 connection.Dispose();
 
-                dsKanon = (DataSet)db.getTable("SELECT", "KANON", "", "").retData;
+                dsKanon = (DataSet)db.querySql(EpxConn, "SELECT KANON FROM KANON WHERE USER_NAME = @user", "user", user).retData;
 
                 if (dsKanon != null)
                 {
-                    ret.retMsg = dsKanon.Tables["SELECT"].Rows[0][0].ToString();
+                    ret.retMsg = dsKanon.Tables["KANON"].Rows[0][0].ToString();
                 }
             }
         }
@@ -1004,11 +1007,11 @@ public partial class EpxDB
             EpxDB db = new EpxDB();
             DataSet ds;
 
-            ds = (DataSet)db.getTable("TREE", "PK", "", "").retData;
+            ds = (DataSet)db.getTable("RDB$DATABASE", "UUID_TO_CHAR(GEN_UUID())", "", "").retData;
 
             if (ds != null)
             {
-                ret.retMsg = ds.Tables["TREE"].Rows[0][0].ToString();
+                ret.retMsg = ds.Tables["RDB$DATABASE"].Rows[0][0].ToString();
             }
         }
 

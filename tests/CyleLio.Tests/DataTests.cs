@@ -175,6 +175,36 @@ namespace Tests
             }
         }
 
+        // Each getStorage call gives its connection back: the process's attachments stay as many.
+        [Fact]
+        public void GetStorageClosesItsConnection()
+        {
+            const string attachments = "SELECT COUNT(*) FROM MON$ATTACHMENTS WHERE MON$REMOTE_PID = @pid";
+            int pid = System.Diagnostics.Process.GetCurrentProcess().Id;
+            db.getStorage(id);
+            string before = Scalar(attachments, "pid", pid);
+            for (int i = 0; i < 3; i++) db.getStorage(id);
+            Assert.Equal(before, Scalar(attachments, "pid", pid));
+        }
+
+        [Fact]
+        public void ProfileAndKanonOfTheUser()
+        {
+            try
+            {
+                Exec("INSERT INTO PKC (PK, FIRST_NAME, LAST_NAME) VALUES (@id, 'Ana', 'Kos')", "id", id);
+                EpxDB.myProfile p = db.getProfile(id);
+                Assert.Equal(new[] { "Ana", "Kos" }, new[] { p.FIRST_NAME, p.LAST_NAME });
+                Assert.Equal("o" + id, db.setCan("o" + id));
+                Assert.Equal(id, db.setCan(id));
+            }
+            finally
+            {
+                Exec("DELETE FROM PKC WHERE PK = @id", "id", id);
+                Exec("DELETE FROM KANON WHERE USER_NAME IN (@id, @o)", "id", id, "o", "o" + id);
+            }
+        }
+
         [Fact]
         public void MetadataSavedAndRead()
         {
@@ -185,10 +215,14 @@ namespace Tests
                 EpxDB.metaData md = db.getMetaData(id);
                 Assert.Equal(new[] { id, "desc", "comm", "t1 t2" }, new[] { md.PK, md.DESCRIPTION, md.COMMENT, md.TAGS });
                 Assert.Null(db.getMetaData("no" + id).PK);
+                // an empty pk makes a new item under its own new PK
+                string pk = db.setMetadata("", id, "new", "c", "t");
+                Assert.Equal("1", Scalar("SELECT COUNT(*) FROM TREE WHERE PK = @pk AND PARENT = @id", "pk", pk, "id", id));
+                Assert.Equal("new", db.getMetaData(pk).DESCRIPTION);
             }
             finally
             {
-                Exec("DELETE FROM TREE WHERE PK = @id", "id", id);
+                Exec("DELETE FROM TREE WHERE PK = @id OR PARENT = @id", "id", id);
             }
         }
 
