@@ -15,7 +15,7 @@ namespace CyleLio
         {
             if (Request.QueryString["id"] != null)
             {
-                if (Request.QueryString["filesearch"].ToString() != "")
+                if (Request.QueryString["filesearch"] != null && Request.QueryString["filesearch"].ToString() != "")
                 {
                     Response.Redirect("~/Download.aspx?id=" + Request.QueryString["id"].ToString());
                 }

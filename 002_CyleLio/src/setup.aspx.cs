@@ -58,45 +58,45 @@ namespace CyleLio
             XmlElement node;
             string strNode = "Zenrato.CyleLio.Setup";
 
-            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "default_storage"));
             this.default_storage.Text = node.GetAttribute("value");
 
-            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "applicationPath"));
             this.applicationPath.Text = node.GetAttribute("value");
 
             strNode = "Zenrato.CyleLio.MailServer";
             {
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smtpUser"));
                 this.smtpUser.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "hostName"));
                 this.hostName.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "userName"));
                 this.userName.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "userPassword"));
                 this.userPassword.Text = node.GetAttribute("value");
             }
             strNode = "Zenrato.CyleLio.SMSGateway";
             {
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsUser"));
                 this.smsUser.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsPassword"));
                 this.smsPassword.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsApi_Id"));
                 this.smsApi_Id.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsBaseURL"));
                 this.smsBaseURL.Text = node.GetAttribute("value");
             }
             strNode = "Zenrato.CyleLio.Interface";
             {
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "title_1"));
                 this.title_1.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "t_color_1"));
                 this.t_color_1.Value = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "title_3"));
                 this.title_3.Text = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "t_color_3"));
                 this.t_color_3.Value = node.GetAttribute("value");
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "show_logo"));
                 this.show_logo.Checked = Boolean.Equals((node.GetAttribute("value")).ToString(), "True");
             }
             strNode = "Zenrato.CyleLio.Portale";
@@ -204,45 +204,45 @@ namespace CyleLio
             XmlElement node;
             string strNode = "Zenrato.CyleLio.Setup";
 
-            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "default_storage"));
             node.SetAttribute("value", this.default_storage.Text);
 
-            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+            node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "applicationPath"));
             node.SetAttribute("value", this.applicationPath.Text);
 
             strNode = "Zenrato.CyleLio.MailServer";
             {
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smtpUser"));
                 node.SetAttribute("value", this.smtpUser.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "hostName"));
                 node.SetAttribute("value", this.hostName.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "userName"));
                 node.SetAttribute("value", this.userName.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "userPassword"));
                 node.SetAttribute("value", this.userPassword.Text);
             }
             strNode = "Zenrato.CyleLio.SMSGateway";
             {
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsUser"));
                 node.SetAttribute("value", this.smsUser.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsPassword"));
                 node.SetAttribute("value", this.smsPassword.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsApi_Id"));
                 node.SetAttribute("value", this.smsApi_Id.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "smsBaseURL"));
                 node.SetAttribute("value", this.smsBaseURL.Text);
             }
             strNode = "Zenrato.CyleLio.Interface";
             {
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "title_1"));
                 node.SetAttribute("value", this.title_1.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "t_color_1"));
                 node.SetAttribute("value", this.t_color_1.Value);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "title_3"));
                 node.SetAttribute("value", this.title_3.Text);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "t_color_3"));
                 node.SetAttribute("value", this.t_color_3.Value);
-                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}'{1}", strNode, "]"));
+                node = (XmlElement)nodeApp.SelectSingleNode(string.Format("setting[@name='{0}.{1}']", strNode, "show_logo"));
                 node.SetAttribute("value", this.show_logo.Checked ? "True" : "False");
             }
             strNode = "Zenrato.CyleLio.Portale";

@@ -67,6 +67,7 @@ namespace Tests
             Assert.EndsWith("/Infoshare.aspx", Location("/_Default.aspx", desktop));
             // an id with an empty filesearch is an ordinary visit
             Assert.EndsWith("/Infoshare.aspx", Location("/_Default.aspx?id=7&filesearch=", desktop));
+            Assert.EndsWith("/Infoshare.aspx", Location("/_Default.aspx?id=7", desktop));
         }
 
         [Fact]
@@ -247,6 +248,9 @@ namespace Tests
             string before = File.ReadAllText(WebConfig);
             string portale = System.Text.RegularExpressions.Regex.Match(before, "Zenrato.CyleLio.Portale\" value=\"([^\"]*)\"").Groups[1].Value;
             Assert.Contains("value=\"" + portale + "\" name=\"siteURL\"", b.Html);
+            // each box shows its own setting
+            Assert.Contains("value=\"100\" name=\"default_storage\"", b.Html);
+            Assert.Contains("value=\"/\" name=\"applicationPath\"", b.Html);
 
             b.PostBack("siteURL", "http://192.168.0.20/portal", "Button1", "");
             Assert.Contains("reference a indirizzi di rete locale", b.Html);
@@ -278,7 +282,8 @@ namespace Tests
             finally { File.WriteAllBytes(WebConfig, before); }
             Assert.Contains("alert('Setup saved.');", b.Html);
             Assert.Contains("<setting name=\"Zenrato.CyleLio.Portale\" value=\"http://127.0.0.1:8090/portal\" />", saved);
-            Assert.Contains("<setting name=\"Zenrato.CyleLio.Setup\" value=\"/srv/cylelio\" />", saved);
+            Assert.Contains("<setting name=\"Zenrato.CyleLio.Setup.default_storage\" value=\"250\" />", saved);
+            Assert.Contains("<setting name=\"Zenrato.CyleLio.Setup.applicationPath\" value=\"/srv/cylelio\" />", saved);
             for (int i = 0; i < 120 && !new Browser().Get("/Default.aspx").Contains("DocLogi"); i++) Thread.Sleep(1000); // the site restarts
         }
 
