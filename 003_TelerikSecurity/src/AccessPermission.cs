@@ -134,8 +134,8 @@ namespace Telerik.Security
 
 
 		/// <summary>
-		/// Denied bits block only when every requested bit is denied: requesting 6 against deny 6
-		/// fails, while requesting 6 against deny 2 gives 6 &amp; ~2 = 4, so the grant test
+		/// A denied bit blocks whenever it is requested: requesting 6 against deny 6 or deny 2
+		/// fails, while requesting 4 against deny 2 gives 4 &amp; 2 = 0, so the grant test
 		/// decides. That test passes when all requested bits are granted, e.g. 6 &amp; ~14 = 0. A
 		/// request with grant 0 fails against any target whose deny is positive.
 		/// </summary>
@@ -147,7 +147,7 @@ namespace Telerik.Security
 				return true;
 			if (this.IsUnrestricted())
 				return false;
-			if (target.deny > 0 && (this.grant & ~target.deny) == 0)
+			if (target.deny > 0 && ((this.grant & target.deny) != 0 || this.grant == 0))
 				return false;
 			if ((this.grant & ~target.grant) == 0)
 				return true;

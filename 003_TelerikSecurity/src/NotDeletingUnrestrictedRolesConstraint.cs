@@ -1,5 +1,6 @@
 /*
- * Vetoes deleting a role that the configuration marks unrestricted. Eval allows deletion when the
+ * Vetoes deleting a role that the configuration marks unrestricted, looked up by its lowercased name as
+ * ConfigHelper.IsRoleUnrestricted does. Eval allows deletion when the
  * role has no configured settings or has a restricted permission, and it reads only the
  * configuration, not the provider.
  */
@@ -21,7 +22,7 @@ namespace Telerik.Security {
 		#region IConstraint Members
 		public virtual bool Eval()
 		{
-			RoleSettings roleSettings = ConfigHelper.Handler.Roles[roleName];
+			RoleSettings roleSettings = ConfigHelper.Handler.Roles[roleName.ToLower()];
 			
 			return roleSettings == null || roleSettings.Permission != PermissionState.Unrestricted;
 		}

@@ -83,7 +83,7 @@ namespace Telerik.Security
 			else
 			{
 				membershipProvider = Membership.Provider;
-				roleProvider = Roles.Provider;
+				roleProvider = Roles.Enabled ? Roles.Provider : null;
 			}
 		}
 		
@@ -102,8 +102,8 @@ namespace Telerik.Security
 		{
 			if (usersCount < 0)
 			{
-				// Only the out total is wanted here; the returned page is discarded.
-				MembershipProvider.GetAllUsers(0, 0, out usersCount);
+				// Only the out total is wanted here; the returned page of one is discarded.
+				MembershipProvider.GetAllUsers(0, 1, out usersCount);
 			}
 			return usersCount;
 		}
@@ -711,7 +711,7 @@ namespace Telerik.Security
         	// example, with 25 users, from 20 and maxRows 10, numRows is min(25, 30) = 25 and
         	// indices 20 to 24 come back. A negative maxRows takes everything from from onward,
         	// and a from at or past the end gives an empty collection.
-        	int numRows = maxRows < 0 ? users.Count : Math.Min(users.Count, from + maxRows);
+        	int numRows = maxRows < 0 ? users.Count : (int)Math.Min(users.Count, (long)from + maxRows);
         	for (int i = from; i < numRows; i++)
         	{
         		range.Add((MembershipUser)users[i]);
@@ -930,8 +930,8 @@ namespace Telerik.Security
 				public int Compare(MembershipUser a, MembershipUser b)
 				{
 					// The left user's property value is compared with the right one's through
-					// IComparable.
-					return this.GetProperty(a).CompareTo(GetProperty(b));
+					// IComparable; a null value, such as a missing email, sorts first.
+					return Comparer.Default.Compare(this.GetProperty(a), GetProperty(b));
 				}
 				
 				protected abstract IComparable GetProperty(MembershipUser page);

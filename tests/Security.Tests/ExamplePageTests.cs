@@ -70,12 +70,14 @@ namespace Tests
 
             b.Get(Page + "?user=pf" + Stamp);
             Assert.Contains("value=\"pf" + Stamp + "\" name=\"profile$ctl00$FirstName\"", b.Html);
-            Assert.Equal("Profile saved for pf" + Stamp, Post(b, Field(b, "FirstName"), "Ann", Field(b, "LastName"), "Lee", Field(b, "Age"), "42", Field(b, "Newsletter"), "on", Field(b, "submitButton"), "Submit"));
+            Assert.Equal("", Post(b, Field(b, "FirstName"), "Ann", Field(b, "Age"), "forty", Field(b, "submitButton"), "Submit"));
+            Assert.Equal("Profile saved for pf" + Stamp, Post(b, Field(b, "FirstName"), "Ann", Field(b, "LastName"), "Lee & Co", Field(b, "Age"), "42",
+                Field(b, "Newsletter"), "on", Field(b, "AvatarImageUrl"), "/ann.png", Field(b, "submitButton"), "Submit"));
             b.Get(Page + "?user=pi" + Stamp + "&mode=Insert");
             Assert.Equal("Profile saved for pi" + Stamp, Post(b, Field(b, "FirstName"), "Ida", Field(b, "Age"), "7", Field(b, "submitButton"), "Submit"));
 
             b.Get(Page + "?user=pf" + Stamp + "&mode=View");
-            foreach (string shown in new[] { ">Ann</span>", ">Lee</span>", ">42</span>" })
+            foreach (string shown in new[] { ">Ann</span>", ">Lee &amp; Co</span>", ">42</span>", "src=\"/ann.png\"" })
                 Assert.Contains(shown, b.Html);
             Assert.Matches("id=\"profile_ctl00_Newsletter\"[^>]*checked=\"checked\"", b.Html);
             b.Get(Page + "?user=pi" + Stamp + "&mode=view");
@@ -112,7 +114,7 @@ namespace Tests
         }
 
         // Needs the slapd of stubs/ldap: the role provider's roles and RoleExists, and the profile provider's read, write
-        // and delete for a name that the directory lacks.
+        // and delete for a name that the directory lacks, which has no profile to share with other such names.
         [Fact]
         public void DirectoryProviders_AnswerFromSlapd()
         {
@@ -121,7 +123,7 @@ namespace Tests
             string roles = Post(b, "userName", "alice", "roleName", "Editors", "directory", "x");
             Assert.Contains("Directory roles: Administrators, Editors, Writers\n", roles);
             Assert.Contains("RoleExists(editors): True, RoleExists(guests): False", roles);
-            Assert.Equal("Directory profile of nobody: read \"\", written \"Ann\", deleted 1, read \"\"", Post(b, "userName", "nobody", "firstName", "Ann", "directoryProfile", "x"));
+            Assert.Equal("Directory profile of nobody: read \"\", written \"\", deleted 0, read \"\"", Post(b, "userName", "nobody", "firstName", "Ann", "directoryProfile", "x"));
         }
     }
 }

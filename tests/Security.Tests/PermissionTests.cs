@@ -57,6 +57,7 @@ namespace Tests
             Assert.True(new ApplicationPermission(CrudRights.View | CrudRights.Modify, 0).IsSubsetOf(granted));
             Assert.False(new ApplicationPermission(CrudRights.View | CrudRights.Create, 0).IsSubsetOf(granted));
             Assert.False(new ApplicationPermission(CrudRights.Delete, 0).IsSubsetOf(granted));
+            Assert.False(new ApplicationPermission(CrudRights.View | CrudRights.Delete, 0).IsSubsetOf(new ApplicationPermission(CrudRights.View | CrudRights.Delete, CrudRights.Delete)));
             Assert.False(new ApplicationPermission(0, 0).IsSubsetOf(new ApplicationPermission(0, CrudRights.Delete)));
             Assert.True(new ApplicationPermission(CrudRights.Delete, 0).IsSubsetOf(new ApplicationPermission(PermissionState.Unrestricted)));
             Assert.False(new ApplicationPermission(PermissionState.Unrestricted).IsSubsetOf(granted));
@@ -105,6 +106,7 @@ namespace Tests
                 Telerik.Security.AccessPermission granted = new Telerik.Security.AccessPermission(5, 8);
                 Assert.True(new Telerik.Security.AccessPermission(4, 0).IsSubsetOf(granted));
                 Assert.False(new Telerik.Security.AccessPermission(8, 0).IsSubsetOf(granted));
+                Assert.False(new Telerik.Security.AccessPermission(12, 0).IsSubsetOf(new Telerik.Security.AccessPermission(12, 8)));
                 Assert.Equal(new[] { 7, 0 }, new[] { granted.Union(new Telerik.Security.AccessPermission(2, 0)).Grant, granted.Intersect(new Telerik.Security.AccessPermission(2, 0)).Grant });
                 Assert.True(new Telerik.Security.AccessPermission().CheckDemand());
                 Assert.Throws<SecurityException>(() => new Telerik.Security.AccessPermission(PermissionState.Unrestricted).Demand());

@@ -141,6 +141,7 @@ namespace Tests
                 Assert.Equal("A user in a role with unrestricted permissions cannot be deleted.",
                     Assert.Throws<InvalidOperationException>(() => manager.DeleteUser("ada")).Message);
                 Assert.Throws<InvalidOperationException>(() => manager.DeleteRole("administrators"));
+                Assert.Throws<InvalidOperationException>(() => manager.DeleteRole("Administrators", false));
                 Assert.Throws<InvalidOperationException>(() => manager.RemoveUserFromRole("ada", "administrators"));
                 Assert.True(manager.IsUserInRole("ada", "administrators"));
 

@@ -91,12 +91,12 @@ namespace Telerik.Security.ActiveDirectory
                 // never reached if any lookup throws.
                 foreach (string name in usernames)
                 {
-                    // A name the directory cannot find resolves to Guid.Empty, and the profile
-                    // stored under that key is the one looked up.
+                    // A name the directory cannot find resolves to Guid.Empty, which is no one's
+                    // profile, so nothing is deleted or counted for it.
                     Guid id = GetGuidByUsername(name);
                     Profile profile = new Profile(id);
                     profile = (Telerik.DataAccess.AspnetProviders.Profile)OdbClass.LoadByPrimaryKey(profile);
-                    if (profile != null)
+                    if (profile != null && id != Guid.Empty)
                     {
                         tr.Join(profile);
                         profile.Delete();
@@ -138,7 +138,7 @@ namespace Telerik.Security.ActiveDirectory
                     Guid id = GetGuidByUsername(p.UserName);
                     Profile profile = new Profile(id);
                     profile = (Telerik.DataAccess.AspnetProviders.Profile)OdbClass.LoadByPrimaryKey(profile);
-                    if (profile != null)
+                    if (profile != null && id != Guid.Empty)
                     {
                         tr.Join(profile);
                         profile.Delete();
@@ -202,13 +202,13 @@ namespace Telerik.Security.ActiveDirectory
                 svc.Add(new SettingsPropertyValue(prop));
             }
 
-            // A missing or empty user name returns the defaults only.
+            // A missing or empty user name, or one the directory lacks, returns the defaults only.
             if (!string.IsNullOrEmpty(updateUser))
             {
                 Guid id = GetGuidByUsername(updateUser);
                 Profile profile = new Profile(id);
                 profile = (Telerik.DataAccess.AspnetProviders.Profile)OdbClass.LoadByPrimaryKey(profile);
-                if (profile != null)
+                if (profile != null && id != Guid.Empty)
                 {
                     Transaction tr = new Transaction();
 
@@ -219,11 +219,15 @@ namespace Telerik.Security.ActiveDirectory
                         Telerik.DataAccess.AspnetProviders.UserMetaInfo userMeta = ((System.Collections.ObjectModel.Collection<Telerik.DataAccess.AspnetProviders.UserMetaInfo>)(profile.MetaData_static))[i];
                         // Stored rows whose name matches no requested property are ignored because
                         // the lookup yields null; a matching row replaces the default with its
-                        // stored value.
+                        // stored value, which for a type stored as serialized text is read back
+                        // through the property's SerializeAs.
                         SettingsPropertyValue prop = svc[userMeta.PropertyName];
                         if (prop != null)
                         {
-                            prop.PropertyValue = userMeta.Value;
+                            if (userMeta.Value is string && prop.Property.PropertyType != typeof(string))
+                                prop.SerializedValue = userMeta.Value;
+                            else
+                                prop.PropertyValue = userMeta.Value;
                         }
                     }
 
@@ -286,6 +290,9 @@ namespace Telerik.Security.ActiveDirectory
 
                 bool profileHasMetas = false;
                 Guid id = GetGuidByUsername(updateUser);
+                // A name the directory lacks has no profile of its own to write to.
+                if (id == Guid.Empty)
+                    return;
                 Profile profile = new Profile(id);
                 profile = (Telerik.DataAccess.AspnetProviders.Profile)OdbClass.LoadByPrimaryKey(profile);
 

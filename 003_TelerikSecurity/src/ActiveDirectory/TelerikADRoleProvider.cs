@@ -186,14 +186,16 @@ namespace Telerik.Security.ActiveDirectory
             // cannot change the structure of the filter.
             DirectorySearcher ds = new DirectorySearcher(de, string.Format(userSearchFilter, EscapeFilterValue(user)));
             List<string> roles = new List<string>();
+            SearchResultCollection results = null;
+            DirectoryEntry userEntry = null;
             try
             {
-                SearchResultCollection results = ds.FindAll();
+                results = ds.FindAll();
                 // When no entry matches, an empty array is returned rather than an error; when
                 // several match, only the first is used.
                 if (results != null && results.Count > 0)
                 {
-                    DirectoryEntry userEntry = results[0].GetDirectoryEntry();
+                    userEntry = results[0].GetDirectoryEntry();
                     //Important: Need to refresh to load the computed attributes like tokenGroups in this case.
                     userEntry.RefreshCache(new string[] { "tokenGroups" });
                     // tokenGroups holds the binary SIDs of every security group the user belongs
@@ -231,6 +233,21 @@ namespace Telerik.Security.ActiveDirectory
             catch (COMException ce)
             {
                 throw;
+            }
+            finally
+            {
+                // The result collection, the entries and the searcher hold unmanaged directory
+                // resources, so they are disposed on every call, even when the lookup throws.
+                if (results != null)
+                {
+                    results.Dispose();
+                }
+                if (userEntry != null)
+                {
+                    userEntry.Dispose();
+                }
+                ds.Dispose();
+                de.Dispose();
             }
 
             return roles.ToArray();
@@ -448,15 +465,15 @@ namespace Telerik.Security.ActiveDirectory
         void SetUserNameAndPassword(NameValueCollection config)
         {
             this.userName = config["connectionUsername"];
-            // Each credential is capped at 255 characters, and a longer value stops initialization
-            // with a ProviderException.
-            if (userName.Length > 255)
+            // Each credential may be left out (the entry then binds without it) and is capped at
+            // 255 characters; a longer value stops initialization with a ProviderException.
+            if (userName != null && userName.Length > 255)
             {
                 throw new ProviderException(String.Format(Messages.ParameterTooLong, "userName", 255));
             }
 
             this.password = config["connectionPassword"];
-            if (password.Length > 255)
+            if (password != null && password.Length > 255)
             {
                 throw new ProviderException(String.Format(Messages.ParameterTooLong, "password", 255));
             }

@@ -125,10 +125,10 @@ namespace Telerik.Security.Permissions
 			{
 				return false;
 			}
-			// A deny refuses the request only when every requested bit is denied. Grant 2 against
-			// deny 2 gives 2 & ~2 = 0 and fails, while grant 6 against deny 2 leaves 4 and goes on
-			// to the grant check.
-			if (target.deny > 0 && (grant & ~target.deny) == 0)
+			// A deny refuses the request when any requested bit is denied, and an empty request
+			// against any deny. Grant 6 against deny 2 gives 6 & 2 = 2 and fails, while grant 4
+			// against deny 2 gives 0 and goes on to the grant check.
+			if (target.deny > 0 && ((grant & target.deny) != 0 || grant == 0))
 			{
 				return false;
 			}

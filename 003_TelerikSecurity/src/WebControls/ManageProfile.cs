@@ -161,7 +161,7 @@ namespace Telerik.Security.WebControls
 						value = profile.GetPropertyValue(prop.Name);
 						if (value != null)
 						{
-							textControl.Text = value.ToString();							
+							textControl.Text = textControl is IEditableTextControl ? value.ToString() : HttpUtility.HtmlEncode(value.ToString());
 						}
 					}
 					control = container.GetControl(typeof(Control), prop.Name) as Image;
@@ -184,9 +184,11 @@ namespace Telerik.Security.WebControls
 					if (textBox != null)
 					{
 						o = profile.GetPropertyValue(prop.Name);
+						// A label or literal shows the value as text, so it gets the value encoded;
+						// a text box encodes what it holds itself.
 						if (o != null)
 						{
-							textBox.Text = o.ToString();
+							textBox.Text = textBox is IEditableTextControl ? o.ToString() : HttpUtility.HtmlEncode(o.ToString());
 						}
 					}
 					else
@@ -222,7 +224,7 @@ namespace Telerik.Security.WebControls
 					if (txtControl == null)
 						txtControl = container.GetControl(typeof(Control), "LastName") as ITextControl;
 					if (txtControl != null)
-						txtControl.Text = profile.UserName;
+						txtControl.Text = txtControl is IEditableTextControl ? profile.UserName : HttpUtility.HtmlEncode(profile.UserName);
 				}
 			}
 
@@ -539,8 +541,10 @@ namespace Telerik.Security.WebControls
 		private void SubmitButton_Click(object sender, EventArgs e)
 		{
 			// Saves for the username field, which may have been filled with the signed-in user's
-			// name in CreateChildControls.
-			this.SetProfileProperties(this.username);
+			// name in CreateChildControls, once the numeric fields have passed their validators.
+			this.Page.Validate("ManageProfileVG");
+			if (this.Page.IsValid)
+				this.SetProfileProperties(this.username);
 		}
 		private void CancelButton_Click(object sender, EventArgs e)
 		{
@@ -702,9 +706,11 @@ namespace Telerik.Security.WebControls
 						case TypeCode.Double:
 						case TypeCode.Decimal:
 							// A numeric property gets a validator in the group ManageProfileVG
-							// that targets the text box ID, and the text box joins the same group.
+							// that targets the text box ID, and the text box joins the same group:
+							// whole numbers for the integer types, a fraction too from Single on.
 							RegularExpressionValidator validator = new RegularExpressionValidator();
 							validator.ID = prop.Name + "Validator";
+							validator.ValidationExpression = Type.GetTypeCode(prop.PropertyType) < TypeCode.Single ? @"\s*[-+]?\d+\s*" : @"\s*[-+]?\d+([.,]\d+)?\s*";
 							validator.ValidationGroup = "ManageProfileVG";
 							validator.ControlToValidate = prop.Name;
 							container.Controls.Add(validator);
@@ -739,6 +745,7 @@ namespace Telerik.Security.WebControls
 					Button submitButton = new Button();
 					submitButton.ID = "submitButton";
 					submitButton.Text = "Submit";
+					submitButton.ValidationGroup = "ManageProfileVG";
 					container.Controls.Add(submitButton);
 					Button cancelButton = new Button();
 					cancelButton.ID = "cancelButton";
@@ -785,8 +792,10 @@ namespace Telerik.Security.WebControls
 					container.Controls.Add(label);
 					if (Type.GetTypeCode(prop.PropertyType) != TypeCode.Boolean)
 					{
+						// An Image property's text takes the ID with Url, as in the edit template,
+						// so that the picture below keeps the property name.
 						Label valueLabel = new Label();
-						valueLabel.ID = prop.Name;
+						valueLabel.ID = prop.Name.EndsWith("Image") ? prop.Name + "Url" : prop.Name;
 						container.Controls.Add(valueLabel);
 					}
 					else

@@ -314,7 +314,8 @@ namespace Telerik.Security.WebControls
         {
             EnsureChildControls();
 
-            layoutContainer.List.DataBind();
+            if (layoutContainer.List != null)
+                layoutContainer.List.DataBind();
         }
 
         /// <summary>
@@ -594,13 +595,16 @@ namespace Telerik.Security.WebControls
             /*
              * Deside if we should clear the AllUsers LinkButton css or we should set something up to it.
              * */
-            if (setAllUsersCss)
+            if (layoutContainer.AllUsers is LinkButton)
             {
-                ((LinkButton)layoutContainer.AllUsers).CssClass = "sel";
-            }
-            else
-            {
-                ((LinkButton)layoutContainer.AllUsers).CssClass = "";
+                if (setAllUsersCss)
+                {
+                    ((LinkButton)layoutContainer.AllUsers).CssClass = "sel";
+                }
+                else
+                {
+                    ((LinkButton)layoutContainer.AllUsers).CssClass = "";
+                }
             }
 
             /*
@@ -634,13 +638,16 @@ namespace Telerik.Security.WebControls
                 }
             }
 
-            if (setManageRolesCss)
+            if (layoutContainer.ManageRoles is LinkButton)
             {
-                ((LinkButton)layoutContainer.ManageRoles).CssClass = "sel";
-            }
-            else
-            {
-                ((LinkButton)layoutContainer.ManageRoles).CssClass = "";
+                if (setManageRolesCss)
+                {
+                    ((LinkButton)layoutContainer.ManageRoles).CssClass = "sel";
+                }
+                else
+                {
+                    ((LinkButton)layoutContainer.ManageRoles).CssClass = "";
+                }
             }
 
             /*
