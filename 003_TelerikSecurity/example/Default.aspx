@@ -31,6 +31,9 @@
       <asp:Button ID="cmdCreateRole" runat="server" CommandName="CreateRole" Text="Create role" />
     </LayoutTemplate>
   </sec:UsersCommands>
+  <p>Users by letter: <sec:UsersCommands ID="letters" runat="server" OnSpecialCommand="Users_SpecialCommand">
+    <LayoutTemplate><host:AlphabetLinks ID="alphabet" runat="server" /></LayoutTemplate>
+  </sec:UsersCommands></p>
   <pre><asp:Label ID="result" runat="server" /></pre>
   <h2>Profile</h2>
   <sec:ManageProfile ID="profile" runat="server" OnProfileSaved="Profile_Saved" />

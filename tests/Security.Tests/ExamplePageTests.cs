@@ -41,6 +41,7 @@ namespace Tests
             Assert.Equal("1 user(s): qa" + Stamp, Post(b, "__EVENTTARGET", link));
             Assert.Matches("^\\d+ user\\(s\\): (Q|q)", Post(b, "__EVENTTARGET", "users$ctl00$alphabet$letterQ"));
             Assert.Contains("class=\"sel\" href=\"javascript:__doPostBack(&#39;users$ctl00$alphabet$letterQ", b.Html);
+            Assert.Matches("^\\d+ user\\(s\\): (Q|q)", Post(b, "__EVENTTARGET", "letters$ctl00$alphabet$letterQ"));
             Assert.Contains("team" + Stamp + " (1)", Post(b, "__EVENTTARGET", "users$ctl00$cmdManageRoles"));
             Assert.Matches("^\\d+ user\\(s\\): ", Post(b, "__EVENTTARGET", "users$ctl00$cmdAllUsers"));
             Assert.Equal("Provider Guests, 0 user(s)", Post(b, "__EVENTTARGET", "users$ctl00$ProvidersList", "users$ctl00$ProvidersList", "Guests"));
