@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using Microsoft.DeepZoomTools;
 
@@ -26,11 +27,11 @@ namespace DeepZoomView.Web {
         }
 
         protected void Button1_Click(object sender, EventArgs e) {
-            string inputImagesBaseFolderPath = System.Configuration.ConfigurationManager.AppSettings["InputImagesFolder"] ?? @"E:\Images\";
-            string outputImagesBaseFolderPath = System.Configuration.ConfigurationManager.AppSettings["OutputImagesFolder"] ?? @"C:\Documents and Settings\Administrator\Desktop\DeepZoomGen\DZ.Web\ClientBin\GeneratedImages";
-            List<string> filepath = GetImagesInDirectory(inputImagesBaseFolderPath);
-            List<string> output = new List<string>();
-            foreach (string p in filepath) {
+            string inputImagesBaseFolderPath = ConfigurationManager.AppSettings["InputImagesFolder"] ?? @"E:\Images\";
+            string outputImagesBaseFolderPath = ConfigurationManager.AppSettings["OutputImagesFolder"] ?? @"C:\Documents and Settings\Administrator\Desktop\DeepZoomGen\DZ.Web\ClientBin\GeneratedImages";
+            List<string> imagePaths = GetImagesInDirectory(inputImagesBaseFolderPath);
+            List<string> descriptorPaths = new List<string>();
+            foreach (string imagePath in imagePaths) {
                 ImageCreator imageCreator = new ImageCreator();
                 // Set maximum dimension of a single tile, in pixels:
                 imageCreator.TileSize = 256;
@@ -41,9 +42,9 @@ namespace DeepZoomView.Web {
                 // Set number of extra pixels on each edge of each tile:
                 imageCreator.TileOverlap = 0;
 
-                string outputImagePath = outputImagesBaseFolderPath + @"\output_images\" + Path.ChangeExtension(p.Substring(Path.GetFullPath(inputImagesBaseFolderPath).Length), ".xml");
-                imageCreator.Create(p, outputImagePath);
-                output.Add(outputImagePath);
+                string outputImagePath = outputImagesBaseFolderPath + @"\output_images\" + Path.ChangeExtension(imagePath.Substring(Path.GetFullPath(inputImagesBaseFolderPath).Length), ".xml");
+                imageCreator.Create(imagePath, outputImagePath);
+                descriptorPaths.Add(outputImagePath);
             }
             // Create XML file:
             CollectionCreator collectionCreator = new CollectionCreator();
@@ -56,7 +57,7 @@ namespace DeepZoomView.Web {
             // Set image compression quality for JPEG format tiles:
             collectionCreator.ImageQuality = 1.0;
             // Write collection XML file and tile images:
-            collectionCreator.Create(output, outputImagesBaseFolderPath + @"\output");
+            collectionCreator.Create(descriptorPaths, outputImagesBaseFolderPath + @"\output");
         }
     }
 }
