@@ -7,7 +7,7 @@ namespace Telerik.Security.Permissions
     /// <summary>
     /// Contains access permissions.
     /// </summary>
-    public interface IAccessPermisson
+    public interface IAccessPermission
     {
         /// <summary>
         /// Gets or sets the secured object to which this access permission entry refers.
