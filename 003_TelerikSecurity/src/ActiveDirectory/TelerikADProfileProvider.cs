@@ -519,13 +519,13 @@ namespace Telerik.Security.ActiveDirectory
             if (!String.IsNullOrEmpty(ADConnectionStringName))
             {
                 System.Configuration.Configuration cfg = WebConfigurationManager.OpenWebConfiguration("~/");
-                ConnectionStringsSection connSetion = (ConnectionStringsSection)cfg.GetSection("connectionStrings");
+                ConnectionStringsSection connSection = (ConnectionStringsSection)cfg.GetSection("connectionStrings");
 
-                if (connSetion.ConnectionStrings.Count > 0)
+                if (connSection.ConnectionStrings.Count > 0)
                 {
-                    if (connSetion.ConnectionStrings[ADConnectionStringName] != null)
+                    if (connSection.ConnectionStrings[ADConnectionStringName] != null)
                     {
-                        this.ADConnectionString = connSetion.ConnectionStrings[ADConnectionStringName].ConnectionString;
+                        this.ADConnectionString = connSection.ConnectionStrings[ADConnectionStringName].ConnectionString;
                     }
                     else
                         throw new ProviderException("invalid connection string name");

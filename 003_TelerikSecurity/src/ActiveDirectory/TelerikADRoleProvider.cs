@@ -48,7 +48,7 @@ namespace Telerik.Security.ActiveDirectory
         /// </summary>
         string userName;
         string password;
-        int recursionDept ;
+        int recursionDepth;
         /// <summary>
         /// Bind options chosen by SetAuthenticationType; Secure when nothing is configured.
         /// </summary>
