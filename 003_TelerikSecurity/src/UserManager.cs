@@ -44,7 +44,7 @@ namespace Telerik.Security
 		public UserManager() : this(String.Empty){}
 		#endregion
 		
-		#region UserManger(string providerName)
+		#region UserManager(string providerName)
 		/// <summary>
 		/// Creates a new instance of the UserManager class for the specified provider names.
 		/// </summary>
@@ -934,7 +934,7 @@ namespace Telerik.Security
 					return Comparer.Default.Compare(this.GetProperty(a), GetProperty(b));
 				}
 				
-				protected abstract IComparable GetProperty(MembershipUser page);
+				protected abstract IComparable GetProperty(MembershipUser user);
 			}
 			
 			private class NameSubComparer : SubComparerBase
