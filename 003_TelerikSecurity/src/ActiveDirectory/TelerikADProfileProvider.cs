@@ -214,9 +214,9 @@ namespace Telerik.Security.ActiveDirectory
 
                    
                     //agregarea custom data
-                    for (int i = 0; i < ((System.Collections.ObjectModel.Collection<Telerik.DataAccess.AspnetProviders.UserMetaInfo>)(profile.MetaData)).Count; i++)
+                    for (int i = 0; i < profile.MetaData.Count; i++)
                     {
-                        Telerik.DataAccess.AspnetProviders.UserMetaInfo userMeta = ((System.Collections.ObjectModel.Collection<Telerik.DataAccess.AspnetProviders.UserMetaInfo>)(profile.MetaData_static))[i];
+                        Telerik.DataAccess.AspnetProviders.UserMetaInfo userMeta = profile.MetaData_static[i];
                         // Stored rows whose name matches no requested property are ignored because
                         // the lookup yields null; a matching row replaces the default with its
                         // stored value, which for a type stored as serialized text is read back

@@ -295,7 +295,7 @@ namespace Telerik.Security.WebControls {
                         }
 
                         if (items[j] is IServiceName) {
-                            ISecured securable = (ISecured)items[j];
+                            ISecured securable = items[j];
                             string key = ((IServiceName)securable).ServiceName.Trim();
                             key = key.Replace(' ', '_');
                             WebControl allowCheckBox;
