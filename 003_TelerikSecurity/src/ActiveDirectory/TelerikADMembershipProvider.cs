@@ -38,9 +38,7 @@ namespace Telerik.Security.ActiveDirectory
                 un = username;
             }
 
-            MembershipUser usr = base.GetUser(un, userIsOnline);
-
-            return usr;
+            return base.GetUser(un, userIsOnline);
         }
 
     }
