@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ep_Tutorial.cs" Inherits="CyleLio.uc.ep_Tutorial" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ep_Tutorial.aspx.cs" Inherits="CyleLio.uc.ep_Tutorial" %>
 <!DOCTYPE html>
 <html>
 <head id="Head1" runat="server"><title>Tutorial</title></head>

@@ -294,7 +294,7 @@ namespace Tests
             b.Get("/ep_Tutorial.aspx");
             Assert.Contains(">Tutorial 1</a>", b.Html);
             Assert.Contains(">Tutorial 3</a>", b.Html);
-            // the items' values and the frame's attributes are hidden strings (ep_Tutorial.2.cs): the click sets nothing here
+            // the items' values and the frame's attributes are hidden strings (ep_Tutorial.HiddenStrings.aspx.cs): the click sets nothing here
             b.PostBack("__EVENTTARGET", "RadPanelBar1", "__EVENTARGUMENT", "1");
             Assert.Contains("<iframe id=\"tutframe\"></iframe>", b.Html);
         }

@@ -10,13 +10,13 @@ using static Tests.DataTests;
 
 namespace Tests
 {
-    // Uploads through uc/upload.ascx on its page ep_Upload1 (uc/System.Web.DynamicData.DynamicControl_AjaxJs.aspx) and
+    // Uploads through uc/upload.ascx on its page ep_Upload1 (uc/ep_Upload1.aspx) and
     // the Deep Zoom view uc/DZ.ascx on uc/DZView.aspx, in the running site. Session values of the larger program
     // (doc_iddok, UserFolder, LoginExterno) are set through /test/SetSession.aspx; each test makes its own rows and files
     // and removes them.
     public class UploadTests
     {
-        const string UploadPage = "/uc/System.Web.DynamicData.DynamicControl_AjaxJs.aspx";
+        const string UploadPage = "/uc/ep_Upload1.aspx";
         const string F = "Upload1$RadUpload1$";
         static readonly string DzRoot = Path.Combine(Browser.RepoRoot, "002_CyleLio", "src", "CtrlPlikos", "uc");
         readonly string id = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);

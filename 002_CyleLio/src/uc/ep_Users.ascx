@@ -1,4 +1,4 @@
-<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="ep_Users_code.cs" Inherits="CyleLio.uc.ep_Users" %>
+<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="ep_Users.ascx.cs" Inherits="CyleLio.uc.ep_Users" %>
 <telerik:RadCodeBlock ID="RCBUsers" runat="server"></telerik:RadCodeBlock>
 <asp:TextBox ID="UserName" runat="server" />
 <asp:TextBox ID="Password" runat="server" />

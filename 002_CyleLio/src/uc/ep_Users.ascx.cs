@@ -1,185 +1,245 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using System.Web.UI.HtmlControls;
-using System.Data.SqlClient;
+using CyleLio;
+using LogicNP.CryptoLicensing;
+using Telerik.Web.UI;
+
 
 namespace CyleLio.uc
 {
+    [AjaxPro.AjaxNamespace("ep_Users")]
     public partial class ep_Users : System.Web.UI.UserControl
     {
-        [AjaxPro.AjaxMethod]
-        public ReturnUser getUser(string kateri)
-        {
-            ReturnUser user = new ReturnUser();
-            try
-            {
-                EpxDB storage = new EpxDB();
-                System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.getData("BelterelUsers", "getuser", "@userid=" + sqlValue(kateri) + "", "")).retData;
-                if (data != null)
-                {
-                    user.emailid = data.Tables[0].Rows[0]["m_mail"].ToString();
-                    user.username = data.Tables[0].Rows[0]["m_username"].ToString();
-                    user.usermobile = data.Tables[0].Rows[0]["m_cellphone"].ToString();
-                    user.userfirstname = data.Tables[0].Rows[0]["m_firstname"].ToString();
-                    user.userlastname = data.Tables[0].Rows[0]["m_lastname"].ToString();
-                    user.useractive = data.Tables[0].Rows[0]["m_active"].ToString();
-                    user.useradmin = data.Tables[0].Rows[0]["m_admin"].ToString();
-                    user.userstorage = data.Tables[0].Rows[0]["m_storage"].ToString();
-                    Session["update-userid"] = kateri;
-                    Session["update-username"] = user.username;
-                    Session["update-mail"] = user.emailid;
-                    Session["update-mobile"] = user.usermobile;
-                    Session["update-firstname"] = user.userfirstname;
-                    Session["update-lastname"] = user.userlastname;
-                    Session["update-active"] = user.useractive;
-                    Session["update-admin"] = user.useradmin;
-                    Session["update-storage"] = user.userstorage;
-                }
-            }
-            catch (Exception ex)
-            {
-                user.emailid = "";
-                user.username = "";
-            }
-            return user;
-        }
+        protected Telerik.Web.UI.RadCodeBlock RCBUsers;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl hideadmin;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl hidepermission;
+        protected System.Web.UI.WebControls.ImageButton Users_permission;
+        protected System.Web.UI.WebControls.Button Button1;
+        protected System.Web.UI.UpdateProgress PageUpdateProgress;
+        protected System.Web.UI.UpdatePanel UpdatePanel1;
+        protected System.Web.UI.WebControls.CheckBox CB_SEND_MAIL;
+        protected System.Web.UI.WebControls.CheckBox CB_SEND_SMS;
+        protected System.Web.UI.WebControls.CheckBox CB_CHAT_SMS;
+        protected System.Web.UI.WebControls.CheckBox CBSSL;
+        protected System.Web.UI.WebControls.Label Label1;
+        protected System.Web.UI.WebControls.TextBox TextBox6;
+        protected Telerik.Web.UI.RadToolTip RadToolTip3;
+        protected Telerik.Web.UI.RadTreeView Tree_User;
+        protected Telerik.Web.UI.RadTreeViewContextMenu FolderCMU;
+        protected Telerik.Web.UI.RadTreeViewContextMenu UserCMU;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl invit_options;
+        protected Telerik.Web.UI.RadNumericTextBox DOWNLOAD_LIMIT;
+        protected Telerik.Web.UI.RadDatePicker EXPIRATION_DATE;
+        protected System.Web.UI.WebControls.Button Button2;
+        protected System.Web.UI.HtmlControls.HtmlInputText username;
+        protected System.Web.UI.HtmlControls.HtmlInputText doc_node;
+        protected System.Web.UI.HtmlControls.HtmlInputText inv_id;
+        protected System.Web.UI.WebControls.Button Users_Send;
+        protected System.Web.UI.WebControls.Button Users_Refresh;
+        protected System.Web.UI.WebControls.Button Users_Folder;
 
-        [AjaxPro.AjaxMethod]
-        public string setShare(string docid, string userid)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected string getAdmin(string user)
         {
+            string reply ;
+            string username_admin ;
+            bool admin;
+            
+
             try
-            {
-                if (Session["papir-user"] != null)
+            {                               
+                admin = !(Profile.UserName == "admin");
+                if (admin==false)
                 {
-                    string izpis = "";
-                    EpxDB storage = new EpxDB();
-                    izpis = ((EpxDB.getData)storage.getData("BelterelUsers", "get-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "")).retMsg;
-                    izpis = ((EpxDB.getData)storage.setData("update-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "", "")).retMsg;
-                    return docid;
+                    username_admin = "*";                  
                 }
                 else
                 {
-                    return "";
-                }
-            } catch (Exception ex)
-            {
-                return "";
-            }
-        }
-
-        [AjaxPro.AjaxMethod]
-        public string setUser(string pid, string username, string usermail)
-        {
-            try
-            {
-                if (Session["papir-user"] != null)
-                {
-                    EpxDB storage = new EpxDB();
-                    if (pid != "")
-                    {
-                        //Add
-                        object data = ((EpxDB.getData)storage.setData("insert", "@m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "", "@m_id=" + sqlValue(pid) + "")).retData;
-                        return pid;
-                    }
-                    else
-                    {
-                        string izpis = "";
-                        izpis = ((EpxDB.getData)storage.setData("update", "@m_id=" + Session["papir-user"].ToString() + ", @m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "")).retMsg;
-                        return izpis;
-                    }
-                } else
-                {
-                    return "";
-                }
-            } catch (Exception ex)
-            {
-                return "";
-            }
-        }
-
-        [AjaxPro.AjaxMethod]
-        public string renameContact(string kateri, string newName)
-        {
-            try
-            {
-                EpxDB storage = new EpxDB();
-                newName = newName.Replace("'", "''");
-                if (kateri != "")
-                {
-                    System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.setData("rename", "@newname=" + newName + "", "@userid=" + sqlValue(kateri) + "", "")).retData;
-                    return "true";
-                } else
-                {
-                    return "";
-                }
+                    username_admin = user;
+                }               
+                   
+                
             }
             catch (Exception ex)
             {
-                return "Prišlo je do napake";
-            }   
+                username_admin = user;
+            }
+
+            reply = username_admin;
+           
+            return reply;
+
         }
 
-        [AjaxPro.AjaxMethod]
-        public string deleteGroup(string kateri, string user, string formid)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected void bindTree_User()
         {
-            string rtrn = "";
-            EpxDB storage = new EpxDB();
-            string thisUser = "";
-            thisUser = ((EpxDB.getData)storage.getData("BelterelUsers", "getAdminId", "@groupid=" + sqlValue(kateri) + "", "")).retMsg;
-            if (thisUser == "none")
+            EpxDB epdb = new EpxDB();
+            DataSet ds = new DataSet();
+            string username_admin = "";
+            string user_filter;
+            string user_fullname, user_mail;
+            bool set;
+
+            set = Request.QueryString["id"] == null || Profile.UserName != "admin";
+            if (!set)
+                username_admin = Request.QueryString["id"].ToString();
+
+            set = Request.QueryString["id"] != null && Profile.UserName == "admin";
+            if (!set)
+                username_admin = this.Page.User.Identity.Name;
+
+            username_admin = getAdmin(username_admin);
+
+            ds = epdb.getData("Users", "UserName,FullName,email,user_filter", " where UserName='" + (username_admin ?? "").Replace("'", "''") + "'", "").retData;
+
+            if (ds == null)
+                return;
+
+            user_filter = ds.Tables["Users"].Rows[0]["user_filter"].ToString();
+            user_fullname = ds.Tables["Users"].Rows[0]["FullName"].ToString();
+            user_mail = ds.Tables["Users"].Rows[0]["email"].ToString();
+
+            if (Request.QueryString["id"] != null && Profile.UserName == "admin")
+                username.Value = Request.QueryString["id"].ToString() ;
+
+            if (Request.QueryString["id"] == null || Profile.UserName != "admin")
+                username.Value = this.Page.User.Identity.Name;
+
+            ds = epdb.getData("Users", "UserName,FullName,admin,email,node_id,parent_id,node_type,group_name", " where " + user_filter + " ", " order by admin desc,UserName  ").retData;
+
+            Tree_User.DataFieldID = "node_id";
+            Tree_User.DataFieldParentID = "parent_id";
+            Tree_User.DataTextField = "FullName";
+            Tree_User.DataValueField = "UserName";
+            Tree_User.DataSource = ds;
+            Tree_User.DataBind();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            string hide_admin;
+            EpxDB epdb;
+            string filename_verify;
+            bool check;
+
+            check = !(ConfigurationManager.AppSettings["SEND_SMS"].ToString() == "1");
+            if (!check)
+                CB_SEND_SMS.Checked = false;
+
+            AjaxPro.Utility.RegisterTypeForAjax(typeof(ep_Users));
+
+            hide_admin = "";
+            if (Request.Form["RCBFolder"] != null)
             {
-                rtrn = "empty";
+                if (Request.Form["user"] != null)
+                    hide_admin = Request.Form["user"];
+
+                doc_node.Value = Request.Form["RCBFolder"].ToString();
+
+                inv_id.Value = Request.Form["inv_id"].ToString();
+
+                epdb = new EpxDB();
+                filename_verify = epdb.lookupFieldsValue1(Request.QueryString["file"].ToString(), inv_id.Value, hide_admin);
+
+                if (filename_verify == "")
+                    Response.Redirect("~/Default.aspx");
+
+                if (string.Equals(filename_verify, Request.QueryString["id"].ToString()))
+                    Response.Redirect("~/Default.aspx");
             }
-            else if (thisUser != Convert.ToString(Session["papir-user"]))
-            {// only the group's admin deletes it
-                rtrn = "";
+
+            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"] == "1");
+            if (!check)
+            {
+                hideadmin.Visible = true;
+                hidepermission.Visible = true;
+            }
+
+            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"] == "0");
+            if (!check)
+            {
+                hideadmin.Visible = false;
+                hidepermission.Visible = false;
+                Tree_User.Nodes.Clear();
+                Tree_User.Enabled = false;
+            }
+
+            check = !(Profile.UserName == "guest");
+            if (!check)
+            {
+                hideadmin.Visible = true;
+                hidepermission.Visible = false;
+            }
+
+            check = !(this.Page.User.Identity.Name == "anonymous");
+            if (!check)
+                Tree_User.Visible = false;
+
+            if (!IsPostBack)
+            {
+                bindTree_User();
+
+                CB_SEND_SMS.Attributes.Add("OnClick", "javascript:document.getElementById('ctl00$ctl01$" + CB_SEND_SMS.ClientID + "').checked=this.checked;");
+
+                TextBox6.Text = "";
+            }
+
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected void Tree_User_NodeBound(object sender, RadTreeNodeEventArgs e)
+        {
+            DataRowView drv;
+            RadTreeNode node;
+            string node_type = "";
+            string full_name = "";
+            string admin;
+            bool check;
+
+            drv = (DataRowView)e.Node.DataItem;
+            node = e.Node;
+
+            node_type = drv["node_type"].ToString();
+            full_name = drv["FullName"].ToString();
+            admin = drv["admin"].ToString();
+
+            check = !(node_type == "G");
+            if (!check)
+            {
+                node.ImageUrl = "image/icon/2008/folder.png";
+                node.Text = drv["group_name"].ToString();
+                node.CssClass = "node-group";
+
+                if (admin == "1")
+                    node.CssClass = "node-group-admin";
             }
             else
             {
-                string shres = ((EpxDB.getData)storage.getData("BelterelUsers", "deleteGroup", "@groupid=" + sqlValue(kateri) + "")).retMsg;
-                if (shres == "ok")
-                {
-                    rtrn = "true";
-                }
-                else
-                {
-                    rtrn = "internal";
-                }
+                node.ImageUrl = "image/icon/2008/preferences.png";
+                node.CssClass = "node-user";
+
+                if (admin == "1")
+                    node.CssClass = "node-user-admin";
+
+                if (Profile.UserName == "admin")
+                    node.Text = drv["UserName"].ToString() + " - " + drv["FullName"].ToString();
             }
-            return rtrn;
+
         }
 
-        [AjaxPro.AjaxMethod]
-        public string dropContact(string source, string destination, string username, string usermail)
+        protected void Button13_Click(object sender, EventArgs e)
         {
-            username = getAdmin(username);
-            try
-            {
-                EpxDB storage = new EpxDB();
-                if (source != "")
-                {
-                    try
-                    {
-                        int src = Convert.ToInt32(source);
-                        DataSet data = (DataSet)((EpxDB.getData)storage.setData("copy_share", "@destination=" + sqlValue(destination) + "", "@source=" + source + "", "")).retData;
-                        return "true";
-                    } catch (Exception ex)
-                    {
-                        string izpis = (string)((EpxDB.getData)storage.setData("copy_user", "@destination=" + sqlValue(destination) + ", @userid=" + Session["papir-user"].ToString() + ", @username=" + sqlValue(username) + ", @usermail=" + sqlValue(usermail) + "", "")).retMsg;
-                        return izpis;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                return "REAL_ERROR";
-            }
-            return "";
+            bindTree_User();
+            Label1.Text = "";
         }
     }
 }

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="System.Web.DynamicData.DynamicControl_AjaxJs.aspx.cs" Inherits="CyleLio.uc.ep_Upload1" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ep_Upload1.aspx.cs" Inherits="CyleLio.uc.ep_Upload1" %>
 <%@ Register Src="upload.ascx" TagName="upload" TagPrefix="uc" %>
 <html>
 <head runat="server">
