@@ -14,26 +14,6 @@ public partial class EpxDB
         get { return ConfigurationManager.ConnectionStrings["EpxDB"].ConnectionString; }
     }
 
-    public getData sQuery(string tablename, string field, string keyfield, string filter)
-    {
-        return getTable(tablename, field, keyfield, filter);
-    }
-
-    public getData update(string tablename, string field, string keyfield, string filter)
-    {
-        return updTable(tablename, field, keyfield, filter);
-    }
-
-    public getData copyPoddrevo(string conn, string kam, string kateri, string user)
-    {
-        return copyTable(kam, kateri, user);
-    }
-
-    public getData queryOne(string conn, string sql, params string[] pairs)
-    {
-        return querySql(conn, sql, pairs);
-    }
-
     // pairs: name, value, name, value ... for the @name parameters of sql.
     // retMsg: first cell of the first row ("" for no row or a statement without rows); retData: null for no row.
     public getData querySql(string conn, string sql, params string[] pairs)
@@ -147,12 +127,5 @@ public static class EpxDBData
     private static bool IsSql(string s, string keyword)
     {
         return Regex.IsMatch(s, @"^\s*" + keyword + @"\b", RegexOptions.IgnoreCase);
-    }
-}
-
-namespace DB
-{
-    public class EpxDB : global::EpxDB
-    {
     }
 }

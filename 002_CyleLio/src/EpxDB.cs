@@ -234,7 +234,7 @@ public partial class EpxDB
         try
         {
             EpxDB db = new EpxDB();
-            ds = (DataSet)db.getTable("PROGRAM", "USE_NFILE_CODE_ROW", "", "").retData;
+            ds = db.getTable("PROGRAM", "USE_NFILE_CODE_ROW", "", "").retData;
 
             if (ds != null)
             {
@@ -533,7 +533,7 @@ public partial class EpxDB
                 connection.Open();
                 command.ExecuteNonQuery();
 
-                ds = (DataSet)db.getTable("PROGRAM", "USE_NFILE_CODE_ROW", "", "").retData;
+                ds = db.getTable("PROGRAM", "USE_NFILE_CODE_ROW", "", "").retData;
 
                 if (ds != null)
                 {
@@ -978,7 +978,7 @@ public partial class EpxDB
                 connection.Close();
                 connection.Dispose();
 
-                dsKanon = (DataSet)db.querySql(EpxConn, "SELECT KANON FROM KANON WHERE USER_NAME = @user", "user", user).retData;
+                dsKanon = db.querySql(EpxConn, "SELECT KANON FROM KANON WHERE USER_NAME = @user", "user", user).retData;
 
                 if (dsKanon != null)
                 {
@@ -1007,7 +1007,7 @@ public partial class EpxDB
             EpxDB db = new EpxDB();
             DataSet ds;
 
-            ds = (DataSet)db.getTable("RDB$DATABASE", "UUID_TO_CHAR(GEN_UUID())", "", "").retData;
+            ds = db.getTable("RDB$DATABASE", "UUID_TO_CHAR(GEN_UUID())", "", "").retData;
 
             if (ds != null)
             {

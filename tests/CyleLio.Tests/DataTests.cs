@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The data rules of 002's jobs: EpxDB (getData/setData, queryOne/querySql, getStorage, setMetadata/getMetaData)
+    // The data rules of 002's jobs: EpxDB (getData/setData, querySql, getStorage, setMetadata/getMetaData)
     // and CalbelorDB's modes, on the Firebird database. Each test makes its own rows (unique ids) and removes them.
     public class DataTests
     {
@@ -133,7 +133,7 @@ namespace Tests
                 // DML: "" on success
                 Assert.Equal("", db.querySql(Conn, "insert into podatki (id, private, kdo, pformid) values (@id, 1, @kdo, @pformid)", "id", id, "kdo", "u" + id, "pformid", "f" + id).retMsg);
                 // the first cell of the first row, and the rows in a table named after the FROM table
-                Assert.Equal("1", db.queryOne(Conn, "select private from podatki where id=@id", "id", id, "kdo", "ignored").retMsg);
+                Assert.Equal("1", db.querySql(Conn, "select private from podatki where id=@id", "id", id, "kdo", "ignored").retMsg);
                 EpxDB.getData rows = db.querySql(Conn, "select pformid, kdo from podatki where id=@id and kdo=@kdo", "id", id, "kdo", "u" + id);
                 Assert.Equal("f" + id, rows.retMsg);
                 Assert.Equal("u" + id, rows.retData.Tables["podatki"].Rows[0]["kdo"]);

@@ -61,7 +61,7 @@ namespace CyleLio.uc
             string sTZ;
 
             sTZ = "";
-            ds = (DataSet)epx.getTable("Usuario", "TipNoTip, Nombre, Apellido", "UserID = '" + (Page.User.Identity.Name ?? "").Replace("'", "''") + "'", "").retData;
+            ds = epx.getTable("Usuario", "TipNoTip, Nombre, Apellido", "UserID = '" + (Page.User.Identity.Name ?? "").Replace("'", "''") + "'", "").retData;
 
             if (ds != null)
             {
@@ -104,7 +104,7 @@ namespace CyleLio.uc
                 sUsuario = Page.User.Identity.Name;
             }
 
-            ds = (DataSet)epx.getTable("Usuario", "TipNoTip", "UserID = '" + (sUsuario ?? "").Replace("'", "''") + "'", "").retData;
+            ds = epx.getTable("Usuario", "TipNoTip", "UserID = '" + (sUsuario ?? "").Replace("'", "''") + "'", "").retData;
             if (ds == null)
             {
                 Response.Redirect("~/Login.aspx");
@@ -164,7 +164,7 @@ namespace CyleLio.uc
                 File.Copy(Server.MapPath("~/CtrlPlikos/uc/Xaml.xaml"), Server.MapPath("~/CtrlPlikos/uc/" + sDZd + "/Xaml.xaml"));
 
                 epx = new EpxDB();
-                ds = (DataSet)epx.getTable("Directorio", "Data", "Name = '" + sDZd.Replace("'", "''") + "'", "").retData;
+                ds = epx.getTable("Directorio", "Data", "Name = '" + sDZd.Replace("'", "''") + "'", "").retData;
                 if (ds != null)
                 {
                     try

@@ -25,7 +25,7 @@ namespace CyleLio.uc
             }
             catch (Exception ex){}
             EpxDB db = new EpxDB();
-            DataSet ds = db.sQuery("dokumenti", "CAST(id as nvarchar(40)) as id, naziv, CAST(tree as INT) as tree",
+            DataSet ds = db.getTable("dokumenti", "CAST(id as nvarchar(40)) as id, naziv, CAST(tree as INT) as tree",
                                    "deleted<>1 and closed_user IN( '" + sqlText(closed) + "', '0')", "ORDER BY naziv").retData;
             if (ds == null)
             {
@@ -51,7 +51,7 @@ namespace CyleLio.uc
             DataRow row;
             byte[] img;
 
-            ds = db.sQuery("dokumenti", "naziv, ext, velikost, tip, image, image_orig", "id='" + sqlText(P_PK.Text) + "'", "").retData;
+            ds = db.getTable("dokumenti", "naziv, ext, velikost, tip, image, image_orig", "id='" + sqlText(P_PK.Text) + "'", "").retData;
             if (ds == null) return;
 
             name = ds.Tables["dokumenti"].Rows[0]["naziv"].ToString();
@@ -124,25 +124,25 @@ namespace CyleLio.uc
                     {
                         if (HttpContext.Current.Session["docFilter"].ToString() == "1")
                         {
-                            ds = db.sQuery("pot_predmet", "id", "id='" + sqlText(destination) + "' AND closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'", "").retData;
+                            ds = db.getTable("pot_predmet", "id", "id='" + sqlText(destination) + "' AND closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'", "").retData;
                             if (ds != null)
                             {
                                 extra = "registar=NULL";
-                                db.update("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'", "");
+                                db.updTable("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'", "");
                                 return "OK";
                             }
                         }
                         if (HttpContext.Current.Session["docFilter"].ToString() == "0")
                         {
                             extra = "closed_user='0'";
-                            db.update("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user IN ('" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "', '0')", "");
+                            db.updTable("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user IN ('" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "', '0')", "");
                             return "OK";
                         }
                     }
                     if (dest_view == "2")
                     {
                         extra = "closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'";
-                        db.update("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'", "");
+                        db.updTable("dokumenti", "tree='" + sqlText(destination) + "', " + extra, "id='" + sqlText(source) + "' AND closed_user='" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "'", "");
                         return "OK";
                     }
                 }
@@ -165,7 +165,7 @@ namespace CyleLio.uc
                 newName = newName.Replace("'", "''");
                 if (kateri != "")
                 {
-                    db.update("dokumenti", "naziv='" + newName + "'", "id='" + sqlText(kateri) + "' AND closed_user IN ('" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "', '0')", "");
+                    db.updTable("dokumenti", "naziv='" + newName + "'", "id='" + sqlText(kateri) + "' AND closed_user IN ('" + sqlText(HttpContext.Current.Session["user_id"].ToString()) + "', '0')", "");
                     ret = "OK";
                 }
                 else

@@ -1,25 +1,10 @@
 using System.Data;
-using System.Drawing;
-using System.Web.UI.WebControls;
 using Telerik.Web.UI;
 
 namespace CyleLio.uc
 {
     public partial class ep_Tree : System.Web.UI.UserControl
     {
-        private void SetCssClass(RadTreeNode node, string value) { node.CssClass = value; }
-        private string GetCssClass(RadTreeNode node) { return node.CssClass; }
-        private void SetImageUrl(RadTreeNode node, string value) { node.ImageUrl = value; }
-        private void SetBackColor(RadTreeNode node, Color value) { node.BackColor = value; }
-        private Color GetBackColor() { return Color.LightYellow; }
-        private void SetBorderStyle(RadTreeNode node, BorderStyle value) { node.BorderStyle = value; }
-        private void SetBorderWidth(RadTreeNode node, Unit value) { node.BorderWidth = value; }
-        private Unit PixelUnit(int value) { return Unit.Pixel(value); }
-        private void SetBorderColor(RadTreeNode node, Color value) { node.BorderColor = value; }
-        private Color GetBorderColor() { return Color.Gray; }
-        private string GetNodeValue(RadTreeNode node) { return node.Value; }
-        private void SetNodeEnabled(RadTreeNode node, bool value) { node.Enabled = value; }
-
         // enterprise: the session holds the connection string of its own database
         private bool isEnterprise()
         {
@@ -32,7 +17,7 @@ namespace CyleLio.uc
             return new EpxDB().querySql(dbConn, "select first 1 naziv from dokumenti where tree=@tree and deleted<>1", "tree", kateri);
         }
 
-        private object getPForm(string kateri)
+        private string getPForm(string kateri)
         {
             return new EpxDB().querySql(isEnterprise() ? Session[acDef.SESSIONDBConn].ToString() : ConfigMy.connectionStringConfig, "select pformid from podatki where id=@id", "id", kateri).retMsg;
         }

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using Telerik.Web.UI;
 using AjaxPro;
 using System.Data;
+using System.Drawing;
 
 namespace CyleLio.uc
 {
@@ -26,10 +27,10 @@ namespace CyleLio.uc
             dataBoundItem = (DataRowView)e.Node.DataItem;
             // the tree's queries select none of the look columns: one they don't select reads as empty
             foreach (string c in new[] { "Caption", "CaptionLength", "Icon", "Button", "ID_AREA", "LevelNodes", "TreeType", "TypeFolder" }) if (!dataBoundItem.Row.Table.Columns.Contains(c)) dataBoundItem.Row.Table.Columns.Add(c);
-            node = (RadTreeNode)e.Node;
+            node = e.Node;
 
-            SetCssClass(node, "TreeNode");
-            SetImageUrl(node, "images/tree/folder.gif");
+            node.CssClass = "TreeNode";
+            node.ImageUrl = "images/tree/folder.gif";
 
             caption = dataBoundItem["Caption"].ToString().Trim();
 
@@ -51,34 +52,34 @@ namespace CyleLio.uc
 
             if (button == "YES")
             {
-                SetCssClass(node, "TreeNodeButton");
-                SetImageUrl(node, "images/tree/button.gif");
-                SetBackColor(node, GetBackColor());
+                node.CssClass = "TreeNodeButton";
+                node.ImageUrl = "images/tree/button.gif";
+                node.BackColor = Color.LightYellow;
 
                 if (typeFolder == "S")
                 {
-                    SetBorderStyle(node, System.Web.UI.WebControls.BorderStyle.Solid);
-                    SetBorderWidth(node, PixelUnit(1));
-                    SetBorderColor(node, GetBorderColor());
+                    node.BorderStyle = System.Web.UI.WebControls.BorderStyle.Solid;
+                    node.BorderWidth = Unit.Pixel(1);
+                    node.BorderColor = Color.Gray;
                 }
             }
 
             if (button == "NO")
             {
-                SetCssClass(node, "TreeNodeNoButton");
-                SetImageUrl(node, "images/tree/nobutton.gif");
+                node.CssClass = "TreeNodeNoButton";
+                node.ImageUrl = "images/tree/nobutton.gif";
 
                 if (typeFolder == "F")
                 {
-                    SetBorderStyle(node, System.Web.UI.WebControls.BorderStyle.Solid);
-                    SetBorderWidth(node, PixelUnit(1));
-                    SetBorderColor(node, GetBorderColor());
+                    node.BorderStyle = System.Web.UI.WebControls.BorderStyle.Solid;
+                    node.BorderWidth = Unit.Pixel(1);
+                    node.BorderColor = Color.Gray;
                 }
 
                 if (id == "0")
                 {
-                    SetCssClass(node, "TreeNodeRoot");
-                    SetImageUrl(node, "images/tree/root.gif");
+                    node.CssClass = "TreeNodeRoot";
+                    node.ImageUrl = "images/tree/root.gif";
                 }
             }
 
@@ -86,92 +87,92 @@ namespace CyleLio.uc
             {
                 if (icon != "NONE")
                 {
-                    SetCssClass(node, "TreeNodeIcon");
-                    SetImageUrl(node, "images/tree/icon.gif");
+                    node.CssClass = "TreeNodeIcon";
+                    node.ImageUrl = "images/tree/icon.gif";
 
                     if (caption == "doc")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodeDoc");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodeDoc";
 
                         if (typeTree == "DOC")
-                            SetCssClass(node, "TreeNodeDocOpen");
+                            node.CssClass = "TreeNodeDocOpen";
                     }
 
                     if (caption == "xls")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodeXls");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodeXls";
 
                         if (typeTree == "DOC")
-                            SetCssClass(node, "TreeNodeXlsOpen");
+                            node.CssClass = "TreeNodeXlsOpen";
                     }
 
                     if (caption == "pdf")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodePdf");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodePdf";
 
                         if (typeTree == "DOC")
-                            SetCssClass(node, "TreeNodePdfOpen");
+                            node.CssClass = "TreeNodePdfOpen";
                     }
 
                     if (caption == "txt")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodeTxt");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodeTxt";
 
                         if (typeTree == "DOC")
-                            SetCssClass(node, "TreeNodeTxtOpen");
+                            node.CssClass = "TreeNodeTxtOpen";
                     }
 
                     if (caption == "zip")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodeZip");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodeZip";
                     }
 
                     if (caption == "jpg")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodeJpg");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodeJpg";
                     }
 
                     if (caption == "htm")
                     {
-                        SetImageUrl(node, "images/tree/" + caption + ".gif");
-                        SetCssClass(node, "TreeNodeHtm");
+                        node.ImageUrl = "images/tree/" + caption + ".gif";
+                        node.CssClass = "TreeNodeHtm";
                     }
 
-                    SetImageUrl(node, "images/files/" + caption + ".gif");
+                    node.ImageUrl = "images/files/" + caption + ".gif";
 
                     if (!File.Exists(Server.MapPath("~/images/files/" + caption + ".gif")))
                     {
-                        SetImageUrl(node, "images/files/unknown.gif");
+                        node.ImageUrl = "images/files/unknown.gif";
                     }
                 }
 
                 if (icon == "FILE")
                 {
-                    SetCssClass(node, "TreeNodeFile");
-                    SetImageUrl(node, "images/tree/file_" + caption + ".gif");
+                    node.CssClass = "TreeNodeFile";
+                    node.ImageUrl = "images/tree/file_" + caption + ".gif";
 
                     if (typeFolder == "F")
                     {
-                        SetBorderStyle(node, System.Web.UI.WebControls.BorderStyle.Solid);
-                        SetBorderWidth(node, PixelUnit(1));
+                        node.BorderStyle = System.Web.UI.WebControls.BorderStyle.Solid;
+                        node.BorderWidth = Unit.Pixel(1);
                     }
                 }
 
                 if (levelNodes == "1")
                 {
-                    SetCssClass(node, "TreeNodeLevel");
-                    SetImageUrl(node, "images/tree/level.gif");
+                    node.CssClass = "TreeNodeLevel";
+                    node.ImageUrl = "images/tree/level.gif";
 
                     if (typeFolder == "A")
                     {
-                        SetBorderStyle(node, System.Web.UI.WebControls.BorderStyle.Solid);
-                        SetBorderWidth(node, PixelUnit(1));
+                        node.BorderStyle = System.Web.UI.WebControls.BorderStyle.Solid;
+                        node.BorderWidth = Unit.Pixel(1);
                     }
                 }
             }
@@ -179,30 +180,30 @@ namespace CyleLio.uc
 
             if (ID.IndexOf("Doc") >= 0 && Session["TreeType"].ToString() == "DOC" && Session["CollapseAll"] != null)
             {
-                SetCssClass(node, GetCssClass(node) + " TreeNodeAuto");
+                node.CssClass = node.CssClass + " TreeNodeAuto";
 
                 db = new EpxDB();
 
-                var ret = db.getData("sp_trpung_auto", "get_klasyf", "0," + GetNodeValue(node) + "," + Session["code"].ToString() + ",A", "");
+                var ret = db.getData("sp_trpung_auto", "get_klasyf", "0," + node.Value + "," + Session["code"].ToString() + ",A", "");
 
                 ds = ret.retData;
 
                 if (ds != null)
                 {
-                    SetImageUrl(node, "images/tree/auto.gif");
+                    node.ImageUrl = "images/tree/auto.gif";
                 }
                 else
                 {
-                    SetNodeEnabled(node, false);
+                    node.Enabled = false;
                 }
 
-                ret = db.getData("sp_trpung_auto", "get_folder", "0," + GetNodeValue(node) + "," + Session["code"].ToString() + ",A", "");
+                ret = db.getData("sp_trpung_auto", "get_folder", "0," + node.Value + "," + Session["code"].ToString() + ",A", "");
 
                 ds = ret.retData;
 
                 if (ds != null && ds.Tables[0].Rows[0]["Folder"] != null)
                 {
-                    SetNodeEnabled(node, true);
+                    node.Enabled = true;
                 }
             }
         }

@@ -42,9 +42,9 @@ namespace CyleLio.uc {
 
                 if (kateri == "2") kateri = "";
 
-                status = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id and kdo=@kdo",
+                status = db.querySql(dbConn, "select private, kdo from podatki where id=@id and kdo=@kdo",
                     "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                    "id", kateri)).retMsg;
+                    "id", kateri).retMsg;
                 if (status != null && status.Equals("1"))
                 {
                     
@@ -54,23 +54,23 @@ namespace CyleLio.uc {
                 }
                 else
                 {
-                    DataSet ds = ((EpxDB.getData)db.querySql(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
+                    DataSet ds = db.querySql(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
                         "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                        "id", kateri)).retData;
+                        "id", kateri).retData;
                     if (ds != null && ds.Tables[0].Rows.Count > 0)
                     {
                         string ridIspVol = ds.Tables[0].Rows[0]["koren"].ToString();
                         if (ridIspVol != null && !"".Equals(ridIspVol))
                         {
-                            DataSet ispVol = ((EpxDB.getData)db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba and kdo_v_shrambi=@kdo_v_shrambi",
+                            DataSet ispVol = db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba and kdo_v_shrambi=@kdo_v_shrambi",
                                 "kdo_v_shrambi", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                                "shramba", ridIspVol)).retData;
+                                "shramba", ridIspVol).retData;
                             if (ispVol != null && ispVol.Tables[0].Rows.Count > 0)
                             {
                                 string status2st;
-                                status2st = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id and kdo=@kdo",
+                                status2st = db.querySql(dbConn, "select private, kdo from podatki where id=@id and kdo=@kdo",
                                     "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                                    "id", kateri)).retMsg;
+                                    "id", kateri).retMsg;
                                 if (status2st != null && status2st.Equals("1"))
                                 {
                                     db.querySql(dbConn, "update podatki set private=0 where id=@id ",
@@ -129,9 +129,9 @@ namespace CyleLio.uc {
             {
                 idID = (acMisc.konst.provider.GetGuid(acMisc.konst.provider.GetMasterConnectionString())).ToString();
 
-                status = ((EpxDB.getData)db.queryOne(dbConn, "select private, kdo from podatki where id=@id",
+                status = db.querySql(dbConn, "select private, kdo from podatki where id=@id",
                     "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                    "id", idID)).retMsg;
+                    "id", idID).retMsg;
                 if (status != null && status.Equals("1"))
                 {
                     goto MakePublic;
@@ -149,13 +149,13 @@ namespace CyleLio.uc {
 
                 if (DoDelete)
                 {
-                    status = ((EpxDB.getData)db.queryOne(dbConn, "select restrict_documents from izvajalci where (idt=@idt) or (isp=@isp)",
+                    status = db.querySql(dbConn, "select restrict_documents from izvajalci where (idt=@idt) or (isp=@isp)",
                         "idt", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                        "isp", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()))).retMsg;
+                        "isp", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString())).retMsg;
                     if (acMisc.GetBool(status))
                     {
-                        status = ((EpxDB.getData)db.queryOne(dbConn, "select count(*) from podatki where stevci_docs=1 and kdo=@kdo",
-                            "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()))).retMsg;
+                        status = db.querySql(dbConn, "select count(*) from podatki where stevci_docs=1 and kdo=@kdo",
+                            "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString())).retMsg;
                         if (!"".Equals(status) && status != null)
                         {
                             int yourCount = Convert.ToInt32(status);
@@ -179,9 +179,9 @@ namespace CyleLio.uc {
                 {
                     if (!allowByDocLimit)
                     {
-                        status = ((EpxDB.getData)db.queryOne(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
+                        status = db.querySql(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
                       "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                        "id", kateri)).retMsg;
+                        "id", kateri).retMsg;
                         if (!"".Equals(status) && status != null)
                         {
                             goto ShekIsp;
@@ -189,7 +189,7 @@ namespace CyleLio.uc {
                     }
                     else
                     {
-                        EpxDB.getData koren = (EpxDB.getData)db.queryOne(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
+                        EpxDB.getData koren = db.querySql(dbConn, "select koren, kdo from podatki where id=@id and kdo=@kdo",
                       "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
                         "id", kateri);
                         status = koren.retMsg;
@@ -206,14 +206,14 @@ namespace CyleLio.uc {
         ShekIsp:
 
             string ispVol = status;
-            status = ((EpxDB.getData)defDoc(dbConn, kateri, "1669")).retMsg;
+            status = defDoc(dbConn, kateri, "1669").retMsg;
             if (!"".Equals(status) && status != null) { cmdResult = "Not posible to delete folder with document! " + status; goto MakeExit; }
 
 
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba and kdo_v_shrambi=@kdo_v_shrambi",
+            status = db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba and kdo_v_shrambi=@kdo_v_shrambi",
                         "kdo_v_shrambi", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
-                        "shramba", ispVol)).retMsg;
+                        "shramba", ispVol).retMsg;
             if (!"".Equals(status) && status != null)
             {
                 cmdResult = "Not posible to delete locked folder! 1";
@@ -224,8 +224,8 @@ namespace CyleLio.uc {
 
             if (idID != null && !"".Equals(idID)) kateri = idID;
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "select pformid from podatki where id=@id",
-                "id", kateri)).retMsg;
+            status = db.querySql(dbConn, "select pformid from podatki where id=@id",
+                "id", kateri).retMsg;
 
 
             bool doDelen = false;
@@ -233,8 +233,8 @@ namespace CyleLio.uc {
             if ("".Equals(status) || status == null)
             {
                 //é probermo mogoéi temp
-                status = ((EpxDB.getData)db.querySql(dbConn, "select pformid from podatkitemp where id=@id",
-                "id", kateri)).retMsg;
+                status = db.querySql(dbConn, "select pformid from podatkitemp where id=@id",
+                "id", kateri).retMsg;
 
                 if ("".Equals(status) || status == null)
                 {
@@ -249,13 +249,13 @@ namespace CyleLio.uc {
             }
             if (!doDelen)
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "update podatki set aktiven=0 where pformid=@pformid",
-             "pformid", status)).retMsg;
+                status = db.querySql(dbConn, "update podatki set aktiven=0 where pformid=@pformid",
+             "pformid", status).retMsg;
             }
             else
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "update podatkitemp set aktiven=0 where pformid=@pformid",
-             "pformid", status)).retMsg;
+                status = db.querySql(dbConn, "update podatkitemp set aktiven=0 where pformid=@pformid",
+             "pformid", status).retMsg;
             }
 
             cmdResult = "OK";
@@ -264,23 +264,23 @@ namespace CyleLio.uc {
 
             if (idID != null && !"".Equals(idID)) kateri = idID;
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "delete from preistecitudi where shramba=@shramba",
-                        "shramba", kateri)).retMsg;
+            status = db.querySql(dbConn, "delete from preistecitudi where shramba=@shramba",
+                        "shramba", kateri).retMsg;
             if (!"".Equals(status) && status != null) { cmdResult = "Not posible to delete locked folder! 2"; goto MakeExit; }
 
-            status = ((EpxDB.getData)defDoc(dbConn, kateri, "1669")).retMsg;
+            status = defDoc(dbConn, kateri, "1669").retMsg;
             if (!"".Equals(status) && status != null) { cmdResult = "Not posible to delete folder with document! " + status; goto MakeExit; }
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "select pformid from podatki where id=@id",
-                "id", kateri)).retMsg;
+            status = db.querySql(dbConn, "select pformid from podatki where id=@id",
+                "id", kateri).retMsg;
 
             bool doDelen2 = false;
 
             if ("".Equals(status) || status == null)
             {
                 //é probermo mogoéi temp
-                status = ((EpxDB.getData)db.querySql(dbConn, "select pformid from podatkitemp where id=@id",
-                "id", kateri)).retMsg;
+                status = db.querySql(dbConn, "select pformid from podatkitemp where id=@id",
+                "id", kateri).retMsg;
 
                 if ("".Equals(status) || status == null)
                 {
@@ -296,13 +296,13 @@ namespace CyleLio.uc {
 
             if (!doDelen2)
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "update podatki set aktiven=0 where pformid=@pformid",
-             "pformid", status)).retMsg;
+                status = db.querySql(dbConn, "update podatki set aktiven=0 where pformid=@pformid",
+             "pformid", status).retMsg;
             }
             else
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "update podatkitemp set aktiven=0 where pformid=@pformid",
-             "pformid", status)).retMsg;
+                status = db.querySql(dbConn, "update podatkitemp set aktiven=0 where pformid=@pformid",
+             "pformid", status).retMsg;
             }
 
             cmdResult = "OK";
@@ -310,7 +310,7 @@ namespace CyleLio.uc {
             //koda za emailObvestilo
             if (kateri != null && !"".Equals(kateri))
             {
-                string PFormIDC = (string)getPForm(kateri);
+                string PFormIDC = getPForm(kateri);
                 if (PFormIDC != null && !"".Equals(PFormIDC))
                 {
                     EmailCheck eC = new EmailCheck("deleteObject", PFormIDC);
@@ -352,15 +352,15 @@ namespace CyleLio.uc {
 
             if (kateri == null || "".Equals(kateri))
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "select private,kdo,podatki.id from podatki,podatkitemp where podatki.pformid=@pformid and podatkitemp.kdo=@kdo",
+                status = db.querySql(dbConn, "select private,kdo,podatki.id from podatki,podatkitemp where podatki.pformid=@pformid and podatkitemp.kdo=@kdo",
                     "kdo", user, //kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
-                    "pformid", formid)).retMsg;
+                    "pformid", formid).retMsg;
                 goto MakePublic;
             }
             else
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "select * from podatki where koren=@koren",
-                    "koren", kateri)).retMsg;
+                status = db.querySql(dbConn, "select * from podatki where koren=@koren",
+                    "koren", kateri).retMsg;
                 if (!"".Equals(status) && status != null)
                 {
                     cmdResult = "Not possible to delete non-empty folder! 3";
@@ -372,8 +372,8 @@ namespace CyleLio.uc {
         ShekIsp:
             ispVol = kateri;
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba",
-                        "shramba", ispVol)).retMsg;
+            status = db.querySql(dbConn, "select * from preistecitudi where shramba=@shramba",
+                        "shramba", ispVol).retMsg;
             if (!"".Equals(status) && status != null)
             {
                 cmdResult = "Not posible to delete locked folder! 1";
@@ -384,20 +384,20 @@ namespace CyleLio.uc {
 
             if (ispVol != null)
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatkitemp where pformid=@pformid and kdo=@kdo",
+                status = db.querySql(dbConn, "delete from podatkitemp where pformid=@pformid and kdo=@kdo",
                     "kdo", user, //kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
-                    "pformid", formid)).retMsg;
+                    "pformid", formid).retMsg;
 
-                status = ((EpxDB.getData)db.querySql(dbConn, "delete from vsehperm where shramba=@shramba and kdo=@kdo",
+                status = db.querySql(dbConn, "delete from vsehperm where shramba=@shramba and kdo=@kdo",
                     "shramba", ispVol,
-                    "kdo", user)).retMsg;//kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
+                    "kdo", user).retMsg;//kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
                 goto MakeExit;
             }
             else
             {
-                status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatki where podatki.pformid=@pformid and podatki.kdo=@kdo",
+                status = db.querySql(dbConn, "delete from podatki where podatki.pformid=@pformid and podatki.kdo=@kdo",
                     "kdo", user, //kdo shranjen ni v string formatu, ker je to cookie ki ni RSA encoded še
-                    "pformid", formid)).retMsg;
+                    "pformid", formid).retMsg;
                 goto MakeExit;
             }
 
@@ -421,8 +421,8 @@ namespace CyleLio.uc {
                 dbConn = Session[acDef.SESSIONDBConn].ToString();
 
             }
-            status = ((EpxDB.getData)db.querySql(dbConn, "select FIRST " + limitItems + " SKIP 1 pformid from podatkitemp where podatkitemp.kdo=@kdo",
-                "kdo", user)).retMsg;//preskoéim rootFolder
+            status = db.querySql(dbConn, "select FIRST " + limitItems + " SKIP 1 pformid from podatkitemp where podatkitemp.kdo=@kdo",
+                "kdo", user).retMsg;//preskoéim rootFolder
 
             if ("".Equals(status) || status == null)
             {
@@ -432,8 +432,8 @@ namespace CyleLio.uc {
             db.querySql(dbConn, "delete from podatki where pformid=@pformid",
                     "pformid", status);
 
-            status = ((EpxDB.getData)db.querySql(dbConn, "delete from podatkitemp where pformid=@pformid",
-                "pformid", status)).retMsg;
+            status = db.querySql(dbConn, "delete from podatkitemp where pformid=@pformid",
+                "pformid", status).retMsg;
             if ("1".Equals(status)) status = "";
             cmdResult = status;
 
@@ -456,7 +456,7 @@ namespace CyleLio.uc {
             }
 
             user = userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString());
-            status = ((EpxDB.getData)db.copyPoddrevo(dbConn, kam, kateri, user)).retMsg;
+            status = db.copyTable(kam, kateri, user).retMsg;
             cmdResult = status;
 
             return cmdResult;

@@ -63,10 +63,10 @@ namespace CyleLio.uc
                             obrobljen = (ds.Tables[0].Rows[0][0]).ToString();
                             if ((session_appint("direktorij_Skupni_dostop") == 1) && (node.Value.Equals(obrobljen)))
                             {
-                                deleteFolder((string)node.Value, (session_appint("tree_pathDok")).ToString(), username.Text);
+                                deleteFolder(node.Value, (session_appint("tree_pathDok")).ToString(), username.Text);
                             }
                             else
-                                if ((ds.Tables[0].Rows.Count > 0) && (node.Value.Equals(obrobljen))) deleteObject((string)node.Value, username.Text);
+                                if ((ds.Tables[0].Rows.Count > 0) && (node.Value.Equals(obrobljen))) deleteObject(node.Value, username.Text);
                         }
                     }
                 Tree_Doc_Refresh(this, null);
@@ -95,10 +95,10 @@ namespace CyleLio.uc
                             obrobljen = (ds.Tables[0].Rows[0][0]).ToString();
                             if ((session_appint("direktorij_Skupni_dostop") == 1) && (node.Value.Equals(obrobljen)))
                             {
-                                deleteFolder((string)node.Value, (session_appint("tree_pathDok")).ToString(), username.Text);
+                                deleteFolder(node.Value, (session_appint("tree_pathDok")).ToString(), username.Text);
                             }
                             else
-                                if ((ds.Tables[0].Rows.Count > 0) && (node.Value.Equals(obrobljen))) deleteObject((string)node.Value, username.Text);
+                                if ((ds.Tables[0].Rows.Count > 0) && (node.Value.Equals(obrobljen))) deleteObject(node.Value, username.Text);
                         }
                     }
                 Tree_Doc_Refresh(this, null);
@@ -141,7 +141,7 @@ namespace CyleLio.uc
 
                 try
                 {
-                    result = (string)item["det"].Text;
+                    result = item["det"].Text;
                     if (result.CompareTo("&nbsp;") != 0) shranaVnesenih = result; else shranaVnesenih = "";
                 }
                 catch (Exception) { shranaVnesenih = result; }

@@ -19,7 +19,7 @@ namespace CyleLio.uc
             try
             {
                 EpxDB storage = new EpxDB();
-                System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.getData("BelterelUsers", "getuser", "@userid=" + sqlValue(kateri) + "", "")).retData;
+                System.Data.DataSet data = storage.getData("BelterelUsers", "getuser", "@userid=" + sqlValue(kateri) + "", "").retData;
                 if (data != null)
                 {
                     user.emailid = data.Tables[0].Rows[0]["m_mail"].ToString();
@@ -58,8 +58,8 @@ namespace CyleLio.uc
                 {
                     string izpis = "";
                     EpxDB storage = new EpxDB();
-                    izpis = ((EpxDB.getData)storage.getData("BelterelUsers", "get-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "")).retMsg;
-                    izpis = ((EpxDB.getData)storage.setData("update-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "", "")).retMsg;
+                    izpis = storage.getData("BelterelUsers", "get-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "").retMsg;
+                    izpis = storage.setData("update-shared-rights", "@docid=" + sqlValue(docid) + ", @userid=" + sqlValue(userid) + "", "").retMsg;
                     return docid;
                 }
                 else
@@ -83,13 +83,13 @@ namespace CyleLio.uc
                     if (pid != "")
                     {
                         //Add
-                        object data = ((EpxDB.getData)storage.setData("insert", "@m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "", "@m_id=" + sqlValue(pid) + "")).retData;
+                        object data = storage.setData("insert", "@m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "", "@m_id=" + sqlValue(pid) + "").retData;
                         return pid;
                     }
                     else
                     {
                         string izpis = "";
-                        izpis = ((EpxDB.getData)storage.setData("update", "@m_id=" + Session["papir-user"].ToString() + ", @m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "")).retMsg;
+                        izpis = storage.setData("update", "@m_id=" + Session["papir-user"].ToString() + ", @m_username=" + sqlValue(username) + ", @m_mail=" + sqlValue(usermail) + "", "").retMsg;
                         return izpis;
                     }
                 } else
@@ -111,7 +111,7 @@ namespace CyleLio.uc
                 newName = newName.Replace("'", "''");
                 if (kateri != "")
                 {
-                    System.Data.DataSet data = (DataSet)((EpxDB.getData)storage.setData("rename", "@newname=" + newName + "", "@userid=" + sqlValue(kateri) + "", "")).retData;
+                    System.Data.DataSet data = storage.setData("rename", "@newname=" + newName + "", "@userid=" + sqlValue(kateri) + "", "").retData;
                     return "true";
                 } else
                 {
@@ -130,7 +130,7 @@ namespace CyleLio.uc
             string rtrn = "";
             EpxDB storage = new EpxDB();
             string thisUser = "";
-            thisUser = ((EpxDB.getData)storage.getData("BelterelUsers", "getAdminId", "@groupid=" + sqlValue(kateri) + "", "")).retMsg;
+            thisUser = storage.getData("BelterelUsers", "getAdminId", "@groupid=" + sqlValue(kateri) + "", "").retMsg;
             if (thisUser == "none")
             {
                 rtrn = "empty";
@@ -141,7 +141,7 @@ namespace CyleLio.uc
             }
             else
             {
-                string shres = ((EpxDB.getData)storage.getData("BelterelUsers", "deleteGroup", "@groupid=" + sqlValue(kateri) + "")).retMsg;
+                string shres = storage.getData("BelterelUsers", "deleteGroup", "@groupid=" + sqlValue(kateri) + "").retMsg;
                 if (shres == "ok")
                 {
                     rtrn = "true";
@@ -166,11 +166,11 @@ namespace CyleLio.uc
                     try
                     {
                         int src = Convert.ToInt32(source);
-                        DataSet data = (DataSet)((EpxDB.getData)storage.setData("copy_share", "@destination=" + sqlValue(destination) + "", "@source=" + source + "", "")).retData;
+                        DataSet data = storage.setData("copy_share", "@destination=" + sqlValue(destination) + "", "@source=" + source + "", "").retData;
                         return "true";
                     } catch (Exception ex)
                     {
-                        string izpis = (string)((EpxDB.getData)storage.setData("copy_user", "@destination=" + sqlValue(destination) + ", @userid=" + Session["papir-user"].ToString() + ", @username=" + sqlValue(username) + ", @usermail=" + sqlValue(usermail) + "", "")).retMsg;
+                        string izpis = storage.setData("copy_user", "@destination=" + sqlValue(destination) + ", @userid=" + Session["papir-user"].ToString() + ", @username=" + sqlValue(username) + ", @usermail=" + sqlValue(usermail) + "", "").retMsg;
                         return izpis;
                     }
                 }

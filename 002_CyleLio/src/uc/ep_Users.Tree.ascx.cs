@@ -22,7 +22,7 @@ namespace CyleLio
 
                 try
                 {
-                    DB.EpxDB db = new DB.EpxDB();
+                    EpxDB db = new EpxDB();
                     if (AjaxPro.Utility.IsCallback && Page.User.Identity.IsAuthenticated)
                     {
                         ds_user = db.getData("ep_Users", "data", "(adminUserID = " + Convert.ToInt32(userID).ToString() + ")", "").retData;
@@ -43,7 +43,7 @@ namespace CyleLio
                         }
                         else
                         {// првиот пат кога се load-ува
-                            publicTree(((DB.EpxDB.getData)ViewState["post_data"]).retMsg);
+                            publicTree(((EpxDB.getData)ViewState["post_data"]).retMsg);
                         }
                     }
                 }
@@ -52,7 +52,7 @@ namespace CyleLio
 
             public void publicTree(string kateri)
             {
-                DB.EpxDB de = new DB.EpxDB();
+                EpxDB de = new EpxDB();
                 Tree_User.DataSource = null;
                 DataSet ds_user = new DataSet();
                 string post_userID = "";
@@ -60,12 +60,12 @@ namespace CyleLio
 
                 if ((ViewState["post_data"] != null) && (kateri == "post_data"))
                 {// postuvani se podatoci
-                    adminUserID = ((DB.EpxDB.getData)ViewState["post_data"]).retMsg.ToString();
-                    post_userID = ((DataSet)((DB.EpxDB.getData)ViewState["post_data"]).retData).Tables[0].Rows[0]["ID"].ToString();
+                    adminUserID = ((EpxDB.getData)ViewState["post_data"]).retMsg.ToString();
+                    post_userID = ((EpxDB.getData)ViewState["post_data"]).retData.Tables[0].Rows[0]["ID"].ToString();
 
-                    ds_user = ((DB.EpxDB.getData)de.getData("ep_Users", "username,fname,lname,adminUserID,isAdmin",
+                    ds_user = de.getData("ep_Users", "username,fname,lname,adminUserID,isAdmin",
                         "(ID = " + adminUserID + ") OR ((adminUserID = " + post_userID + ")) " +
-                        "ORDER BY fname", "")).retData;
+                        "ORDER BY fname", "").retData;
                     if (ds_user != null)
                     {
                         Tree_User.Nodes.Clear();
@@ -74,13 +74,13 @@ namespace CyleLio
                         {
                             Tree_User.Enabled = false;
                         }
-                        username.Value = ((DataSet)((DB.EpxDB.getData)ViewState["post_data"]).retData).Tables[0].Rows[0]["username"].ToString();
+                        username.Value = ((EpxDB.getData)ViewState["post_data"]).retData.Tables[0].Rows[0]["username"].ToString();
                     }
                 }
                 else if (Page.User.Identity.IsAuthenticated && (ViewState["post_data"] == null))
                 {// не се postuvani, ама се login-ирани
-                    ds_user = ((DB.EpxDB.getData)de.getData("ep_Users", "username,fname,lname,adminUserID,isAdmin",
-                        "(username = N'" + username.Value.Replace("'", "''") + "')", "ORDER BY fname")).retData;
+                    ds_user = de.getData("ep_Users", "username,fname,lname,adminUserID,isAdmin",
+                        "(username = N'" + username.Value.Replace("'", "''") + "')", "ORDER BY fname").retData;
                     if (ds_user != null)
                     {
                         Tree_User.Nodes.Clear();
@@ -106,8 +106,8 @@ namespace CyleLio
 
             protected void Users_Folder_Click(object sender, EventArgs e)
             {// кога ќе почне апликацијата, или ќе се стисні copyroot
-                string adminUserName = (string)(Page.User.Identity.IsAuthenticated ? getAdmin(username.Value) : username.Value);
-                DB.EpxDB de = new DB.EpxDB();
+                string adminUserName = Page.User.Identity.IsAuthenticated ? getAdmin(username.Value) : username.Value;
+                EpxDB de = new EpxDB();
                 DataSet ds_user;
                 string retMsg = "";
                 if (username.Value != "admin")
@@ -119,7 +119,7 @@ namespace CyleLio
                             ds_user = de.getData("ep_Users", "ID", "(username = N'" + adminUserName.Replace("'", "''") + "')", "").retData;
                             if (ds_user != null)
                             {
-                                retMsg = ((DB.EpxDB)de).getData("ep_Users_Folders", "folder", "(userID = " + ds_user.Tables[0].Rows[0][0].ToString() + ")", "").retMsg;
+                                retMsg = de.getData("ep_Users_Folders", "folder", "(userID = " + ds_user.Tables[0].Rows[0][0].ToString() + ")", "").retMsg;
                             }
                         }
                         bindTree_User();
@@ -143,7 +143,7 @@ namespace CyleLio
 
                 RadTreeView tv = ((RadTreeView)(FindControl("Tree_User")));
                 IList<RadTreeNode> checkedNodes = tv.CheckedNodes;
-                DB.EpxDB de = new DB.EpxDB();
+                EpxDB de = new EpxDB();
                 DataSet ds_user;
 
                 Label1.Text = "";
@@ -152,16 +152,16 @@ namespace CyleLio
                 {
                     try
                     {
-                        ds_user = ((DB.EpxDB.getData)de.getData("ep_Users", "ID", "(username = N'" + TreeNode.Value.ToString().Replace("'", "''") + "')", "")).retData;
+                        ds_user = de.getData("ep_Users", "ID", "(username = N'" + TreeNode.Value.ToString().Replace("'", "''") + "')", "").retData;
                         if (ds_user != null)
                         {
-                            string data_userID = Convert.ToInt32(((DataSet)ds_user).Tables[0].Rows[0]["ID"]).ToString();
+                            string data_userID = Convert.ToInt32(ds_user.Tables[0].Rows[0]["ID"]).ToString();
                             foreach (RadTreeNode TreeNode1 in checkedNodes)
                             {
                                 if (TreeNode1.CheckState != TreeNodeCheckState.Indeterminate)
                                 {
-                                    string retMsg = ((DB.EpxDB.getData)de.setData("ep_Users_Folders", "folder",
-                                        "(userID," + "folder" + ") VALUES(" + data_userID + ",N'" + TreeNode1.Value.Replace("'", "''") + "')")).retMsg;
+                                    string retMsg = de.setData("ep_Users_Folders", "folder",
+                                        "(userID," + "folder" + ") VALUES(" + data_userID + ",N'" + TreeNode1.Value.Replace("'", "''") + "')").retMsg;
                                     if (retMsg != "")
                                         Label1.Text = "Грешка: измените не се зачувани";
                                 }

@@ -42,7 +42,7 @@ namespace CyleLio.uc
                 title_1.Visible = true;
             }
             Session["EPX_APP"] = "web";
-            DataSet myData = ((EpxDB.getData)pDB.getTable(EpxVar.USERS_TABLE, "*", EpxVar.USERNAME_FIELD + " = '" + SqlText(Page.User.Identity.Name) + "'", "")).retData;
+            DataSet myData = pDB.getTable(EpxVar.USERS_TABLE, "*", EpxVar.USERNAME_FIELD + " = '" + SqlText(Page.User.Identity.Name) + "'", "").retData;
             if (myData == null)
             {
                 Default_Account.Visible = false;
@@ -197,7 +197,7 @@ namespace CyleLio.uc
                         Default_Public_Click(this, null);
                 }
             }
-            DataSet settingsData = ((EpxDB.getData)pDB.getTable(EpxVar.ADMINS_TABLE, EpxVar.USERNAME_FIELD, "1=1", "")).retData;
+            DataSet settingsData = pDB.getTable(EpxVar.ADMINS_TABLE, EpxVar.USERNAME_FIELD, "1=1", "").retData;
             if (settingsData != null)
                 Session["EPX_ADMIN"] = settingsData.Tables[EpxVar.ADMINS_TABLE].Rows[0][EpxVar.USERNAME_FIELD].ToString();
             if (!IsPostBack)
@@ -211,12 +211,12 @@ namespace CyleLio.uc
                 String userName = "";
                 if ((Session[EpxVar.USER_SESSION_VAR] == null) || (Session[EpxVar.USER_SESSION_VAR].ToString() == ""))
                 {
-                    myData = ((EpxDB.getData)pDB.getTable(EpxVar.USERS_TABLE, "*", EpxVar.USERNAME_FIELD + " = '" + SqlText(Page.User.Identity.Name) + "'", "")).retData;
+                    myData = pDB.getTable(EpxVar.USERS_TABLE, "*", EpxVar.USERNAME_FIELD + " = '" + SqlText(Page.User.Identity.Name) + "'", "").retData;
                     userName = Page.User.Identity.Name;
                 }
                 else
                 {
-                    myData = ((EpxDB.getData)pDB.getTable(EpxVar.USERS_TABLE, "*", EpxVar.USERNAME_FIELD + " = '" + SqlText(Session[EpxVar.USER_SESSION_VAR].ToString()) + "'", "")).retData;
+                    myData = pDB.getTable(EpxVar.USERS_TABLE, "*", EpxVar.USERNAME_FIELD + " = '" + SqlText(Session[EpxVar.USER_SESSION_VAR].ToString()) + "'", "").retData;
                     userName = Session[EpxVar.USER_SESSION_VAR].ToString();
                     Session["EPX_UNAME"] = Session[EpxVar.USER_SESSION_VAR].ToString();
                 }
