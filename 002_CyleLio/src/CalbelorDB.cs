@@ -9,22 +9,22 @@ public class CalbelorDB : EpxDB
     {
         if (cond1.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase))
         {
-            return querySql(mode != "" ? mode : EpxConn, cond1);
+            return querySql(mode != "" ? mode : ConfigMy.connectionStringConfig, cond1);
         }
 
-        return querySql(EpxConn, "SELECT " + (mode == "CNT_USER" ? "COUNT(*)" : "NAME1, PW1, EMAIL1, KEY1, QUESTION1") + " FROM \"" + tablename + "\" WHERE 1=1 " + cond1 + " " + cond2);
+        return querySql(ConfigMy.connectionStringConfig, "SELECT " + (mode == "CNT_USER" ? "COUNT(*)" : "NAME1, PW1, EMAIL1, KEY1, QUESTION1") + " FROM \"" + tablename + "\" WHERE 1=1 " + cond1 + " " + cond2);
     }
 
     // updTable(table, "col=...", "col=...", ""): UPDATE; updTable(name, "insert ...", ...): the given statement.
     public new getData updTable(string tablename, string field, string keyfield, string filter)
     {
-        return querySql(EpxConn, field.TrimStart().StartsWith("insert", StringComparison.OrdinalIgnoreCase) ? field : "UPDATE \"" + tablename + "\" SET " + field + " WHERE " + keyfield + " " + filter);
+        return querySql(ConfigMy.connectionStringConfig, field.TrimStart().StartsWith("insert", StringComparison.OrdinalIgnoreCase) ? field : "UPDATE \"" + tablename + "\" SET " + field + " WHERE " + keyfield + " " + filter);
     }
 
     // setTable("User", "'question or answer','name','password','email'"): a new user with a new KEY1; retMsg "Y" when inserted.
     public new getData setTable(string tablename, string field)
     {
-        getData ret = querySql(EpxConn, "INSERT INTO \"" + tablename + "\" (QUESTION1, NAME1, PW1, EMAIL1, KEY1) VALUES (" + field + ", @key)", "key", Guid.NewGuid().ToString("N"));
+        getData ret = querySql(ConfigMy.connectionStringConfig, "INSERT INTO \"" + tablename + "\" (QUESTION1, NAME1, PW1, EMAIL1, KEY1) VALUES (" + field + ", @key)", "key", Guid.NewGuid().ToString("N"));
         ret.retMsg = ret.retMsg == "" ? "Y" : ret.retMsg;
         return ret;
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -9,11 +8,6 @@ using FirebirdSql.Data.FirebirdClient;
 
 public partial class EpxDB
 {
-    internal static string EpxConn
-    {
-        get { return ConfigurationManager.ConnectionStrings["EpxDB"].ConnectionString; }
-    }
-
     // pairs: name, value, name, value ... for the @name parameters of sql.
     // retMsg: first cell of the first row ("" for no row or a statement without rows); retData: null for no row.
     public getData querySql(string conn, string sql, params string[] pairs)
@@ -60,7 +54,7 @@ public partial class EpxDB
 
     public string lookupFieldsValue1(string file, string invId, string user)
     {
-        return querySql(EpxConn, "SELECT kdo FROM podatki WHERE id=@id AND (pformid=@pformid OR kdo=@kdo)",
+        return querySql(ConfigMy.connectionStringConfig, "SELECT kdo FROM podatki WHERE id=@id AND (pformid=@pformid OR kdo=@kdo)",
             "id", file, "pformid", invId, "kdo", user).retMsg;
     }
 }
@@ -103,7 +97,7 @@ public static class EpxDBData
             sql = "SELECT " + (b == "" ? "*" : b) + " FROM " + a + (IsSql(c, "where") ? c : " WHERE " + c) + " " + d;
         }
 
-        EpxDB.getData ret = db.querySql(EpxDB.EpxConn, sql, pairs.ToArray());
+        EpxDB.getData ret = db.querySql(ConfigMy.connectionStringConfig, sql, pairs.ToArray());
         if (ret.retMsg.StartsWith("ERR: "))
         {
             ret.retMsg = "ERR: getData";
@@ -118,7 +112,7 @@ public static class EpxDBData
     {
         if (c.StartsWith("("))
         {
-            return db.querySql(EpxDB.EpxConn, "INSERT INTO " + a + " " + c);
+            return db.querySql(ConfigMy.connectionStringConfig, "INSERT INTO " + a + " " + c);
         }
 
         return db.getData("BelterelUsers", a, string.Join(", ", new List<string>(new string[] { b, c, d }).FindAll(s => s != "").ToArray()));

@@ -978,7 +978,7 @@ public partial class EpxDB
                 connection.Close();
                 connection.Dispose();
 
-                dsKanon = db.querySql(EpxConn, "SELECT KANON FROM KANON WHERE USER_NAME = @user", "user", user).retData;
+                dsKanon = db.querySql(ConfigMy.connectionStringConfig, "SELECT KANON FROM KANON WHERE USER_NAME = @user", "user", user).retData;
 
                 if (dsKanon != null)
                 {

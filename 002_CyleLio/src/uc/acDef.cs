@@ -34,11 +34,6 @@ public static class acMisc
             {
                 return new EpxDB().querySql(connString, "SELECT UUID_TO_CHAR(GEN_UUID()) FROM RDB$DATABASE").retMsg;
             }
-
-            public static string GetMasterConnectionString()
-            {
-                return ConfigMy.connectionStringConfig;
-            }
         }
     }
 }

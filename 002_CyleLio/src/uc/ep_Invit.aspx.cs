@@ -51,7 +51,7 @@ namespace CyleLio.uc
 
             if (Session["InvitId"] != null && Session["InvitId"].ToString() != "")
             {
-                myDataSet = myEpxDB.querySql(EpxDB.EpxConn, "SELECT P_Invit FROM prirotec_plik WHERE ID=@id", "id", Session["InvitId"].ToString()).retData;
+                myDataSet = myEpxDB.querySql(ConfigMy.connectionStringConfig, "SELECT P_Invit FROM prirotec_plik WHERE ID=@id", "id", Session["InvitId"].ToString()).retData;
 
                 InvitID = Session["InvitId"].ToString();
 
@@ -59,7 +59,7 @@ namespace CyleLio.uc
             }
             else
             {
-                myDataSet = myEpxDB.querySql(EpxDB.EpxConn, "SELECT P_Invit FROM prirotec_plik WHERE USER_ID=@id", "id", Page.User.Identity.Name).retData;
+                myDataSet = myEpxDB.querySql(ConfigMy.connectionStringConfig, "SELECT P_Invit FROM prirotec_plik WHERE USER_ID=@id", "id", Page.User.Identity.Name).retData;
 
                 InvitID = Page.User.Identity.Name;
             }

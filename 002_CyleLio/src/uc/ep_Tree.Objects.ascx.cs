@@ -127,7 +127,7 @@ namespace CyleLio.uc {
 
             if (kateri == null || "".Equals(kateri))
             {
-                idID = (acMisc.konst.provider.GetGuid(acMisc.konst.provider.GetMasterConnectionString())).ToString();
+                idID = acMisc.konst.provider.GetGuid(ConfigMy.connectionStringConfig).ToString();
 
                 status = db.querySql(dbConn, "select private, kdo from podatki where id=@id",
                     "kdo", userQuasiRsa.DecryptStringFromBytes_RSA(Request.Cookies["kdo"].Value, Session[acDef.SESSIONkeyPrivat1].ToString(), Session[acDef.SESSIONkeyPrivat2].ToString()),
