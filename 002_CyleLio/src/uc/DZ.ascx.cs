@@ -129,8 +129,7 @@ namespace CyleLio.uc
         public string setVisible()
         {
             HttpContext.Current.Session["recargarxx"] = "true";
-            string sX = "ok";
-            return sX;
+            return "ok";
         }
         public class ReturnAnswer
         {

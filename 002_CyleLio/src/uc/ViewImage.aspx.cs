@@ -29,8 +29,8 @@ namespace CyleLio.uc
             String fw_value = "";
             String id = "";
             String snum = "";
-            int cD = 0;
-            int tD = 0;
+            int contentLength = 0;
+            int height = 0;
             int width = 0;
             FileStream fs = null;
             long numBytes = 0;
@@ -130,11 +130,11 @@ namespace CyleLio.uc
                         Session["administrator"].ToString() == "true")
                     {
                         snum = row["fname"].ToString();
-                        cD = Convert.ToInt32(row["velikost"].ToString());
+                        contentLength = Convert.ToInt32(row["velikost"].ToString());
                         Response.Clear();
                         Response.Buffer = true;
                         Response.ContentType = "application/octet-stream";
-                        Response.AddHeader("Content-Length", cD.ToString());
+                        Response.AddHeader("Content-Length", contentLength.ToString());
                         try
                         {
                             Response.BinaryWrite((byte[]) row["data"]);
@@ -189,8 +189,8 @@ namespace CyleLio.uc
                             try
                             {
                                 width = Convert.ToInt32(row["sirina"].ToString());
-                                tD = Convert.ToInt32(row["visina"].ToString());
-                                Response.BinaryWrite(CropImageFile((byte[]) row["slika"], tD, tD, (width - tD) / 2, 0));
+                                height = Convert.ToInt32(row["visina"].ToString());
+                                Response.BinaryWrite(CropImageFile((byte[]) row["slika"], height, height, (width - height) / 2, 0));
                             }
                             catch (Exception)
                             {
@@ -255,14 +255,14 @@ namespace CyleLio.uc
                 if (myData != null && myData.Tables["documents"].Rows.Count > 0)
                 {
                     snum = myData.Tables["documents"].Rows[0]["fname"].ToString();
-                    cD = Convert.ToInt32(myData.Tables["documents"].Rows[0]["velikost"].ToString());
+                    contentLength = Convert.ToInt32(myData.Tables["documents"].Rows[0]["velikost"].ToString());
                     row = myData.Tables["documents"].Rows[0];
                     bytes = (byte[]) row["data"];
                     Response.Clear();
                     Response.Buffer = true;
                     Response.AddHeader("Content-Disposition", "attachment; filename=" + snum);
                     Response.ContentType = "application/octet-stream";
-                    Response.AddHeader("Content-Length", cD.ToString());
+                    Response.AddHeader("Content-Length", contentLength.ToString());
                     Response.BinaryWrite(bytes);
                     Response.Flush();
                     Response.End();

@@ -135,9 +135,7 @@ namespace CyleLio.uc
 
             System.Threading.Thread.Sleep(200);
 
-            string veri = password.ToString();
-            veri = veri.ToLower();
-            return veri;
+            return password.ToString().ToLower();
         }
 
 

@@ -20,12 +20,12 @@ namespace CyleLio.uc
         {
             Tree_Doc.UnselectAllNodes();
 
-            string nod = Tree_Grid.SelectedItems[0].Cells[3].Text;
-            RadTreeNode html = Tree_Doc.FindNodeByValue(nod);
-            if (html == null)
+            string nodeValue = Tree_Grid.SelectedItems[0].Cells[3].Text;
+            RadTreeNode node = Tree_Doc.FindNodeByValue(nodeValue);
+            if (node == null)
                 return;
-            html.Selected = true;
-            html.ExpandParentNodes();
+            node.Selected = true;
+            node.ExpandParentNodes();
             Tree_Grid.Visible = false;
             Tree_Doc.Visible = true;
         }

@@ -16,9 +16,7 @@ namespace CyleLio.uc
     {
         protected void Button1_Click1(object sender, EventArgs e)
         {
-            bool test = !(Tree_User.Visible);
-
-            if (test) { Tree_User.Visible = true; invit_options.Visible = false; }
+            if (!Tree_User.Visible) { Tree_User.Visible = true; invit_options.Visible = false; }
             else { Tree_User.Visible = false; invit_options.Visible = true; }
         }
 

@@ -45,18 +45,14 @@ namespace CyleLio.uc
         protected System.Web.UI.WebControls.Button Users_Refresh;
         protected System.Web.UI.WebControls.Button Users_Folder;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected string getAdmin(string user)
         {
-            string reply ;
             string username_admin ;
-            bool admin;
             
 
             try
             {                               
-                admin = !(Profile.UserName == "admin");
-                if (admin==false)
+                if (Profile.UserName == "admin")
                 {
                     username_admin = "*";                  
                 }
@@ -72,13 +68,10 @@ namespace CyleLio.uc
                 username_admin = user;
             }
 
-            reply = username_admin;
-           
-            return reply;
+            return username_admin;
 
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected void bindTree_User()
         {
             EpxDB epdb = new EpxDB();
@@ -86,14 +79,11 @@ namespace CyleLio.uc
             string username_admin = "";
             string user_filter;
             string user_fullname, user_mail;
-            bool set;
 
-            set = Request.QueryString["id"] == null || Profile.UserName != "admin";
-            if (!set)
+            if (Request.QueryString["id"] != null && Profile.UserName == "admin")
                 username_admin = Request.QueryString["id"].ToString();
 
-            set = Request.QueryString["id"] != null && Profile.UserName == "admin";
-            if (!set)
+            if (Request.QueryString["id"] == null || Profile.UserName != "admin")
                 username_admin = this.Page.User.Identity.Name;
 
             username_admin = getAdmin(username_admin);
@@ -123,16 +113,13 @@ namespace CyleLio.uc
             Tree_User.DataBind();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected void Page_Load(object sender, EventArgs e)
         {
             string hide_admin;
             EpxDB epdb;
             string filename_verify;
-            bool check;
 
-            check = !(ConfigurationManager.AppSettings["SEND_SMS"].ToString() == "1");
-            if (!check)
+            if (ConfigurationManager.AppSettings["SEND_SMS"].ToString() == "1")
                 CB_SEND_SMS.Checked = false;
 
             AjaxPro.Utility.RegisterTypeForAjax(typeof(ep_Users));
@@ -157,15 +144,13 @@ namespace CyleLio.uc
                     Response.Redirect("~/Default.aspx");
             }
 
-            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"] == "1");
-            if (!check)
+            if (Profile.UserName == "admin" && Request.QueryString["mode"] == "1")
             {
                 hideadmin.Visible = true;
                 hidepermission.Visible = true;
             }
 
-            check = !(Profile.UserName == "admin") || !(Request.QueryString["mode"] == "0");
-            if (!check)
+            if (Profile.UserName == "admin" && Request.QueryString["mode"] == "0")
             {
                 hideadmin.Visible = false;
                 hidepermission.Visible = false;
@@ -173,15 +158,13 @@ namespace CyleLio.uc
                 Tree_User.Enabled = false;
             }
 
-            check = !(Profile.UserName == "guest");
-            if (!check)
+            if (Profile.UserName == "guest")
             {
                 hideadmin.Visible = true;
                 hidepermission.Visible = false;
             }
 
-            check = !(this.Page.User.Identity.Name == "anonymous");
-            if (!check)
+            if (this.Page.User.Identity.Name == "anonymous")
                 Tree_User.Visible = false;
 
             if (!IsPostBack)
@@ -195,7 +178,6 @@ namespace CyleLio.uc
 
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected void Tree_User_NodeBound(object sender, RadTreeNodeEventArgs e)
         {
             DataRowView drv;
@@ -203,7 +185,6 @@ namespace CyleLio.uc
             string node_type = "";
             string full_name = "";
             string admin;
-            bool check;
 
             drv = (DataRowView)e.Node.DataItem;
             node = e.Node;
@@ -212,8 +193,7 @@ namespace CyleLio.uc
             full_name = drv["FullName"].ToString();
             admin = drv["admin"].ToString();
 
-            check = !(node_type == "G");
-            if (!check)
+            if (node_type == "G")
             {
                 node.ImageUrl = "image/icon/2008/folder.png";
                 node.Text = drv["group_name"].ToString();

@@ -21,7 +21,7 @@ namespace CyleLio.uc
             {
                 return;
             }
-            string str3 = data.Tables["contragent"].Rows[0]["pk"].ToString();
+            string contragentPk = data.Tables["contragent"].Rows[0]["pk"].ToString();
             string clientName = data.Tables["contragent"].Rows[0]["name"].ToString();
             P_PK.Text = docnum;
             ediid.Text = docnum;
@@ -31,7 +31,7 @@ namespace CyleLio.uc
                 Response.Redirect("ep_Xdoc.aspx");
             }
             ediuser.Text = Session["userId"].ToString();
-            if (str3 == null)
+            if (contragentPk == null)
             {
                 return;
             }

@@ -312,8 +312,7 @@ namespace CyleLio.uc
         [WebMethod]
         public static string GetDate()
         {
-            string SomeStringData = System.DateTime.Now.ToString();
-            return SomeStringData;
+            return System.DateTime.Now.ToString();
         }
         protected void Button1_Click(object sender, EventArgs e)
         {
