@@ -58,9 +58,9 @@ namespace CyleLio.uc
         {
             EpxDB epx = new EpxDB();
             DataSet ds;
-            string sTZ;
+            string name;
 
-            sTZ = "";
+            name = "";
             ds = epx.getTable("Usuario", "TipNoTip, Nombre, Apellido", "UserID = '" + (Page.User.Identity.Name ?? "").Replace("'", "''") + "'", "").retData;
 
             if (ds != null)
@@ -68,11 +68,11 @@ namespace CyleLio.uc
                 if (ds.Tables["Usuario"].Rows.Count > 0)
                 {
                     HttpContext.Current.Session["TipNoTip"] = ds.Tables["Usuario"].Rows[0]["TipNoTip"].ToString();
-                    sTZ = ds.Tables["Usuario"].Rows[0]["Nombre"].ToString() + " " + ds.Tables["Usuario"].Rows[0]["Apellido"].ToString();
+                    name = ds.Tables["Usuario"].Rows[0]["Nombre"].ToString() + " " + ds.Tables["Usuario"].Rows[0]["Apellido"].ToString();
                 }
             }
 
-            return (sTZ);
+            return name;
         }
         protected void Page_Load(object sender, EventArgs e)
         {
