@@ -25,7 +25,7 @@ namespace CyleLio.uc
                 }
 
                 exdb = new EpxDB();
-                exVal = exdb.getData("two_base", "select two_base.procedure.p_foldertrigger(3,'" + SqlText(kateri_n) + "',null,'" + SqlText(username) + "','" + SqlText(username) + "',null,1000," + string.Format(" '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.Now) + ")", "isnull").retMsg;
+                exVal = exdb.getData("two_base", "select two_base.procedure.p_foldertrigger(3,'" + sqlText(kateri_n) + "',null,'" + sqlText(username) + "','" + sqlText(username) + "',null,1000," + string.Format(" '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.Now) + ")", "isnull").retMsg;
                 ret = exVal;
             }
             catch (Exception ee)
@@ -50,7 +50,7 @@ namespace CyleLio.uc
                 }
 
                 exdb = new EpxDB();
-                exVal = exdb.getData("two_base", "select two_base.procedure.p_foldertrigger(2,'" + SqlText(username) + "','" + SqlText(username) + "',null,1000," + string.Format(" '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.Now) + ")", "isnull").retMsg;
+                exVal = exdb.getData("two_base", "select two_base.procedure.p_foldertrigger(2,'" + sqlText(username) + "','" + sqlText(username) + "',null,1000," + string.Format(" '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.Now) + ")", "isnull").retMsg;
                 ret = exVal;
             }
             catch (Exception ee)
@@ -83,7 +83,7 @@ namespace CyleLio.uc
             ri.retImages = new string[200];
 
             s = "select images from documents";
-            s = s + " where name like '" + SqlText(kateri) + "\\_%' escape '\\' and ext<>'URL' ORDER BY name";
+            s = s + " where name like '" + sqlText(kateri) + "\\_%' escape '\\' and ext<>'URL' ORDER BY name";
 
             try
             {
@@ -119,7 +119,7 @@ namespace CyleLio.uc
 
             DataSet ds;
 
-            ds = exdb.getData("two_base", "select sifra_enota id, sifra_enota_avtobus parent_id, naziv polnaziv, sifra_enota sifra from enote", " where sifra_enota='" + SqlText(kateri) + "' or sifra_enota_avtobus='" + SqlText(kateri) + "'", "isnull").retData;
+            ds = exdb.getData("two_base", "select sifra_enota id, sifra_enota_avtobus parent_id, naziv polnaziv, sifra_enota sifra from enote", " where sifra_enota='" + sqlText(kateri) + "' or sifra_enota_avtobus='" + sqlText(kateri) + "'", "isnull").retData;
 
             if (ds == null)
             {
@@ -198,7 +198,7 @@ namespace CyleLio.uc
                 }
 
                 EpxDB exdb = new EpxDB();
-                string exVal = exdb.getData("two_base", "select two_base.procedure.p_foldertrigger(2,'" + SqlText(username) + "','" + SqlText(username) + "',null,1000," + string.Format(" '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.Now) + ")", "isnull").retMsg;
+                string exVal = exdb.getData("two_base", "select two_base.procedure.p_foldertrigger(2,'" + sqlText(username) + "','" + sqlText(username) + "',null,1000," + string.Format(" '{0:yyyy-MM-dd HH:mm:ss}'", DateTime.Now) + ")", "isnull").retMsg;
             }
             catch (Exception er)
             {
@@ -207,11 +207,5 @@ namespace CyleLio.uc
 
             Tree_Doc_Refresh(this, null);
         }
-
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
     }
 }
